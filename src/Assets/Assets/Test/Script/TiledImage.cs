@@ -1,0 +1,14 @@
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityEngine;
+
+[AddComponentMenu("UI/TiledImage")]
+public class TiledImage : RawImage
+{
+    protected override void OnRectTransformDimensionsChange()
+    {
+        base.OnRectTransformDimensionsChange();
+        Vector2 sizeDetail = rectTransform.sizeDelta;
+        uvRect = new Rect(0, 0, sizeDetail.x / texture.width, sizeDetail.y / texture.height);
+    }
+}
