@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine;
 using DG.Tweening;
-using PathologicalGames;
 
 public class ColorAnim : MonoBehaviour, IPointerExitHandler, IEventSystemHandler, IPointerEnterHandler
 {
