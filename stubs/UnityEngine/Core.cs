@@ -397,14 +397,15 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Engine.Frame();
             return frames;
         }
-        /// <summary>Runs frames until nothing is pending (requests, tweens, invokes, waits, scene loads) or the bound is reached.</summary>
+        /// <summary>Runs frames until nothing is pending (requests, tweens, one-shot invokes, scene loads) or the bound is reached.</summary>
         public static int Settle(int maxFrames = 3000)
         {
-            int n = 0;
-            do { Engine.Frame(); n++; } while (n < maxFrames && Busy);
+            // a few quiet frames too, for work that yields a frame at a time
+            int n = 0, quiet = 0;
+            while (n < maxFrames && quiet < 10) { Engine.Frame(); n++; quiet = Busy ? 0 : quiet + 1; }
             return n;
         }
-        /// <summary>True while requests, tweens, invokes, timed waits or scene loads are pending.</summary>
+        /// <summary>True while requests, tweens, one-shot invokes or scene loads are pending.</summary>
         public static bool Busy { get { return Engine.Busy(); } }
         /// <summary>Plug-in stand-ins (tweens) add their own pending work here.</summary>
         public static readonly List<Func<bool>> PendingWork = new List<Func<bool>>();
@@ -446,8 +447,9 @@ namespace UnityEngine
             NetRequest[] open;
             lock (NetRequest.live) open = NetRequest.live.ToArray();
             // a request is done one frame after it was made (IsDone waits for it then)
-            if (open.Any(r => !r.IsDone) || invokes.Count > 0 || nextFrame.Count > 0) return true;
-            if (routines.Any(c => !c.done && (c.waitingOn is WaitForSeconds || c.waitingOn is AsyncOperation || c.waitingOn is CustomYieldInstruction))) return true;
+            // timed waits and repeating invokes (timers, heartbeats) are not pending work: 'wait' runs them
+            if (open.Any(r => !r.IsDone) || invokes.Any(i => i.repeat < 0) || nextFrame.Count > 0) return true;
+            if (routines.Any(c => !c.done && (c.waitingOn is AsyncOperation || c.waitingOn is CustomYieldInstruction))) return true;
             return StandIn.PendingWork.Any(f => f());
         }
 
@@ -534,6 +536,8 @@ namespace UnityEngine
             t.Attach(go);
             t.CopyFrom(old);
             go.components[0] = t;
+            t.parentValue = old.parentValue;
+            t.children.AddRange(old.children);
             if (old.parentValue != null) old.parentValue.children[old.parentValue.children.IndexOf(old)] = t;
             foreach (var ch in t.children) ch.parentValue = t;
             old.destroyed = true;

@@ -14,17 +14,13 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string data;
         /// <summary>From UNITY_DATA, else ./data.</summary>
         public static string persistentDataPath
         {
             get
             {
-                if (data == null)
-                {
-                    data = Path.GetFullPath(Environment.GetEnvironmentVariable("UNITY_DATA") ?? "data");
-                    Directory.CreateDirectory(data);
-                }
+                var data = Path.GetFullPath(Environment.GetEnvironmentVariable("UNITY_DATA") ?? "data");
+                Directory.CreateDirectory(data);
                 return data;
             }
         }
@@ -70,12 +66,14 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, string> values;
+        static string valuesFile;
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
         static Dictionary<string, string> Values
         {
             get
             {
-                if (values != null) return values;
+                if (values != null && valuesFile == FilePath) return values;
+                valuesFile = FilePath;
                 values = new Dictionary<string, string>();
                 if (File.Exists(FilePath))
                     foreach (var line in File.ReadAllLines(FilePath))

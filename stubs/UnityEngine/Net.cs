@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW, WWWForm and UnityWebRequest over HttpClient and file:// reads; UNITY_HOSTS sends outside hosts to this machine.
+// Stand-in for the Unity engine: WWW, WWWForm and UnityWebRequest over HttpClient and file:// reads; UNITY_HOSTS (read at each request) sends outside hosts to this machine.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,7 +14,6 @@ namespace UnityEngine
     internal sealed class NetRequest
     {
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false });
-        static readonly Lazy<Dictionary<string, string>> hosts = new Lazy<Dictionary<string, string>>(ReadHosts);
 
         public byte[] body = new byte[0];
         public long status;
@@ -118,7 +117,8 @@ namespace UnityEngine
         static string MapHost(string url)
         {
             if (!Uri.TryCreate(url, UriKind.Absolute, out var u)) return url;
-            if (hosts.Value.TryGetValue(u.Host, out var target) || hosts.Value.TryGetValue(u.Authority, out target))
+            var hosts = ReadHosts();
+            if (hosts.TryGetValue(u.Host, out var target) || hosts.TryGetValue(u.Authority, out target))
                 return "http://" + target + u.PathAndQuery;
             return url;
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml;
 using UnityEngine;
 using DG.Tweening;
-using PathologicalGames;
 
 
 //升级类

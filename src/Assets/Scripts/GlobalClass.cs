@@ -9,7 +9,6 @@ using System;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using DG.Tweening;
-using PathologicalGames;
 
 public class GlobalClass
 {

@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.IO;
+
+/// <summary>
+/// 相册桥接：把图片保存到相册
+/// </summary>
+public class ImageViewer
+{
+    /// <summary>
+    /// 保存图片到相册（JPG数据，保存为 Name.jpg）
+    /// </summary>
+    public static bool SaveImage(byte[] Jpg, string Name)
+    {
+        if (Jpg == null || Jpg.Length == 0 || string.IsNullOrEmpty(Name))
+        {
+            return false;
+        }
+        return PhotoAlbum.SaveImage(Jpg, Name + ".jpg");
+    }
+
+    /// <summary>
+    /// 保存图片文件到相册（读取文件，保存为 Name.jpg）
+    /// </summary>
+    public static bool SaveImage(string ImageFilePath, string Name)
+    {
+        if (string.IsNullOrEmpty(ImageFilePath) || !File.Exists(ImageFilePath))
+        {
+            Debug.LogWarning("图片不存在: " + ImageFilePath);
+            return false;
+        }
+        try
+        {
+            return SaveImage(File.ReadAllBytes(ImageFilePath), Name);
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogWarning("读取图片失败: " + e.Message);
+            return false;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for the app's backend (app.tileplanner.example): the dispatch table of /front/?m=interface actions (field `a`), one handler method each, with the fields the log line shows.
+using System;
+using System.Collections.Generic;
+
+namespace Server
+{
+    static partial class Actions
+    {
+        internal sealed class Entry
+        {
+            public readonly Func<ApiRequest, string> Handler;
+            public readonly string[] LogFields;
+
+            public Entry(Func<ApiRequest, string> handler, params string[] logFields)
+            {
+                Handler = handler;
+                LogFields = logFields;
+            }
+        }
+
+        // To add an action: write `static string Name(ApiRequest r)` in a partial file and list it here.
+        internal static readonly Dictionary<string, Entry> Table = new Dictionary<string, Entry>(StringComparer.Ordinal)
+        {
+            ["version_ncheck"] = new Entry(VersionNcheck, "type"),
+            ["xieyi"] = new Entry(Xieyi),
+            ["nlogin"] = new Entry(Nlogin, "name", "type", "advid"),
+            ["sceneuse"] = new Entry(SceneUse),
+            ["imagecode"] = new Entry(ImageCode),
+            ["sendcode"] = new Entry(SendCode, "codeid", "coutrycode", "tel", "name"),
+            ["m_reg"] = new Entry(Register, "name", "type", "coutrycode", "tel", "VerificationId"),
+            ["modify"] = new Entry(Modify, "name"),
+            ["modifypassword"] = new Entry(ModifyPassword, "name", "VerificationId"),
+            ["heartbeat"] = new Entry(Heartbeat, "name", "deviceid"),
+            ["filelist"] = new Entry(FileList, "brandid"),
+        };
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+///     Each test: a fresh server stand-in on a free loopback port with a fresh data folder, a fresh app data folder,
+///     and the app started at its first scene, driven like the start's input.
+/// </summary>
+public abstract class AppTest : IDisposable
+{
+    protected readonly string ServerData = Temp("server");
+    protected readonly string AppData = Temp("app");
+    protected readonly string ServerUrl;
+    IDisposable server;
+
+    protected AppTest()
+    {
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToArray())
+            UnityEngine.Object.DestroyImmediate(t);
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        ServerUrl = "http://127.0.0.1:" + port;
+        StartServer();
+        Program.Start(ServerUrl, AppData);
+    }
+
+    static string Temp(string kind)
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "peizhuan-tests", kind + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    protected void StartServer() { server = Server.StubServer.Start(new Uri(ServerUrl).Port, ServerData); }
+    protected void StopServer() { server?.Dispose(); server = null; }
+    public void Dispose() { StopServer(); }
+
+    /// <summary>One line of the start's input, then frames until nothing is pending.</summary>
+    protected void Do(params string[] lines)
+    {
+        foreach (var line in lines)
+        {
+            Program.Run(line);
+            if (!line.StartsWith("wait")) StandIn.Settle();
+        }
+    }
+
+    protected static GameObject Find(string path) { return Program.Find(path); }
+    protected static bool Shown(string path) { try { Program.Find(path); return true; } catch (Exception) { return false; } }
+    protected static string TextOf(string path) { return Find(path).GetComponent<Text>().text; }
+    /// <summary>The message of the topmost message box; it is closed with OK.</summary>
+    protected string Message()
+    {
+        var text = TextOf("MessageBoxCanvas/Box/Message");
+        Do("click MessageBoxCanvas/Box/OkBtn");
+        return text;
+    }
+
+    /// <summary>The last SMS code the server sent (it writes them to its log).</summary>
+    protected string SmsCode() { return Log(@"SMS \S+ (\d+)"); }
+    protected string Captcha() { return Log(@"CAPTCHA \S+ (\d+)"); }
+    string Log(string pattern)
+    {
+        var m = Regex.Matches(File.ReadAllText(Path.Combine(ServerData, "server.log")), pattern);
+        return m[m.Count - 1].Groups[1].Value;
+    }
+
+    protected string State(string file) { return Path.Combine(ServerData, "state", file); }
+
+    protected void Login(string name, string password)
+    {
+        Do("type Canvas/LoginWindows/UserNameInputField " + name, "type Canvas/LoginWindows/PassWordInputField " + password,
+           "click Canvas/LoginWindows/LoginBtn");
+    }
+}
