@@ -8,15 +8,6 @@ using Xunit;
 /// <summary>J3-J8: registering, invite codes, passwords, help, quitting and the vendor's site.</summary>
 public class AccountTests : AppTest
 {
-    static string Printed(Action run)
-    {
-        var old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { run(); } finally { Console.SetOut(old); }
-        return w.ToString();
-    }
-
     /// <summary>Register as role, up to the filled form with an SMS code.</summary>
     void FillRegistration(string role, string name, string password, string second)
     {
@@ -25,7 +16,8 @@ public class AccountTests : AppTest
         Do("click Canvas/UserAgreementWindows/Panel/AgreeBtn");
         Do("type Canvas/RegistWindows/UserNameInputField " + name, "type Canvas/RegistWindows/PassWordInputField " + password,
            "type Canvas/RegistWindows/SecondPassWordInputField " + second, "type Canvas/RegistWindows/PeopleNameInputField 张三",
-           "toggle Canvas/RegistWindows/Sex/Man on", "type Canvas/RegistWindows/PhoneNumInputField 13900000009",
+           "toggle Canvas/RegistWindows/Sex/Man on", "click Canvas/RegistWindows/CoutryCode", "click CoutryCodeCanvas/Windows/Mask/GridList/HK",
+           "type Canvas/RegistWindows/PhoneNumInputField 13900000009",
            "click Canvas/RegistWindows/VerificationCodeInputField/GetCodeBtn");
         Do("type ImageCodeCanvas/Box/CodeInput " + Captcha(), "click ImageCodeCanvas/Box/OkBtn");
         Do("type Canvas/RegistWindows/VerificationCodeInputField " + SmsCode());
@@ -36,6 +28,8 @@ public class AccountTests : AppTest
     {
         FillRegistration("1", "newuser", "abc123", "abc123");
         Assert.Equal("试用用户注册", TextOf("Canvas/RegistWindows/Title"));
+        Assert.Equal("中国香港 +852", TextOf("Canvas/RegistWindows/CoutryCode/Text"));
+        Assert.False(Shown("CoutryCodeCanvas"));
         Assert.False(Shown("Canvas/RegistWindows/InviteCodeInputField"));
         Do("click Canvas/RegistWindows/SumbitBtn");
         Assert.Equal("注册成功", Message());
@@ -102,6 +96,10 @@ public class AccountTests : AppTest
         Do("click Canvas/LoginWindows/ChangePasswordBtn", "toggle Canvas/ChangePasswordWindows/Type/ByPhone on",
            "type Canvas/ChangePasswordWindows/Content/ByPhone/UserName trial",
            "click Canvas/ChangePasswordWindows/Content/ByPhone/VerificationCodeInputField/GetCodeBtn");
+        var codeId = Log(@"CAPTCHA (\S+)");
+        Do("type ImageCodeCanvas/Box/CodeInput x" + Captcha(), "click ImageCodeCanvas/Box/OkBtn");
+        Assert.Equal("图形验证码错误", Message());
+        Assert.NotEqual(codeId, Log(@"CAPTCHA (\S+)"));
         Do("type ImageCodeCanvas/Box/CodeInput " + Captcha(), "click ImageCodeCanvas/Box/OkBtn");
         Assert.False(Find("Canvas/ChangePasswordWindows/Content/ByPhone/VerificationCodeInputField/GetCodeBtn").GetComponent<Button>().interactable);
         Do("type Canvas/ChangePasswordWindows/Content/ByPhone/VerificationCodeInputField " + SmsCode(),

@@ -66,10 +66,20 @@ public abstract class AppTest : IDisposable
     /// <summary>The last SMS code the server sent (it writes them to its log).</summary>
     protected string SmsCode() { return Log(@"SMS \S+ (\d+)"); }
     protected string Captcha() { return Log(@"CAPTCHA \S+ (\d+)"); }
-    string Log(string pattern)
+    protected string Log(string pattern)
     {
         var m = Regex.Matches(File.ReadAllText(Path.Combine(ServerData, "server.log")), pattern);
         return m[m.Count - 1].Groups[1].Value;
+    }
+
+    /// <summary>What the app printed (opened addresses, quitting) while it ran.</summary>
+    protected static string Printed(Action run)
+    {
+        var old = Console.Out;
+        var w = new StringWriter();
+        Console.SetOut(w);
+        try { run(); } finally { Console.SetOut(old); }
+        return w.ToString();
     }
 
     protected string State(string file) { return Path.Combine(ServerData, "state", file); }

@@ -8,15 +8,6 @@ using Xunit;
 /// <summary>J1-J8: the login scene's jobs, from the start, against the server stand-in.</summary>
 public class LoginTests : AppTest
 {
-    static string Printed(Action run)
-    {
-        var old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { run(); } finally { Console.SetOut(old); }
-        return w.ToString();
-    }
-
     [Fact]
     public void J1_NewerReleaseIsOffered_ForcedOneOpensLinkAndQuits()
     {
@@ -108,5 +99,36 @@ public class LoginTests : AppTest
         Program.Start(ServerUrl, AppData);
         Login("business", "123456");
         Assert.Equal("该账号已经过期，请更换账号", Message());
+    }
+
+    [Fact]
+    public void J2_FreeUserIsLoggedOutWhenTheAccountLogsInElsewhere()
+    {
+        Login("free", "123456");
+        Assert.Equal("PeiZhuan", SceneManager.GetActiveScene().name);
+        Do("wait 61");
+        Assert.False(Shown("MessageBoxCanvas"));
+        var accounts = File.ReadAllText(State("accounts.xml"));
+        File.WriteAllText(State("accounts.xml"), System.Text.RegularExpressions.Regex.Replace(accounts,
+            "(name=\"free\"[^>]*device=\")[^\"]*", "${1}another-device"));
+        Do("wait 61");
+        Assert.Equal("该账号已在其他设备登录", Message());
+        Assert.Equal("Login", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J2_SecondLoginDownloadsOnlyChangedFiles()
+    {
+        Login("trial", "123456");
+        var menu = Path.Combine(AppData, "Files/1001/xml/products_menu.xml");
+        var logo = Path.Combine(AppData, "Files/1001/MainLogo.png");
+        File.WriteAllText(menu, "local");
+        var logoTime = File.GetLastWriteTimeUtc(logo);
+        File.AppendAllText(Path.Combine(ServerData, "files/1001/xml/products_content.xml"), "<!-- 新版 -->");
+        Program.Start(ServerUrl, AppData);
+        Login("trial", "123456");
+        Assert.Contains("新版", File.ReadAllText(Path.Combine(AppData, "Files/1001/xml/products_content.xml")));
+        Assert.Equal("local", File.ReadAllText(menu));
+        Assert.Equal(logoTime, File.GetLastWriteTimeUtc(logo));
     }
 }

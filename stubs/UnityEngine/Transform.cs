@@ -125,7 +125,6 @@ namespace UnityEngine
                 Engine.roots.Insert(System.Math.Max(0, System.Math.Min(index, Engine.roots.Count)), gameObject);
                 return;
             }
-            children.GetType();
             var list = parentValue.children;
             list.Remove(this);
             list.Insert(System.Math.Max(0, System.Math.Min(index, list.Count)), this);
