@@ -129,7 +129,7 @@ public static class Program
         var input = go.GetComponent<InputField>();
         if (input != null) state.Append(" input=\"" + (input.contentType == InputField.ContentType.Password ? new string('*', input.text.Length) : input.text) + "\"");
         var text = go.GetComponent<Text>();
-        if (text != null && text.text.Length > 0 && go.GetComponentInParent<InputField>() == null) state.Append(" text=\"" + text.text.Replace("\n", "\\n") + "\"");
+        if (text != null && text.text.Length > 0) state.Append(" text=\"" + text.text.Replace("\n", "\\n") + "\"");
         var toggle = go.GetComponent<Toggle>();
         if (toggle != null) state.Append(toggle.isOn ? " [on]" : " [off]");
         var button = go.GetComponent<Selectable>();
