@@ -73,11 +73,11 @@ public static class DataHelper
     }
 
     /// <summary>
-    /// 执行语句, Parameters为参数名和值依次排列
+    /// 执行语句, Parameters为参数名和值依次排列; Open打开要用的数据库(用户数据库也用它)
     /// </summary>
-    private static int ExecuteNonQuery(string Sql, params object[] Parameters)
+    internal static int ExecuteNonQuery(Func<SqliteConnection> Open, string Sql, params object[] Parameters)
     {
-        using (SqliteConnection Connection = OpenConnection())
+        using (SqliteConnection Connection = Open())
         using (SqliteCommand Command = Connection.CreateCommand())
         {
             Command.CommandText = Sql;
@@ -89,11 +89,11 @@ public static class DataHelper
     /// <summary>
     /// 查询成表, 各列都是字符串; 出错时返回只有列名的空表
     /// </summary>
-    private static DataTable ExecuteTable(string[] Columns, string Sql, params object[] Parameters)
+    internal static DataTable ExecuteTable(Func<SqliteConnection> Open, string[] Columns, string Sql, params object[] Parameters)
     {
         try
         {
-            using (SqliteConnection Connection = OpenConnection())
+            using (SqliteConnection Connection = Open())
             using (SqliteCommand Command = Connection.CreateCommand())
             {
                 Command.CommandText = Sql;
@@ -106,7 +106,7 @@ public static class DataHelper
         }
         catch (Exception e)
         {
-            Debug.Log("DataHelper: " + e.Message);
+            Debug.Log("数据库: " + e.Message);
             DataTable Empty = new DataTable();
             foreach (string Column in Columns)
             {
@@ -190,7 +190,7 @@ public static class DataHelper
         string[] User = new string[] { string.Empty, string.Empty };
         try
         {
-            DataTable Table = ExecuteTable(new string[0], "SELECT user_name, user_password FROM " + LoginUserTable + " LIMIT 1");
+            DataTable Table = ExecuteTable(OpenConnection, new string[0], "SELECT user_name, user_password FROM " + LoginUserTable + " LIMIT 1");
             if (Table.Rows.Count > 0)
             {
                 User[0] = Table.Rows[0]["user_name"].ToString();
@@ -248,7 +248,7 @@ public static class DataHelper
     {
         try
         {
-            DataTable Table = ExecuteTable(new string[0],
+            DataTable Table = ExecuteTable(OpenConnection, new string[0],
                 "SELECT user_password, user_brand, user_brandname, user_permissions, user_expiration, user_role, user_offlinenum FROM "
                 + UserInformationTable + " WHERE user_name = @name", "@name", UserName ?? string.Empty);
             if (Table.Rows.Count == 0)
@@ -280,7 +280,7 @@ public static class DataHelper
     {
         try
         {
-            ExecuteNonQuery("INSERT OR REPLACE INTO " + UserInformationTable
+            ExecuteNonQuery(OpenConnection, "INSERT OR REPLACE INTO " + UserInformationTable
                 + " (user_name, user_password, user_brand, user_brandname, user_permissions, user_expiration, user_role, user_offlinenum)"
                 + " VALUES (@name, @password, @brand, @brandname, @permissions, @expiration, @role, @offlinenum)",
                 "@name", UserName ?? string.Empty, "@password", Password, "@brand", Brand, "@brandname", Brand_Name,
@@ -299,7 +299,7 @@ public static class DataHelper
     {
         try
         {
-            ExecuteNonQuery("UPDATE " + UserInformationTable + " SET user_offlinenum = @offlinenum WHERE user_name = @name",
+            ExecuteNonQuery(OpenConnection, "UPDATE " + UserInformationTable + " SET user_offlinenum = @offlinenum WHERE user_name = @name",
                 "@offlinenum", OfflineNum, "@name", UserName ?? string.Empty);
         }
         catch (Exception e)
@@ -409,7 +409,7 @@ public static class DataHelper
     public static string[] GetSceneStyleAndType(string SceneNumber)
     {
         string[] Result = new string[] { string.Empty, string.Empty };
-        DataTable Table = ExecuteTable(new string[0], "SELECT scene_stylename, scene_type FROM " + SceneTable
+        DataTable Table = ExecuteTable(OpenConnection, new string[0], "SELECT scene_stylename, scene_type FROM " + SceneTable
             + " WHERE scene_number = @number LIMIT 1", "@number", SceneNumber ?? string.Empty);
         if (Table.Rows.Count > 0)
         {
@@ -424,7 +424,7 @@ public static class DataHelper
     /// </summary>
     public static DataTable SelectSceneBySceneNumber(string SceneNumber)
     {
-        return ExecuteTable(SceneColumns, "SELECT * FROM " + SceneTable + " WHERE scene_number = @number",
+        return ExecuteTable(OpenConnection, SceneColumns, "SELECT * FROM " + SceneTable + " WHERE scene_number = @number",
             "@number", SceneNumber ?? string.Empty);
     }
 
@@ -433,7 +433,7 @@ public static class DataHelper
     /// </summary>
     public static DataTable SelectSceneBySceneId(string Id)
     {
-        return ExecuteTable(SceneColumns, "SELECT * FROM " + SceneTable + " WHERE id = @id", "@id", Id ?? string.Empty);
+        return ExecuteTable(OpenConnection, SceneColumns, "SELECT * FROM " + SceneTable + " WHERE id = @id", "@id", Id ?? string.Empty);
     }
 
     /// <summary>
@@ -477,7 +477,7 @@ public static class DataHelper
             Sql.Append(" AND scene_vip = '0'");
         }
         Sql.Append(SortOrder(Sort));
-        return ExecuteTable(SceneColumns, Sql.ToString(), Parameters.ToArray());
+        return ExecuteTable(OpenConnection, SceneColumns, Sql.ToString(), Parameters.ToArray());
     }
 
     /// <summary>
@@ -498,7 +498,7 @@ public static class DataHelper
         Parameters.Add("@text");
         Parameters.Add("%" + EscapeLike((Text ?? string.Empty).Trim()) + "%");
         Sql.Append(SortOrder(Sort));
-        return ExecuteTable(SceneColumns, Sql.ToString(), Parameters.ToArray());
+        return ExecuteTable(OpenConnection, SceneColumns, Sql.ToString(), Parameters.ToArray());
     }
 
     private static bool IsAll(string Value)

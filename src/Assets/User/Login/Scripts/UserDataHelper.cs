@@ -73,66 +73,6 @@ public static class UserDataHelper
         return Connection;
     }
 
-    /// <summary>
-    /// 执行语句, Parameters为参数名和值依次排列
-    /// </summary>
-    private static int ExecuteNonQuery(string Sql, params object[] Parameters)
-    {
-        using (SqliteConnection Connection = OpenConnection())
-        using (SqliteCommand Command = Connection.CreateCommand())
-        {
-            Command.CommandText = Sql;
-            for (int i = 0; i + 1 < Parameters.Length; i += 2)
-            {
-                Command.Parameters.Add(new SqliteParameter((string)Parameters[i], Parameters[i + 1]));
-            }
-            return Command.ExecuteNonQuery();
-        }
-    }
-
-    /// <summary>
-    /// 查询成表, 各列都是字符串; 出错时返回只有列名的空表
-    /// </summary>
-    private static DataTable ExecuteTable(string[] Columns, string Sql, params object[] Parameters)
-    {
-        DataTable Table = new DataTable();
-        foreach (string Column in Columns)
-        {
-            Table.Columns.Add(Column, typeof(string));
-        }
-        try
-        {
-            using (SqliteConnection Connection = OpenConnection())
-            using (SqliteCommand Command = Connection.CreateCommand())
-            {
-                Command.CommandText = Sql;
-                for (int i = 0; i + 1 < Parameters.Length; i += 2)
-                {
-                    Command.Parameters.Add(new SqliteParameter((string)Parameters[i], Parameters[i + 1]));
-                }
-                using (SqliteDataReader Reader = Command.ExecuteReader())
-                {
-                    while (Reader.Read())
-                    {
-                        DataRow Row = Table.NewRow();
-                        for (int i = 0; i < Columns.Length; i++)
-                        {
-                            int Ordinal = Reader.GetOrdinal(Columns[i]);
-                            Row[i] = Reader.IsDBNull(Ordinal) ? string.Empty : Convert.ToString(Reader.GetValue(Ordinal), System.Globalization.CultureInfo.InvariantCulture);
-                        }
-                        Table.Rows.Add(Row);
-                    }
-                }
-            }
-        }
-        catch (Exception e)
-        {
-            Debug.Log("UserDataHelper: " + e.Message);
-            Table.Rows.Clear();
-        }
-        return Table;
-    }
-
     #endregion
 
     #region 建库
@@ -169,7 +109,7 @@ public static class UserDataHelper
     {
         try
         {
-            ExecuteNonQuery("DELETE FROM " + PlanTable + " WHERE plan_name = @name;"
+            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + PlanTable + " WHERE plan_name = @name;"
                 + "INSERT INTO " + PlanTable + " (plan_name, scene_number, plan_time) VALUES (@name, @number, @time)",
                 "@name", PlanName ?? string.Empty, "@number", SceneNumber, "@time", PlanTime);
             return true;
@@ -188,7 +128,7 @@ public static class UserDataHelper
     {
         try
         {
-            ExecuteNonQuery("DELETE FROM " + PlanTable + " WHERE plan_name = @name", "@name", PlanName ?? string.Empty);
+            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + PlanTable + " WHERE plan_name = @name", "@name", PlanName ?? string.Empty);
             return true;
         }
         catch (Exception e)
@@ -203,7 +143,7 @@ public static class UserDataHelper
     /// </summary>
     public static DataTable GetPlan()
     {
-        return ExecuteTable(new string[] { "id", "plan_name", "scene_number", "plan_time" },
+        return DataHelper.ExecuteTable(OpenConnection, new string[] { "id", "plan_name", "scene_number", "plan_time" },
             "SELECT id, plan_name, scene_number, plan_time FROM " + PlanTable + " ORDER BY id DESC");
     }
 
@@ -239,7 +179,7 @@ public static class UserDataHelper
     /// </summary>
     public static DataTable SelectModeByType(string Type)
     {
-        return ExecuteTable(new string[] { "mode_name", "mode_type" },
+        return DataHelper.ExecuteTable(OpenConnection, new string[] { "mode_name", "mode_type" },
             "SELECT mode_name, mode_type FROM " + ModeTable + " WHERE mode_type = @type ORDER BY rowid", "@type", Type ?? string.Empty);
     }
 
@@ -250,7 +190,7 @@ public static class UserDataHelper
     {
         try
         {
-            return ExecuteNonQuery("INSERT OR IGNORE INTO " + ModeTable + " (mode_name, mode_type) VALUES (@name, @type)",
+            return DataHelper.ExecuteNonQuery(OpenConnection, "INSERT OR IGNORE INTO " + ModeTable + " (mode_name, mode_type) VALUES (@name, @type)",
                 "@name", ModeName ?? string.Empty, "@type", ModeType) > 0;
         }
         catch (Exception e)
@@ -267,7 +207,7 @@ public static class UserDataHelper
     {
         try
         {
-            ExecuteNonQuery("DELETE FROM " + ModeTable + " WHERE mode_name = @name", "@name", ModeName ?? string.Empty);
+            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + ModeTable + " WHERE mode_name = @name", "@name", ModeName ?? string.Empty);
             return true;
         }
         catch (Exception e)
