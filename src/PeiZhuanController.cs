@@ -260,6 +260,7 @@ public class PeiZhuanController : MonoBehaviour
                 break;
             case 1:
                 FunctionSpace = SpaceStyle = ProductCate = "all";
+                City = House = "all";
                 Sort = "New";
                 LoadState = "AllScene";
                 IsVR = false;

@@ -20,14 +20,29 @@ public abstract class AppTest : IDisposable
 
     protected AppTest()
     {
-        foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToArray())
-            UnityEngine.Object.DestroyImmediate(t);
+        Clear();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         ServerUrl = "http://127.0.0.1:" + port;
         StartServer();
+        Program.Start(ServerUrl, AppData);
+    }
+
+    /// <summary>What a new process starts without: every object (those kept across scenes too) and the loaded brand lists.</summary>
+    static void Clear()
+    {
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToArray())
+            UnityEngine.Object.DestroyImmediate(t);
+        GlobalClass.SceneTypeNodes = null;
+        GlobalClass.HXLayout = null;
+    }
+
+    /// <summary>The app quit and started again.</summary>
+    protected void Restart()
+    {
+        Clear();
         Program.Start(ServerUrl, AppData);
     }
 

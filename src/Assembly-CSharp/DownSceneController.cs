@@ -408,6 +408,7 @@ public class DownSceneController : MonoBehaviour
                     Screen.sleepTimeout = -2;
                 }
             }
+            else { this.IsStartDown = false; Screen.sleepTimeout = -2; }
         }
     }
 

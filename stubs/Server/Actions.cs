@@ -32,6 +32,7 @@ namespace Server
             ["modifypassword"] = new Entry(ModifyPassword, "name", "VerificationId"),
             ["heartbeat"] = new Entry(Heartbeat, "name", "deviceid"),
             ["filelist"] = new Entry(FileList, "brandid"),
+            ["sceneclick"] = new Entry(SceneClick, "id", "name"),
         };
     }
 }

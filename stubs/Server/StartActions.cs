@@ -1,7 +1,8 @@
-// Stand-in for the app's backend (app.tileplanner.example): start-up actions: version_ncheck, xieyi, sceneuse, filelist.
+// Stand-in for the app's backend (app.tileplanner.example): start-up actions: version_ncheck, xieyi, sceneuse, sceneclick, filelist.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 
 namespace Server
@@ -55,24 +56,41 @@ namespace Server
 
             var note = new Note();
             var seen = new HashSet<string>(StringComparer.Ordinal);
-            if (Directory.Exists(r.State.FilesDir))
+            foreach (var s in Scenes(r))
             {
-                var brands = new List<string>(Directory.GetDirectories(r.State.FilesDir));
-                brands.Sort(StringComparer.Ordinal);
-                foreach (string dir in brands)
-                {
-                    var scenes = r.State.LoadFile(Path.GetFileName(dir) + "/xml/scene.xml");
-                    if (scenes?.DocumentElement == null) continue;
-                    foreach (var s in StateStore.Elements(scenes.DocumentElement))
-                    {
-                        string id = s.GetAttribute("id");
-                        if (id.Length == 0 || !seen.Add(id)) continue;
-                        string n = counts.TryGetValue(id, out var c) && c.Length > 0 ? c : "0";
-                        note.Add("id", id, "usenum", n);
-                    }
-                }
+                string id = s.GetAttribute("id");
+                if (id.Length == 0 || !seen.Add(id)) continue;
+                string n = counts.TryGetValue(id, out var c) && c.Length > 0 ? c : "0";
+                note.Add("id", id, "usenum", n);
             }
             return note.ToString();
+        }
+
+        /// <summary>Every brand's scene rows (files/&lt;brand&gt;/xml/scene.xml), brands in name order.</summary>
+        static IEnumerable<XmlElement> Scenes(ApiRequest r)
+        {
+            if (!Directory.Exists(r.State.FilesDir)) yield break;
+            var brands = new List<string>(Directory.GetDirectories(r.State.FilesDir));
+            brands.Sort(StringComparer.Ordinal);
+            foreach (string dir in brands)
+            {
+                var scenes = r.State.LoadFile(Path.GetFileName(dir) + "/xml/scene.xml");
+                if (scenes?.DocumentElement == null) continue;
+                foreach (var s in StateStore.Elements(scenes.DocumentElement)) yield return s;
+            }
+        }
+
+        /// <summary>sceneclick(id, name): a scene was opened; its use count (state/sceneuse.xml) that sceneuse reports goes up by one.</summary>
+        static string SceneClick(ApiRequest r)
+        {
+            string id = r.Field("id");
+            if (!Scenes(r).Any(s => s.GetAttribute("id") == id)) return Reply.Error("场景不存在");
+            var doc = r.State.Load("sceneuse.xml", "note");
+            var e = StateStore.Find(doc, "id", id) ?? StateStore.Add(doc, "xml", "id", id, "usenum", "0");
+            int.TryParse(e.GetAttribute("usenum"), out int n);
+            e.SetAttribute("usenum", (n + 1).ToString());
+            r.State.Save("sceneuse.xml", doc);
+            return "1";
         }
 
         static readonly string[] SharedFolders = { "help", "BackGround" };
