@@ -1,6 +1,7 @@
 // The start: plays the Unity player's part. It points the outside hosts that the code names at the given server,
 // opens the first scene (Login) and runs frames, reading the user's input from standard input, one line each:
 //   type PATH TEXT | click PATH | toggle PATH on|off | pointer PATH | drag PATH DX DY | wait SECONDS | show | quit
+// click and drag on a 3D object (one without a RectTransform) put it under the pointer and press the mouse on it.
 using System;
 using System.IO;
 using System.Linq;
@@ -97,6 +98,8 @@ public static class Program
 
     static void Click(GameObject go)
     {
+        // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it
+        if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(Vector2.zero); return; }
         var e = new PointerEventData(EventSystem.current) { position = Vector2.zero, button = PointerEventData.InputButton.Left, clickCount = 1, eligibleForClick = true, pointerPress = go };
         StandIn.PointerUI = go;
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerDownHandler);
@@ -107,6 +110,7 @@ public static class Program
 
     static void Drag(GameObject go, Vector2 delta)
     {
+        if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(delta); return; }
         var e = new PointerEventData(EventSystem.current) { pointerDrag = go, dragging = true };
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.beginDragHandler);
         e.delta = delta; e.position = delta;

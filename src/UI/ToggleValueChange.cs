@@ -1,13 +1,22 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-///     开关事件转发: 开关每次变化(打开和关闭)都传出开关自己
+///     开关事件转发: 开关每次变化(打开和关闭)都传出开关自己; 按住不放一会儿是长按
 /// </summary>
-public class ToggleValueChange : MonoBehaviour
+public class ToggleValueChange : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
     public delegate void ToggleValueChangeEventHandler(Toggle tog);
     public event ToggleValueChangeEventHandler ValueChange;
+
+    public delegate void LongPressEventHandler(Toggle tog);
+    public event LongPressEventHandler LongPress;
+
+    /// <summary>
+    ///     长按的秒数
+    /// </summary>
+    public float LongPressTime = 1f;
 
     void Awake()
     {
@@ -19,5 +28,23 @@ public class ToggleValueChange : MonoBehaviour
                 ValueChange(Tog);
             }
         });
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        Invoke("OnLongPress", LongPressTime);
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        CancelInvoke("OnLongPress");
+    }
+
+    void OnLongPress()
+    {
+        if (LongPress != null)
+        {
+            LongPress(GetComponent<Toggle>());
+        }
     }
 }

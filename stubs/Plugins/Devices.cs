@@ -1,5 +1,6 @@
 // Stand-in for the app's native device plug-ins: the photo album (saving writes into <persistentDataPath>/Album,
-// picking returns the image file named by the environment variable ALBUM_IMAGE). Own code, written from the callers in src/.
+// picking returns the image file named by the environment variable ALBUM_IMAGE) and the camera's photo (the image
+// file named by CAMERA_IMAGE). Own code, written from the callers in src/.
 using System;
 using System.IO;
 using UnityEngine;
@@ -30,11 +31,21 @@ public static class PhotoAlbum
     }
 
     /// <summary>The picked photo's bytes: the file named by ALBUM_IMAGE, null when unset or missing (the user cancelled).</summary>
-    public static byte[] PickImage()
+    public static byte[] PickImage() { return FileNamedBy("ALBUM_IMAGE"); }
+
+    /// <summary>The bytes of the file that the environment variable names; null when unset, missing or unreadable.</summary>
+    internal static byte[] FileNamedBy(string variable)
     {
-        string file = Environment.GetEnvironmentVariable("ALBUM_IMAGE");
+        string file = Environment.GetEnvironmentVariable(variable);
         if (string.IsNullOrEmpty(file) || !File.Exists(file)) return null;
         try { return File.ReadAllBytes(file); }
         catch (Exception) { return null; }
     }
+}
+
+/// <summary>The device's camera app: the photo it takes.</summary>
+public static class DeviceCamera
+{
+    /// <summary>The photo's bytes: the file named by CAMERA_IMAGE, null when unset or missing (no camera, or cancelled).</summary>
+    public static byte[] TakePhoto() { return PhotoAlbum.FileNamedBy("CAMERA_IMAGE"); }
 }

@@ -411,6 +411,15 @@ namespace UnityEngine
         public static readonly List<Func<bool>> PendingWork = new List<Func<bool>>();
         /// <summary>The 3D object under the pointer (what Physics.Raycast hits), set by the start's input.</summary>
         public static GameObject Pointed;
+        /// <summary>The start's press on the 3D view: the mouse button goes down at the next frame, the pointer moves by
+        /// delta over the frames after it (a drag; zero for a click), then the button comes up.</summary>
+        public static void Press(Vector2 delta)
+        {
+            const int moves = 5;
+            Input.downFrame = Time.frameCount + 1;
+            Input.upFrame = Input.downFrame + (delta == Vector2.zero ? 1 : moves + 1);
+            Input.moveBy = delta / moves;
+        }
         /// <summary>The UI object the start's input presses, while it does (EventSystem.IsPointerOverGameObject, RaycastAll).</summary>
         public static GameObject PointerUI;
     }
@@ -448,7 +457,7 @@ namespace UnityEngine
             lock (NetRequest.live) open = NetRequest.live.ToArray();
             // a request is done one frame after it was made (IsDone waits for it then)
             // timed waits and repeating invokes (timers, heartbeats) are not pending work: 'wait' runs them
-            if (open.Any(r => !r.IsDone) || invokes.Any(i => i.repeat < 0) || nextFrame.Count > 0) return true;
+            if (open.Any(r => !r.IsDone) || invokes.Any(i => i.repeat < 0) || nextFrame.Count > 0 || Time.frameCount <= Input.upFrame) return true;
             if (routines.Any(c => !c.done && (c.waitingOn is AsyncOperation || c.waitingOn is CustomYieldInstruction))) return true;
             return StandIn.PendingWork.Any(f => f());
         }
@@ -741,6 +750,7 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.time += StandIn.FrameTime;
+            Input.Frame();
             foreach (var a in nextFrame.ToArray()) { nextFrame.Remove(a); a(); }
             // Start before the first Update
             while (starting.Count > 0)
@@ -779,6 +789,11 @@ namespace UnityEngine
 
     /// <summary>Built-in components that answer engine messages (Awake, OnEnable) like scripts do.</summary>
     internal interface IMessageReceiver { }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
 
     public static class Debug
     {

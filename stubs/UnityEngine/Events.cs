@@ -139,6 +139,7 @@ namespace UnityEngine.EventSystems
         public InputButton button;
         public bool dragging, eligibleForClick, useDragThreshold = true;
         public GameObject pointerEnter, pointerPress, pointerDrag, rawPointerPress, lastPress;
+        public Camera pressEventCamera { get { return null; } }
         public RaycastResult pointerCurrentRaycast, pointerPressRaycast;
     }
     public interface IEventSystemHandler { }

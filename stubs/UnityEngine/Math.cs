@@ -12,6 +12,14 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Random numbers from a fixed seed, so that runs repeat exactly.</summary>
+    public static class Random
+    {
+        static readonly System.Random generator = new System.Random(0);
+        /// <summary>An int from min up to, not including, max.</summary>
+        public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
+    }
+
     public static class Mathf
     {
         public const float PI = (float)Math.PI;

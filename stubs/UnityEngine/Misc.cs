@@ -101,16 +101,17 @@ namespace UnityEngine
     public struct Touch { public int fingerId; public Vector2 position, deltaPosition; public TouchPhase phase; public int tapCount; }
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
 
-    /// <summary>Mouse state driven by the start's input (a click is pressed for one frame, released the next).</summary>
+    /// <summary>Mouse state driven by the start's input (StandIn.Press: down one frame, moved over the next ones, then up).</summary>
     public static class Input
     {
-        internal static Vector3 mouse;
+        internal static Vector3 mouse, moveBy;
         internal static int downFrame = -1, upFrame = -1;
-        internal static bool held;
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButtonDown(int b) { return b == 0 && downFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int b) { return b == 0 && upFrame == Time.frameCount; }
-        public static bool GetMouseButton(int b) { return b == 0 && held; }
+        public static bool GetMouseButton(int b) { return b == 0 && downFrame <= Time.frameCount && Time.frameCount < upFrame; }
+        // the pointer moves a step each frame while the button is held
+        internal static void Frame() { if (downFrame < Time.frameCount && Time.frameCount < upFrame) mouse += moveBy; }
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int i) { throw new ArgumentException("Index out of bounds."); }
         public static bool touchSupported { get { return false; } }

@@ -186,6 +186,9 @@ namespace UnityEngine
         public string text => NetRequest.Utf8(bytes);
         public Texture2D texture => NetRequest.Image(bytes);
         public Texture2D textureNonReadable => texture;
+        AssetBundle bundle;
+        /// <summary>The bundle in the downloaded bytes, loaded once.</summary>
+        public AssetBundle assetBundle => bundle ?? (bundle = AssetBundle.LoadFromMemory(bytes));
         public void Dispose() => req.Release();
     }
 

@@ -37,7 +37,12 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 up
+        {
+            get { return rotation * Vector3.up; }
+            // the shortest turn that takes the current up onto the new one
+            set { rotation = Quaternion.AngleAxis(Vector3.Angle(up, value), Vector3.Cross(up, value).sqrMagnitude > 1e-12f ? Vector3.Cross(up, value) : right) * rotation; }
+        }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -246,6 +251,16 @@ namespace UnityEngine
             corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>A screen point on the rectangle's plane; with no camera (an overlay canvas) screen and world coincide.</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            return true;
         }
     }
 }

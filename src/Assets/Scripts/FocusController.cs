@@ -54,7 +54,7 @@ public class FocusController : MonoBehaviour
                 int top = Mathf.FloorToInt((UICanvesScaler.GetScaleHeight() - ((float)height / 1024) * 280) / 2);//上下偏移
                 UniWebViewEdgeInsets rect = new UniWebViewEdgeInsets(top, left, top, right);
                
-            WebViewObject=WebViewController.LoadNetUrl(url, rect, null, WebviewOnLoadComplete);
+            WebViewObject=WebViewController.LoadNetUrl(url, rect, null, WebviewOnLoadComplete, null);
                
 
             });

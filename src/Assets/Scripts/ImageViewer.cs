@@ -1,8 +1,9 @@
 using UnityEngine;
+using UnityEngine.Events;
 using System.IO;
 
 /// <summary>
-/// 相册桥接：把图片保存到相册
+/// 相册桥接：把图片保存到相册, 从相册选图, 拍照
 /// </summary>
 public class ImageViewer
 {
@@ -37,5 +38,27 @@ public class ImageViewer
             Debug.LogWarning("读取图片失败: " + e.Message);
             return false;
         }
+    }
+
+    /// <summary>
+    /// 从相册选一张图片, 取消或失败时回调null; Anchor是点的按钮(iPad弹出框的位置)
+    /// </summary>
+    public static void GetImageForPhoto(UnityAction<Texture2D> CallBack, GameObject Anchor)
+    {
+        CallBack(ToTexture(PhotoAlbum.PickImage()));
+    }
+
+    /// <summary>
+    /// 拍一张照片, 取消或失败时回调null
+    /// </summary>
+    public static void GetImageForCamera(UnityAction<Texture2D> CallBack)
+    {
+        CallBack(ToTexture(DeviceCamera.TakePhoto()));
+    }
+
+    private static Texture2D ToTexture(byte[] Data)
+    {
+        Texture2D Tex = new Texture2D(2, 2);
+        return Data != null && Tex.LoadImage(Data) ? Tex : null;
     }
 }

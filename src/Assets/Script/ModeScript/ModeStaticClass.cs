@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Internal;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 

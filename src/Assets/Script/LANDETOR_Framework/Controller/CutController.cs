@@ -194,7 +194,7 @@ public class CutController : MonoBehaviour {
                         TextureController.UserTexture.SetSelectTexture(cutTex,cutTex.width,cutTex.height);//设置选中贴图
                         cutTex = null;
                         Resources.UnloadUnusedAssets();
-                        if(TextureController.UserTexture.PavingType==PavingMethod.Irregular&&TextureController.UserTexture.PM==PatternType.Photo)
+                        if(TextureController.UserTexture.PavingType==PavingMethod.Irregular&&TextureController.UserTexture.PM==ProductModel.Show)
                         {//异形类 
                             UIController.UIObject.Irregular_Show();
                         }
@@ -208,7 +208,7 @@ public class CutController : MonoBehaviour {
                 TextureController.UserTexture.SetSelectTexture(cutTex, cutTex.width, cutTex.height);//设置选中贴图
                 cutTex = null;
                 Resources.UnloadUnusedAssets();
-                if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PatternType.Photo)
+                if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Show)
                 {//异形类 
                     UIController.UIObject.Irregular_Show();
                 }
@@ -326,7 +326,7 @@ public class CutController : MonoBehaviour {
 			TextureController.UserTexture.SetSelectTexture(BigTexture,BigTexture.width,BigTexture.height);//设置选中贴图
 			BigTexture = null;
 			Resources.UnloadUnusedAssets();
-			if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PatternType.Photo)
+			if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Show)
 			{//异形类 
 				UIController.UIObject.Irregular_Show();
 			}

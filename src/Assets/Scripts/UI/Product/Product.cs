@@ -691,7 +691,7 @@ public class Product : MonoBehaviour {
     /// </summary>
     public void PrintQR()
     {
-        PrintProductController.Show(ProductShareUrl, ContentNode.Attributes["title"].Value, UserDataHelper.Brand_Name, ContentNode.Attributes["size"].Value);
+        PrintProductController.Show(ProductShareUrl, ContentNode.Attributes["title"].Value, UserDataHelper.Brand_Name, ContentNode.Attributes["size"].Value, null);
     }
 
     /// <summary>

@@ -1373,7 +1373,7 @@ public class PlanController : MonoBehaviour
                                             pinhua.transform.localScale = new Vector3(pinhua.transform.localScale.x, 0.001f, pinhua.transform.localScale.z);//增加矮1mm
                                             pinhua.SetActive(true);
                                             pinhua.GetComponent<PinhuaChildPosition>().Initialize();
-                                            PinhuaData pd = null;
+                                            PinhuaData pd;
                                             if (node.Attributes["image"] != null)
                                             {
                                                 pd = new PinhuaData(ImageTool.LoadTexture2DByPath(dirpath + "/" + node.Attributes["image"].Value, false), pinhua);
@@ -1470,7 +1470,7 @@ public class PlanController : MonoBehaviour
                                             pinhua.GetComponent<Pinhua2ChildPosition>().Initialize();
 
 
-                                            PinhuaData pd = null;
+                                            PinhuaData pd;
                                             if (node.Attributes["image"] != null)
                                             {
                                                 pd = new PinhuaData(ImageTool.LoadTexture2DByPath(dirpath + "/" + node.Attributes["image"].Value, false), pinhua);
@@ -1548,7 +1548,7 @@ public class PlanController : MonoBehaviour
                                             pinhua.GetComponent<PinhuaMonomer>().Diameter = size;
                                             pinhua.SetActive(true);
 
-                                            PinhuaData pd = null;
+                                            PinhuaData pd;
                                             if (node.Attributes["image"] != null)
                                             {
                                                 pd = new PinhuaData(ImageTool.LoadTexture2DByPath(dirpath + "/" + node.Attributes["image"].Value, false), pinhua);
