@@ -108,9 +108,10 @@ public class SceneLibraryTests : AppTest
         Assert.Equal("已下载", TextOf(List + "/3/State"));
         Assert.Equal("2", File.ReadAllText(Path.Combine(AppData, "Files/scene/OSKT130_720.unity3d.version")));
         Do("click " + List + "/3");
-        Assert.True(SceneManager.GetSceneByName("OSKT130_720").isLoaded);
+        Assert.Equal("OSKT130_720", SceneManager.GetActiveScene().name);
         Assert.True(Shown("OSKT130_720/floor"));
-        Assert.Equal("加载场景...", TextOf("WaitingBoxCanvas/Box/Message"));
+        Assert.False(Shown("Canvas/ScenePage"));
+        Assert.False(Shown("WaitingBoxCanvas"));
         Assert.Equal("OSKT130_720", GlobalClass.OpenSceneName);
         Assert.Equal("PeiZhuan", GlobalClass.HideSceneName);
         Assert.Contains("id=\"3\" usenum=\"1\"", File.ReadAllText(State("sceneuse.xml")));

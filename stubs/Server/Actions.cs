@@ -33,6 +33,12 @@ namespace Server
             ["heartbeat"] = new Entry(Heartbeat, "name", "deviceid"),
             ["filelist"] = new Entry(FileList, "brandid"),
             ["sceneclick"] = new Entry(SceneClick, "id", "name"),
+            ["productclick"] = new Entry(ProductClick, "id", "name"),
+            ["addcustomer"] = new Entry(AddCustomer, "username", "customername"),
+            ["editcustomer"] = new Entry(EditCustomer, "id", "customername"),
+            ["customerlist"] = new Entry(CustomerList, "username"),
+            ["delcustomer"] = new Entry(DelCustomer, "id", "username"),
+            ["imagesearch"] = new Entry(ImageSearch, "brandid"),
         };
     }
 }

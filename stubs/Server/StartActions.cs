@@ -1,8 +1,7 @@
-// Stand-in for the app's backend (app.tileplanner.example): start-up actions: version_ncheck, xieyi, sceneuse, sceneclick, filelist.
+// Stand-in for the app's backend (app.tileplanner.example): start-up actions: version_ncheck, xieyi, sceneuse, filelist.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml;
 
 namespace Server
@@ -80,22 +79,9 @@ namespace Server
             }
         }
 
-        /// <summary>sceneclick(id, name): a scene was opened; its use count (state/sceneuse.xml) that sceneuse reports goes up by one.</summary>
-        static string SceneClick(ApiRequest r)
-        {
-            string id = r.Field("id");
-            if (!Scenes(r).Any(s => s.GetAttribute("id") == id)) return Reply.Error("场景不存在");
-            var doc = r.State.Load("sceneuse.xml", "note");
-            var e = StateStore.Find(doc, "id", id) ?? StateStore.Add(doc, "xml", "id", id, "usenum", "0");
-            int.TryParse(e.GetAttribute("usenum"), out int n);
-            e.SetAttribute("usenum", (n + 1).ToString());
-            r.State.Save("sceneuse.xml", doc);
-            return "1";
-        }
-
         static readonly string[] SharedFolders = { "help", "BackGround" };
 
-        /// <summary>filelist(brandid): every file of the brand, the help pages and the login background, with a content version.</summary>
+        /// <summary>filelist(brandid): every file of the brand (a bundle folder as its one file), the help pages and the login background, with a content version.</summary>
         static string FileList(ApiRequest r)
         {
             string brand = r.Field("brandid");
@@ -110,14 +96,21 @@ namespace Server
                 string dir = Path.Combine(r.State.FilesDir, root);
                 if (!Directory.Exists(dir)) continue;
                 foreach (string f in Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories))
-                    paths.Add(Path.GetRelativePath(r.State.FilesDir, f).Replace(Path.DirectorySeparatorChar, '/'));
+                {
+                    string p = Path.GetRelativePath(r.State.FilesDir, f).Replace(Path.DirectorySeparatorChar, '/');
+                    int b = p.IndexOf(StateStore.BundleFolder + "/", StringComparison.Ordinal);
+                    if (b >= 0) p = p.Substring(0, b);      // a bundle folder's files are one file
+                    if (!paths.Contains(p)) paths.Add(p);
+                }
             }
             paths.Sort(StringComparer.Ordinal);
 
             var note = new Note();
             foreach (string p in paths)
             {
-                string version = StateStore.Sha1File(Path.Combine(r.State.FilesDir, p)).Substring(0, 12);
+                string full = Path.Combine(r.State.FilesDir, p);
+                string version = (File.Exists(full) ? StateStore.Sha1File(full)
+                    : Convert.ToHexStringLower(System.Security.Cryptography.SHA1.HashData(StateStore.Bundle(full + StateStore.BundleFolder)))).Substring(0, 12);
                 note.Add("title", p, "url", FileUrl(r, p), "version", version);
             }
             return note.ToString();

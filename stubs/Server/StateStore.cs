@@ -91,6 +91,27 @@ namespace Server
         public static string Md5(string text) =>
             Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(text ?? "")));
 
+        /// <summary>A folder "x.bundle" under files/ is published as the file x: an asset bundle in the engine stand-in's
+        /// format (a zip of its views and images), built with fixed entry times so that its bytes and version stay the same.</summary>
+        public const string BundleFolder = ".bundle";
+
+        public static byte[] Bundle(string folder)
+        {
+            var ms = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+            {
+                var files = new List<string>(Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories));
+                files.Sort(StringComparer.Ordinal);
+                foreach (string f in files)
+                {
+                    var entry = zip.CreateEntry(Path.GetRelativePath(folder, f).Replace(Path.DirectorySeparatorChar, '/'));
+                    entry.LastWriteTime = new DateTimeOffset(2020, 1, 1, 0, 0, 0, TimeSpan.Zero);
+                    using (var s = entry.Open()) { byte[] b = File.ReadAllBytes(f); s.Write(b, 0, b.Length); }
+                }
+            }
+            return ms.ToArray();
+        }
+
         public static string Sha1File(string path)
         {
             using (var fs = File.OpenRead(path)) return Convert.ToHexStringLower(SHA1.HashData(fs));

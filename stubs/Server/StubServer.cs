@@ -1,4 +1,4 @@
-// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, /files/ with scene bundles), one-at-a-time handling and the request log.
+// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, /files/ with bundles), one-at-a-time handling and the request log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -173,23 +173,14 @@ namespace Server
                 full = Path.GetFullPath(Path.Combine(state.FilesDir, rel));
                 if (!full.StartsWith(state.FilesDir + Path.DirectorySeparatorChar, StringComparison.Ordinal)) bad = true;
             }
-            // a scene bundle (x.unity3d) kept as the folder x: sent as the engine stand-in's bundle, a zip of its views
-            string folder = bad ? null : Path.ChangeExtension(full, null);
-            bool bundle = !bad && !File.Exists(full) && Path.GetExtension(full) == ".unity3d" && Directory.Exists(folder);
+            bool bundle = !bad && !File.Exists(full) && Directory.Exists(full + StateStore.BundleFolder);
             if (!bundle && (bad || !File.Exists(full)))
             {
                 Log("GET /files/" + OneLine(rel) + " -> 404");
                 Send(ctx, 404, "text/plain; charset=utf-8", Utf8.GetBytes("not found"));
                 return;
             }
-            byte[] bytes;
-            if (bundle)
-            {
-                var zip = new MemoryStream();
-                System.IO.Compression.ZipFile.CreateFromDirectory(folder, zip);
-                bytes = zip.ToArray();
-            }
-            else bytes = File.ReadAllBytes(full);
+            byte[] bytes = bundle ? StateStore.Bundle(full + StateStore.BundleFolder) : File.ReadAllBytes(full);
             Log("GET /files/" + OneLine(rel) + " -> 200 " + bytes.Length);
             Send(ctx, 200, ContentType(full), bytes);
         }

@@ -54,6 +54,12 @@ namespace UnityEngine
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
+    /// <summary>The system clipboard (kept in memory).</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get { return Environment.GetEnvironmentVariable("DEVICE_ID") ?? Environment.MachineName.ToLowerInvariant(); } }
@@ -273,13 +279,20 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material[] materialsValue = new Material[0];
+        // material and materials are this renderer's own copies (a copy of an object gets its own on first use)
+        [NonSerialized] bool instanced;
+        Material[] Own()
+        {
+            if (!instanced) { materialsValue = materialsValue.Select(m => m == null ? null : new Material(m)).ToArray(); instanced = true; }
+            return materialsValue;
+        }
         public Material material
         {
-            get { if (materialsValue.Length == 0) materialsValue = new[] { new Material((Shader)null) }; return materialsValue[0]; }
+            get { if (materialsValue.Length == 0) materialsValue = new[] { new Material(Shader.Find("Standard")) }; return Own()[0]; }
             set { if (materialsValue.Length == 0) materialsValue = new[] { value }; else materialsValue[0] = value; }
         }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return materialsValue; } set { materialsValue = value; } }
+        public Material sharedMaterial { get { return materialsValue.Length == 0 ? material : materialsValue[0]; } set { material = value; } }
+        public Material[] materials { get { return Own(); } set { materialsValue = value; instanced = true; } }
         public Material[] sharedMaterials { get { return materialsValue; } set { materialsValue = value; } }
         public Bounds bounds
         {
@@ -294,7 +307,7 @@ namespace UnityEngine
     }
     public class MeshRenderer : Renderer { }
     public class Skybox : Behaviour { public Material material; }
-    public static class RenderSettings { public static Material skybox; public static Color ambientLight = Color.gray; }
+    public static class RenderSettings { public static Material skybox = new Material(Shader.Find("Skybox/Procedural")); public static Color ambientLight = Color.gray; }
     public enum LightType { Spot, Directional, Point }
     public enum LightShadows { None, Hard, Soft }
     public class Light : Behaviour { public LightType type; public Color color = Color.white; public float intensity = 1, shadowStrength = 1; public LightShadows shadows; }

@@ -262,5 +262,11 @@ namespace UnityEngine
             worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
             return true;
         }
+        /// <summary>A screen point in the rectangle's own coordinates (an overlay canvas: world = screen).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            return true;
+        }
     }
 }

@@ -80,7 +80,7 @@ public class LoadPhothAndCamera : MonoBehaviour
         TextureController.UserTexture.SetSelectTexture(ResultTexture, ResultTexture.width, ResultTexture.height);
 		ResultTexture =null;
 		Resources.UnloadUnusedAssets();
-        if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PavingMode.Combination)
+        if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Creat)
         {
             UIController.UIObject.Irregular_Show();
         }
@@ -179,7 +179,7 @@ public class LoadPhothAndCamera : MonoBehaviour
             TextureController.UserTexture.SetSelectTexture(BigTexture, BigTexture.width, BigTexture.height);
 			BigTexture =null;
             Resources.UnloadUnusedAssets();
-            if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == PavingMode.Combination)
+            if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Creat)
             {
                 UIController.UIObject.Irregular_Show();
             }

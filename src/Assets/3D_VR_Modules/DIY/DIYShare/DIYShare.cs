@@ -242,7 +242,7 @@ public class DIYShare : MonoBehaviour
         temp.filterMode = FilterMode.Trilinear;
 
         temp.Apply();
-        return temp.ZoomTextureByTexture(width, height, false, false);
+        return ImageTool.ZoomTextureByTexture(temp, width, height, false, false);
     }
 
     //清除内存
@@ -290,7 +290,7 @@ public class DIYShare : MonoBehaviour
 
         Texture2D CutImageTex = new Texture2D(1, 1, TextureFormat.RGB24, false);
         CutImageTex.LoadImage(SceneCut);
-        File.WriteAllBytes(DirectoryPath + "/ShareLogo.jpg", CutImageTex.ZoomTextureByTexture(200, 200, false, false).EncodeToJPG(100));
+        File.WriteAllBytes(DirectoryPath + "/ShareLogo.jpg", ImageTool.ZoomTextureByTexture(CutImageTex, 200, 200, false, false).EncodeToJPG(100));
 
         XmlElement xel = doc.CreateElement("VR");
         xel.SetAttribute("id", PlanInIndex.ToString());

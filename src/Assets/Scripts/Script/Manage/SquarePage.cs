@@ -37,6 +37,7 @@ public class SquarePage : PageListBase
     //按指定顺序设置页面元素
     public override void SetPageOrItems(ArrayList Items)
     {
+        StopCoroutine("ILoadItems");
         StartCoroutine("ILoadItems", Items);
     }
 

@@ -1,0 +1,42 @@
+// Stand-in for the app's backend (app.tileplanner.example): usage counts: sceneclick (a scene was opened), productclick (a product was chosen).
+using System.Linq;
+using System.Xml;
+
+namespace Server
+{
+    static partial class Actions
+    {
+        /// <summary>sceneclick(id, name): a scene was opened; its use count (state/sceneuse.xml) that sceneuse reports goes up by one.</summary>
+        static string SceneClick(ApiRequest r)
+        {
+            string id = r.Field("id");
+            if (!Scenes(r).Any(s => s.GetAttribute("id") == id)) return Reply.Error("场景不存在");
+            return Count(r, "sceneuse.xml", id);
+        }
+
+        /// <summary>productclick(id, name): a product of a brand's catalogue was chosen; its count in state/productuse.xml goes up by one.</summary>
+        static string ProductClick(ApiRequest r)
+        {
+            string id = r.Field("id");
+            bool known = false;
+            foreach (string dir in System.IO.Directory.GetDirectories(r.State.FilesDir))
+            {
+                var products = r.State.LoadFile(System.IO.Path.GetFileName(dir) + "/xml/products_content.xml");
+                if (products?.DocumentElement != null && StateStore.Find(products, "cid", id) != null) known = true;
+            }
+            if (!known) return Reply.Error("产品不存在");
+            return Count(r, "productuse.xml", id);
+        }
+
+        /// <summary>One more use of id in the state file (xml id usenum).</summary>
+        static string Count(ApiRequest r, string file, string id)
+        {
+            var doc = r.State.Load(file, "note");
+            var e = StateStore.Find(doc, "id", id) ?? StateStore.Add(doc, "xml", "id", id, "usenum", "0");
+            int.TryParse(e.GetAttribute("usenum"), out int n);
+            e.SetAttribute("usenum", (n + 1).ToString());
+            r.State.Save(file, doc);
+            return "1";
+        }
+    }
+}
