@@ -580,16 +580,28 @@ namespace UnityEngine
             }
             else o.destroyed = true;
         }
+        // every OnDestroy of the hierarchy runs while all of it is still there; then it is gone
         static void Kill(GameObject go)
         {
-            foreach (var ch in go.transform.children.ToArray()) Kill(ch.gameObject);
-            foreach (var c in go.components.ToArray())
+            var tree = new List<GameObject>();
+            Collect(go, tree);
+            foreach (var g in tree)
+                foreach (var c in g.components.ToArray())
+                    if (c is Behaviour b && b.awoken) Call(c, "OnDestroy");
+            foreach (var g in tree)
             {
-                if (c is Behaviour b && b.awoken) Call(c, "OnDestroy");
-                if (c is MonoBehaviour mb) { StopRoutines(mb); invokes.RemoveAll(i => i.target == mb); }
-                c.destroyed = true;
+                foreach (var c in g.components.ToArray())
+                {
+                    if (c is MonoBehaviour mb) { StopRoutines(mb); invokes.RemoveAll(i => i.target == mb); }
+                    c.destroyed = true;
+                }
+                g.destroyed = true;
             }
-            go.destroyed = true;
+        }
+        static void Collect(GameObject go, List<GameObject> tree)
+        {
+            tree.Add(go);
+            foreach (var ch in go.transform.children.ToArray()) Collect(ch.gameObject, tree);
         }
         #endregion
 
