@@ -1,7 +1,8 @@
 // The start: plays the Unity player's part. It points the outside hosts that the code names at the given server,
 // opens the first scene (Login) and runs frames, reading the user's input from standard input, one line each:
-//   type PATH TEXT | click PATH | toggle PATH on|off | pointer PATH | drag PATH DX DY | wait SECONDS | show | quit
-// click and drag on a 3D object (one without a RectTransform) put it under the pointer and press the mouse on it.
+//   type PATH TEXT | click PATH [TIMES] | toggle PATH on|off | pointer PATH | drag PATH DX DY | wait SECONDS | show | quit
+// click and drag on a 3D object (one without a RectTransform) put it under the pointer and press the mouse on it;
+// click PATH 2 is a double tap.
 using System;
 using System.IO;
 using System.Linq;
@@ -59,7 +60,7 @@ public static class Program
                 field.text = parts.Length > 2 ? parts[2] : "";
                 field.onEndEdit.Invoke(field.text);
                 break;
-            case "click": Click(Find(parts[1])); break;
+            case "click": Click(Find(parts[1]), parts.Length > 2 ? int.Parse(parts[2]) : 1); break;
             case "toggle":
                 var toggle = Find(parts[1]).GetComponent<Toggle>();
                 if (toggle.isOn != (parts[2] == "on")) Click(toggle.gameObject);
@@ -96,10 +97,11 @@ public static class Program
             .Concat(UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject)).Distinct().ToArray();
     }
 
-    static void Click(GameObject go)
+    static void Click(GameObject go, int times = 1)
     {
-        // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it
-        if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(Vector2.zero); return; }
+        // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it (times taps)
+        if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(Vector2.zero, times); return; }
+        for (int i = 1; i < times; i++) Click(go);
         var e = new PointerEventData(EventSystem.current) { position = Vector2.zero, button = PointerEventData.InputButton.Left, clickCount = 1, eligibleForClick = true, pointerPress = go };
         StandIn.PointerUI = go;
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerDownHandler);

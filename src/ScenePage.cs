@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.IO;
+using System.Xml;
 using DG.Tweening;
 
 /// <summary>
@@ -176,6 +177,7 @@ public class ScenePage : PageListBase
                 PeiZhuanController.SceneTemp = AssetBundle.LoadFromMemory(msf.AbByte);//封装的场景
                 GlobalClass.OpenSceneName = Data.Scene_Number;
                 GlobalClass.HideSceneName = SceneManager.GetActiveScene().name;
+                PSBLoadProduct.ParentName = PSBParentName(Data.Scene_Number);
                 yield return SceneManager.LoadSceneAsync(Data.Scene_Number, LoadSceneMode.Additive);
             }
             else
@@ -184,6 +186,27 @@ public class ScenePage : PageListBase
                 UguiMessageBox.Show("提示", "文件不存在，请重新下载场景");
             }
         }
+    }
+
+    /// <summary>
+    ///     配石宝场景所属的产品组(psbproduct.xml 里场景名相同的产品), 场景里的产品条列出这一组
+    /// </summary>
+    string PSBParentName(string SceneNumber)
+    {
+        string FilePath = GlobalClass.GetXml_Path() + "/psbproduct.xml";
+        if (File.Exists(FilePath))
+        {
+            XmlDocument XD = new XmlDocument();
+            XD.Load(FilePath);
+            foreach (XmlNode node in XD.SelectSingleNode("note").ChildNodes)
+            {
+                if (node.Attributes["scenename"] != null && node.Attributes["scenename"].Value == SceneNumber)
+                {
+                    return node.Attributes["parentname"].Value;
+                }
+            }
+        }
+        return string.Empty;
     }
     #endregion
 }

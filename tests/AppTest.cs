@@ -37,6 +37,8 @@ public abstract class AppTest : IDisposable
             UnityEngine.Object.DestroyImmediate(t);
         GlobalClass.SceneTypeNodes = null;
         GlobalClass.HXLayout = null;
+        GlobalClass.LayoutMoves = null;
+        PSBLoadProduct.PSBProductNode = null;
     }
 
     /// <summary>The app quit and started again.</summary>
@@ -104,4 +106,20 @@ public abstract class AppTest : IDisposable
         Do("type Canvas/LoginWindows/UserNameInputField " + name, "type Canvas/LoginWindows/PassWordInputField " + password,
            "click Canvas/LoginWindows/LoginBtn");
     }
+
+    /// <summary>A room's screen, its tools and its product bar.</summary>
+    protected const string C = "Canvas(Clone)";
+    protected const string Tools = C + "/Left/ScrollView/Viewport/ButtonList/";
+    protected const string Products = C + "/ProductPanel/Product/ProductScrollView/Viewport/ProductList";
+
+    /// <summary>Log in, download the library's room and open it.</summary>
+    protected void OpenRoom(string id = "1")
+    {
+        Login("trial", "123456");
+        Do("click Canvas/ScenePage/List/" + id, "click Canvas/ScenePage/List/" + id);
+    }
+
+    protected void Product(string id) { Do("click " + Products + "/" + id); }
+
+    protected static Material Mat(string path) { return Find(path).GetComponent<MeshRenderer>().material; }
 }

@@ -8,21 +8,6 @@ using Xunit;
 /// <summary>J13-J18, J20, J22, J23, J26-J28, J30: a room opened from the library, its screen and its paving.</summary>
 public class RoomTests : AppTest
 {
-    const string C = "Canvas(Clone)";
-    const string Tools = C + "/Left/ScrollView/Viewport/ButtonList/";
-    const string Products = C + "/ProductPanel/Product/ProductScrollView/Viewport/ProductList";
-
-    /// <summary>Log in, download the library's room and open it.</summary>
-    void OpenRoom(string id = "1")
-    {
-        Login("trial", "123456");
-        Do("click Canvas/ScenePage/List/" + id, "click Canvas/ScenePage/List/" + id);
-    }
-
-    void Product(string id) { Do("click " + Products + "/" + id); }
-
-    static Material Mat(string path) { return Find(path).GetComponent<MeshRenderer>().material; }
-
     static string Names(string path)
     {
         return string.Join(",", Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).OrderBy(n => n));

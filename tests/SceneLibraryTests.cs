@@ -33,10 +33,10 @@ public class SceneLibraryTests : AppTest
     public void J9_FiltersSortsAndTabsNarrowTheList()
     {
         Login("trial", "123456");
-        Assert.Equal("3,2,1", Cards());
+        Assert.Equal("3,2,1,5", Cards());
         Assert.False(Shown("Canvas/FilterPanel"));
         Do("click Canvas/ExtraList/Hot");
-        Assert.Equal("2,1,3", Cards());
+        Assert.Equal("2,1,3,5", Cards());
         Filter("ScenePanel/ProductCateList/302");
         Assert.Equal("2,3", Cards());
         Filter("ScenePanel/FunctionList/101");
@@ -62,7 +62,7 @@ public class SceneLibraryTests : AppTest
         Do("click Canvas/Tabs/HuXing");
         Assert.Equal("4", Cards());
         Do("click Canvas/Tabs/Scene");
-        Assert.Equal("3,2,1", Cards());
+        Assert.Equal("3,2,1,5", Cards());
     }
 
     [Fact]
@@ -75,7 +75,7 @@ public class SceneLibraryTests : AppTest
         Restart();
         Login("free", "123456");
         Filter("ScenePanel/VIPToggle");
-        Assert.Equal("2,1", Cards());
+        Assert.Equal("2,1,5", Cards());
     }
 
     [Fact]
@@ -91,7 +91,7 @@ public class SceneLibraryTests : AppTest
         Assert.Equal("", Cards());
         Assert.Equal("没有找到符合条件的场景", TextOf("Canvas/ScenePage/EmptyNotice"));
         Do("type Canvas/SearchInputField ");
-        Assert.Equal("3,2,1", Cards());
+        Assert.Equal("3,2,1,5", Cards());
     }
 
     [Fact]
@@ -193,13 +193,13 @@ public class SceneLibraryTests : AppTest
         var user = Directory.CreateDirectory(Path.Combine(AppData, "User/trial")).FullName;
         File.WriteAllText(Path.Combine(user, "SceneCollection.xml"), "<note>" + string.Concat(ids.Concat(new[] { "1", "2", "3" }).Select(i => "<xml id=\"" + i + "\"/>")) + "</note>");
         Login("trial", "123456");
-        Assert.Equal("3,2,1,17,16,15,14,13", Cards());
+        Assert.Equal("3,2,1,5,17,16,15,14", Cards());
         Do("click Canvas/ScenePage/NextBtn");
-        Assert.Equal("12,11,10", Cards());
+        Assert.Equal("13,12,11,10", Cards());
         Do("click Canvas/ScenePage/NextBtn");
-        Assert.Equal("12,11,10", Cards());
+        Assert.Equal("13,12,11,10", Cards());
         Do("click Canvas/ScenePage/ProBtn");
-        Assert.Equal("3,2,1,17,16,15,14,13", Cards());
+        Assert.Equal("3,2,1,5,17,16,15,14", Cards());
 
         Filter("ScenePanel/StateList/Favorites");
         Do("click " + List + "/2/Favorites");

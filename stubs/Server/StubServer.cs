@@ -1,4 +1,4 @@
-// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, /files/ with bundles), one-at-a-time handling and the request log.
+// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, /files/ with bundles, the shop page), one-at-a-time handling and the request log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -124,6 +124,16 @@ namespace Server
                     Front(ctx, api);
                     return;
                 }
+            }
+            else if (path == "/jiajushop.php" && req.HttpMethod == "GET")
+            {
+                // the shop's product page (app.tileshop.example), opened from a product hotspot in a room
+                var api = ApiRequest.Read(req, query, state, publicBase);
+                string page = Actions.ShopPage(api);
+                Log("GET /jiajushop.php product_id=" + OneLine(api.Field("product_id")) + " -> " + (page == null ? "404" : "200"));
+                if (page == null) Send(ctx, 404, "text/plain; charset=utf-8", Utf8.GetBytes("not found"));
+                else Send(ctx, 200, "text/html; charset=utf-8", Utf8.GetBytes(page));
+                return;
             }
             else if (path.StartsWith("/files/", StringComparison.Ordinal) && req.HttpMethod == "GET")
             {

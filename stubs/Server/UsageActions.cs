@@ -1,4 +1,4 @@
-// Stand-in for the app's backend (app.tileplanner.example): usage counts: sceneclick (a scene was opened), productclick (a product was chosen).
+// Stand-in for the app's backend (app.tileplanner.example): usage counts: sceneclick (a scene was opened), productclick (a product was chosen); the shop's product page.
 using System.Linq;
 using System.Xml;
 
@@ -18,14 +18,29 @@ namespace Server
         static string ProductClick(ApiRequest r)
         {
             string id = r.Field("id");
-            bool known = false;
+            if (Product(r, id) == null) return Reply.Error("产品不存在");
+            return Count(r, "productuse.xml", id);
+        }
+
+        /// <summary>The product of a brand's catalogue (products_content.xml) with that cid, or null.</summary>
+        static XmlElement Product(ApiRequest r, string id)
+        {
             foreach (string dir in System.IO.Directory.GetDirectories(r.State.FilesDir))
             {
                 var products = r.State.LoadFile(System.IO.Path.GetFileName(dir) + "/xml/products_content.xml");
-                if (products?.DocumentElement != null && StateStore.Find(products, "cid", id) != null) known = true;
+                var e = products?.DocumentElement == null ? null : StateStore.Find(products, "cid", id);
+                if (e != null) return e;
             }
-            if (!known) return Reply.Error("产品不存在");
-            return Count(r, "productuse.xml", id);
+            return null;
+        }
+
+        /// <summary>jiajushop.php?scene_id&amp;product_id: the shop's page of the product, null when there is no such product.</summary>
+        internal static string ShopPage(ApiRequest r)
+        {
+            var e = Product(r, r.Field("product_id"));
+            if (e == null) return null;
+            string Html(string s) => System.Net.WebUtility.HtmlEncode(s);
+            return "<html><body><h1>" + Html(e.GetAttribute("title")) + "</h1><p>" + Html(e.GetAttribute("size")) + "</p><p>" + Html(r.Field("scene_id")) + "</p></body></html>";
         }
 
         /// <summary>One more use of id in the state file (xml id usenum).</summary>

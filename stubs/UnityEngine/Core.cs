@@ -412,12 +412,17 @@ namespace UnityEngine
         /// <summary>The 3D object under the pointer (what Physics.Raycast hits), set by the start's input.</summary>
         public static GameObject Pointed;
         /// <summary>The start's press on the 3D view: the mouse button goes down at the next frame, the pointer moves by
-        /// delta over the frames after it (a drag; zero for a click), then the button comes up.</summary>
-        public static void Press(Vector2 delta)
+        /// delta over the frames after it (a drag; zero for a click), then the button comes up; taps presses one after another.</summary>
+        public static void Press(Vector2 delta, int taps = 1)
         {
             const int moves = 5;
-            Input.downFrame = Time.frameCount + 1;
-            Input.upFrame = Input.downFrame + (delta == Vector2.zero ? 1 : moves + 1);
+            int down = Time.frameCount + 1;
+            for (int i = 0; i < taps; i++)
+            {
+                int up = down + (delta == Vector2.zero ? 1 : moves + 1);
+                Input.presses.Add(new KeyValuePair<int, int>(down, up));
+                down = up + 1;
+            }
             Input.moveBy = delta / moves;
         }
         /// <summary>The UI object the start's input presses, while it does (EventSystem.IsPointerOverGameObject, RaycastAll).</summary>
@@ -457,7 +462,7 @@ namespace UnityEngine
             lock (NetRequest.live) open = NetRequest.live.ToArray();
             // a request is done one frame after it was made (IsDone waits for it then)
             // timed waits and repeating invokes (timers, heartbeats) are not pending work: 'wait' runs them
-            if (open.Any(r => !r.IsDone) || invokes.Any(i => i.repeat < 0) || nextFrame.Count > 0 || Time.frameCount <= Input.upFrame) return true;
+            if (open.Any(r => !r.IsDone) || invokes.Any(i => i.repeat < 0) || nextFrame.Count > 0 || Time.frameCount <= Input.lastUp) return true;
             if (routines.Any(c => !c.done && (c.waitingOn is AsyncOperation || c.waitingOn is CustomYieldInstruction))) return true;
             return StandIn.PendingWork.Any(f => f());
         }
@@ -664,7 +669,7 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsNotSerialized || f.Name.Contains("k__BackingField") && x.Assembly != typeof(Object).Assembly) continue;
                     bool own = x.Assembly == typeof(Object).Assembly;
                     if (!own && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (!own && typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (!own && (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(IDictionary).IsAssignableFrom(f.FieldType))) continue; // 字典不序列化，副本留自己的
                     yield return f;
                 }
         }

@@ -43,13 +43,22 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1024;
-        public static int height { get; private set; } = 768;
+        // the device's screen: SCREEN ("1920x1080"), read at each use, else 1024x768; SetResolution overrides it
+        static int[] set;
+        static int[] Size()
+        {
+            if (set != null) return set;
+            var s = (Environment.GetEnvironmentVariable("SCREEN") ?? "").Split('x');
+            int w, h;
+            return s.Length == 2 && int.TryParse(s[0], out w) && int.TryParse(s[1], out h) && w > 0 && h > 0 ? new[] { w, h } : new[] { 1024, 768 };
+        }
+        public static int width { get { return Size()[0]; } }
+        public static int height { get { return Size()[1]; } }
         public static float dpi { get { return 160; } }
         public static int sleepTimeout { get; set; }
         public static bool fullScreen { get; set; }
         public static ScreenOrientation orientation { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
+        public static void SetResolution(int w, int h, bool full) { set = new[] { w, h }; }
     }
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -111,15 +120,28 @@ namespace UnityEngine
     public static class Input
     {
         internal static Vector3 mouse, moveBy;
-        internal static int downFrame = -1, upFrame = -1;
+        // the presses the start asked for: the frame the button goes down and the frame it comes up
+        internal static readonly List<KeyValuePair<int, int>> presses = new List<KeyValuePair<int, int>>();
+        internal static int lastUp { get { return presses.Count == 0 ? -1 : presses.Max(p => p.Value); } }
+        static bool Pressed(Func<int, int, bool> f) { return presses.Any(p => f(p.Key, p.Value)); }
         public static Vector3 mousePosition { get { return mouse; } }
-        public static bool GetMouseButtonDown(int b) { return b == 0 && downFrame == Time.frameCount; }
-        public static bool GetMouseButtonUp(int b) { return b == 0 && upFrame == Time.frameCount; }
-        public static bool GetMouseButton(int b) { return b == 0 && downFrame <= Time.frameCount && Time.frameCount < upFrame; }
+        public static bool GetMouseButtonDown(int b) { return b == 0 && Pressed((down, up) => down == Time.frameCount); }
+        public static bool GetMouseButtonUp(int b) { return b == 0 && Pressed((down, up) => up == Time.frameCount); }
+        public static bool GetMouseButton(int b) { return b == 0 && Pressed((down, up) => down <= Time.frameCount && Time.frameCount < up); }
         // the pointer moves a step each frame while the button is held
-        internal static void Frame() { if (downFrame < Time.frameCount && Time.frameCount < upFrame) mouse += moveBy; }
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int i) { throw new ArgumentException("Index out of bounds."); }
+        internal static void Frame()
+        {
+            if (Pressed((down, up) => down < Time.frameCount && Time.frameCount < up)) mouse += moveBy;
+            presses.RemoveAll(p => p.Value < Time.frameCount - 1);
+        }
+        // the platform is a phone: a press is one finger on the screen, from the frame it goes down to the one it comes up
+        public static int touchCount { get { return Pressed((down, up) => down <= Time.frameCount && Time.frameCount <= up) ? 1 : 0; } }
+        public static Touch GetTouch(int i)
+        {
+            if (i >= touchCount) throw new ArgumentException("Index out of bounds.");
+            var phase = GetMouseButtonDown(0) ? TouchPhase.Began : GetMouseButtonUp(0) ? TouchPhase.Ended : TouchPhase.Moved;
+            return new Touch { position = mouse, deltaPosition = phase == TouchPhase.Moved ? (Vector2)moveBy : Vector2.zero, phase = phase, tapCount = 1 };
+        }
         public static bool touchSupported { get { return false; } }
         public static bool multiTouchEnabled { get; set; }
         public static bool GetKeyDown(KeyCode k) { return false; }

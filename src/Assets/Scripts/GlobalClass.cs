@@ -21,7 +21,7 @@ public class GlobalClass
 
     #region //用户权限 
 
-    public static string UpdateUrl = "http://app.tileplanner.example/front/?m=api&a=updatepermissions&username=" + UserDataHelper.User_Name;
+    public static string UpdateUrl { get { return "http://app.tileplanner.example/front/?m=api&a=updatepermissions&username=" + UserDataHelper.User_Name; } }
 
     #endregion
 

@@ -59,10 +59,7 @@ public class MoveFocus : MonoBehaviour
     }
     IEnumerator IUpdateFocusPosition()
     {
-        yield return  new  WaitForEndOfFrame ();
-        UpdateFocusPosition();
-
-        yield return StartCoroutine("IUpdateFocusPosition");
+        while (true) { yield return new WaitForEndOfFrame(); UpdateFocusPosition(); }
     }
 
     void UpdateFocusPosition()
@@ -118,16 +115,18 @@ public class MoveFocus : MonoBehaviour
                     PeiZhuanController.SceneTemp = abcr.assetBundle;
                     GlobalClass.UnLoadSceneName = GlobalClass.OpenSceneName;
                     GlobalClass.OpenSceneName = SceneNumber;
-                    UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(SceneNumber, UnityEngine.SceneManagement.LoadSceneMode.Single);
+                    UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(SceneNumber, UnityEngine.SceneManagement.LoadSceneMode.Additive);
                 }
                 else
                 {
+                    UguiWaitingBox.Close();
                     UguiMessageBox.Show("提示", "文件加载失败");
                 }
 
             }
             else
             {
+                UguiWaitingBox.Close();
                 UguiMessageBox.Show("提示", "场景文件不存在");
             }
         }

@@ -14,6 +14,7 @@ public class VRShowController : MonoBehaviour
     private GameObject UIObject;
     private GameObject CameraObject;
     private GameObject RightEye;
+    private System.Collections.Generic.List<GameObject> HideList = new System.Collections.Generic.List<GameObject>();
 
     public GameObject UI
     {
@@ -46,10 +47,25 @@ public class VRShowController : MonoBehaviour
             LeftCamera.rect = new Rect(0, 0, 1, 1);
         }
 
-        //界面只留VR按钮
-        foreach (Transform Child in UIObject.transform)
+        //界面只留VR按钮，退出时还原隐藏的界面
+        if (IsVR)
         {
-            Child.gameObject.SetActive(!IsVR || Btn.transform.IsChildOf(Child));
+            foreach (Transform Child in UIObject.transform)
+            {
+                if (Child.gameObject.activeSelf && !Btn.transform.IsChildOf(Child))
+                {
+                    Child.gameObject.SetActive(false);
+                    HideList.Add(Child.gameObject);
+                }
+            }
+        }
+        else
+        {
+            foreach (GameObject Hide in HideList)
+            {
+                Hide.SetActive(true);
+            }
+            HideList.Clear();
         }
     }
 }
