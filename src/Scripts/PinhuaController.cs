@@ -229,7 +229,7 @@ public class PinhuaController : MonoBehaviour
                             PinhuaMode.GetComponent<PinhuaChildPosition>().Bodaxian = Bodaxian;
                             PinhuaMode.GetComponent<PinhuaChildPosition>().Huapian = Huapian;
                             PinhuaMode.GetComponent<PinhuaChildPosition>().Angle = UIPinhua.GetComponent<PinhuaChildPosition>().Angle;
-                            PinhuaMode.GetComponent<PinhuaChildPosition>().BodaxianWidth = BodaxianWidth;
+                            PinhuaMode.GetComponent<PinhuaChildPosition>().BodaxianWidth = UIPinhua.GetComponent<PinhuaChildPosition>().BodaxianWidth;
                             PinhuaMode.GetComponent<PinhuaChildPosition>().SetDaZhuanCut(DaZhuanBoDaXian);
                             break;
                         case PinhuaType.twoBodaxian:
@@ -240,7 +240,7 @@ public class PinhuaController : MonoBehaviour
                             PinhuaMode.GetComponent<Pinhua2ChildPosition>().Bodaxian2 = Bodaxian2;
                             PinhuaMode.GetComponent<Pinhua2ChildPosition>().Huapian = Huapian;
                             PinhuaMode.GetComponent<Pinhua2ChildPosition>().Angle = UIPinhua.GetComponent<Pinhua2ChildPosition>().Angle;
-                            PinhuaMode.GetComponent<Pinhua2ChildPosition>().BodaxianWidth = BodaxianWidth;
+                            PinhuaMode.GetComponent<Pinhua2ChildPosition>().BodaxianWidth = UIPinhua.GetComponent<Pinhua2ChildPosition>().BodaxianWidth;
                             PinhuaMode.GetComponent<Pinhua2ChildPosition>().SetDaZhuanCut(DaZhuanBoDaXian);
                             break;
                     }
@@ -660,6 +660,7 @@ public class PinhuaController : MonoBehaviour
     //删除品画
     public void DeletePinhua()
     {
+        if (PinhuaMode == null) return;
         int index = 0;
 
         for (int i = 0; i < PinhuaList.Count; i++)
