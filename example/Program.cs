@@ -56,6 +56,8 @@ public static class Program
         switch (parts[0])
         {
             case "type":
+                var dropdown = Find(parts[1]).GetComponent<Dropdown>();
+                if (dropdown != null) { dropdown.value = dropdown.options.FindIndex(o => o.text == parts[2]); break; } // 下拉框: 选这一项
                 var field = Find(parts[1]).GetComponent<InputField>();
                 field.text = parts.Length > 2 ? parts[2] : "";
                 field.onEndEdit.Invoke(field.text);
@@ -65,6 +67,7 @@ public static class Program
                 var toggle = Find(parts[1]).GetComponent<Toggle>();
                 if (toggle.isOn != (parts[2] == "on")) Click(toggle.gameObject);
                 break;
+            case "hold": Click(Find(parts[1]), 1, float.Parse(parts[2])); break;
             case "pointer": StandIn.Pointed = Find(parts[1]); break;
             case "drag":
                 var xy = parts[2].Split(' ').Select(float.Parse).ToArray();
@@ -97,7 +100,7 @@ public static class Program
             .Concat(UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject)).Distinct().ToArray();
     }
 
-    static void Click(GameObject go, int times = 1)
+    static void Click(GameObject go, int times = 1, float hold = 0)
     {
         // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it (times taps)
         if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(Vector2.zero, times); return; }
@@ -105,6 +108,7 @@ public static class Program
         var e = new PointerEventData(EventSystem.current) { position = Vector2.zero, button = PointerEventData.InputButton.Left, clickCount = 1, eligibleForClick = true, pointerPress = go };
         StandIn.PointerUI = go;
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerDownHandler);
+        if (hold > 0) StandIn.Step(Mathf.CeilToInt(hold / StandIn.FrameTime)); // 按住不放 (长按)
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerClickHandler);
         StandIn.PointerUI = null;

@@ -39,6 +39,7 @@ public abstract class AppTest : IDisposable
         GlobalClass.HXLayout = null;
         GlobalClass.LayoutMoves = null;
         PSBLoadProduct.PSBProductNode = null;
+        EditProduct.IsAllDefault = true;
     }
 
     /// <summary>The app quit and started again.</summary>

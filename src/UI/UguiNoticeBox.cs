@@ -22,6 +22,7 @@ public class UguiNoticeBox : MonoBehaviour
         {
             NoticeBox = (GameObject)Instantiate(Resources.Load("NoticeBoxCanvas"));
             NoticeBox.name = "NoticeBoxCanvas";
+            DontDestroyOnLoad(NoticeBox);                   // 切换场景时还在
         }
         var box = NoticeBox.GetComponent<UguiNoticeBox>();
         box.Message.text = message;

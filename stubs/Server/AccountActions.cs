@@ -31,7 +31,8 @@ namespace Server
             string brand = acc.GetAttribute("brand");
             var brandNode = StateStore.Find(r.State.Load("brands.xml", "brands"), "id", brand);
             string brandName = brandNode?.GetAttribute("name") ?? "";
-            string fileList = r.PublicBase + "/front/?m=interface&a=filelist&brandid=" + Uri.EscapeDataString(brand);
+            string fileList = r.PublicBase + "/front/?m=interface&a=filelist&brandid=" + Uri.EscapeDataString(brand) +
+                              "&username=" + Uri.EscapeDataString(acc.GetAttribute("name"));
             return Reply.Ok(brand, acc.GetAttribute("realname"), acc.GetAttribute("phone"), acc.GetAttribute("sex"),
                             brandName, expiry, acc.GetAttribute("permissions"), acc.GetAttribute("role"), fileList, advid);
         }

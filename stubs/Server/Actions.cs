@@ -31,7 +31,7 @@ namespace Server
             ["modify"] = new Entry(Modify, "name"),
             ["modifypassword"] = new Entry(ModifyPassword, "name", "VerificationId"),
             ["heartbeat"] = new Entry(Heartbeat, "name", "deviceid"),
-            ["filelist"] = new Entry(FileList, "brandid"),
+            ["filelist"] = new Entry(FileList, "brandid", "username"),
             ["sceneclick"] = new Entry(SceneClick, "id", "name"),
             ["productclick"] = new Entry(ProductClick, "id", "name"),
             ["addcustomer"] = new Entry(AddCustomer, "username", "customername"),
@@ -39,6 +39,11 @@ namespace Server
             ["customerlist"] = new Entry(CustomerList, "username"),
             ["delcustomer"] = new Entry(DelCustomer, "id", "username"),
             ["imagesearch"] = new Entry(ImageSearch, "brandid"),
+            ["saveuserproduct"] = new Entry(SaveUserProduct, "name", "version", "size"),
+            ["delproduct"] = new Entry(DelProduct, "id", "name", "version"),
+            ["Get_Userfavorite"] = new Entry(GetUserFavorite, "username", "brandid"),
+            ["Add_Userfavorite"] = new Entry(AddUserFavorite, "proid", "username", "brandid"),
+            ["Del_Userfavorite"] = new Entry(DelUserFavorite, "id"),
         };
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend (app.tileplanner.example): start-up actions: version_ncheck, xieyi, sceneuse, filelist.
+// Stand-in for the app's backend (app.tileplanner.example): start-up actions: version_ncheck, xieyi, sceneuse, filelist (with the user's custom products).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,7 +81,8 @@ namespace Server
 
         static readonly string[] SharedFolders = { "help", "BackGround" };
 
-        /// <summary>filelist(brandid): every file of the brand (a bundle folder as its one file), the help pages and the login background, with a content version.</summary>
+        /// <summary>filelist(brandid, username): every file of the brand (a bundle folder as its one file), the help pages, the login background
+        /// and the user's custom products (files/user/&lt;name&gt;, when username is given), with a content version.</summary>
         static string FileList(ApiRequest r)
         {
             string brand = r.Field("brandid");
@@ -91,6 +92,13 @@ namespace Server
             var paths = new List<string>();
             var roots = new List<string> { brand };
             roots.AddRange(SharedFolders);
+            if (r.Field("username").Length > 0)
+            {
+                var acc = FindAccount(r.State.Load(AccountsFile, "accounts"), r.Field("username"));
+                string folder = acc == null ? null : UserFolder(acc);
+                if (folder == null) return Reply.Error("账号不存在");
+                roots.Add(folder);
+            }
             foreach (string root in roots)
             {
                 string dir = Path.Combine(r.State.FilesDir, root);

@@ -32,14 +32,17 @@ namespace Server
             return doc;
         }
 
-        public void Save(string file, XmlDocument doc)
+        public void Save(string file, XmlDocument doc) => Write(Path.Combine(StateDir, file), doc);
+
+        // UTF-8 without BOM, indented; creates the folder.
+        static void Write(string path, XmlDocument doc)
         {
-            Directory.CreateDirectory(StateDir);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             var settings = new XmlWriterSettings { Encoding = new UTF8Encoding(false), Indent = true };
             using (var ms = new MemoryStream())
             {
                 using (var w = XmlWriter.Create(ms, settings)) doc.Save(w);
-                File.WriteAllBytes(Path.Combine(StateDir, file), ms.ToArray());
+                File.WriteAllBytes(path, ms.ToArray());
             }
         }
 
@@ -59,6 +62,9 @@ namespace Server
             doc.Load(path);
             return doc;
         }
+
+        /// <summary>Writes a document under files/ (e.g. "user/alice/products_content.xml"), creating its folder.</summary>
+        public void SaveFile(string rel, XmlDocument doc) => Write(Path.Combine(FilesDir, rel), doc);
 
         // ---- records ----
 

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, /files/ with bundles, the shop page), one-at-a-time handling and the request log.
+// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, the product page, /files/ with bundles, the shop page), one-at-a-time handling and the request log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,6 +122,16 @@ namespace Server
                 if (m == "interface")
                 {
                     Front(ctx, api);
+                    return;
+                }
+                if (m.Length == 0 && api.Field("a") == "product" && req.HttpMethod == "GET")
+                {
+                    // the product page of QR codes, shares and labels; with &type=peizhuanbao the address of its paving image
+                    string page = Actions.ProductPage(api, out string type);
+                    Log("GET /front/?a=product id=" + OneLine(api.Field("id")) + " brandid=" + OneLine(api.Field("brandid")) +
+                        " type=" + OneLine(api.Field("type")) + " -> " + (page == null ? "404" : "200"));
+                    if (page == null) Send(ctx, 404, "text/plain; charset=utf-8", Utf8.GetBytes("not found"));
+                    else Send(ctx, 200, type, Utf8.GetBytes(page));
                     return;
                 }
             }

@@ -90,7 +90,7 @@ public class Product : MonoBehaviour {
     /// </summary>
     void Message()
     {
-        if (EditProduct.IsAllDefault)
+        if (EditProduct.IsDefault())
         {
             UguiMessageBox.Show("提示", "您是免费用户，请点击右上角《添加产品》按钮先来添加一款属于您自己的产品吧");
         }
