@@ -36,6 +36,8 @@ public abstract class AppTest : IDisposable
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToArray())
             UnityEngine.Object.DestroyImmediate(t);
         GlobalClass.SceneTypeNodes = null;
+        GlobalClass.ProductNodes = null;
+        GlobalClass.ProductMenuNodes = null;
         GlobalClass.HXLayout = null;
         GlobalClass.LayoutMoves = null;
         PSBLoadProduct.PSBProductNode = null;

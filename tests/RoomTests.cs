@@ -37,7 +37,7 @@ public class RoomTests : AppTest
         Assert.True(Find(C + "/QuanjingBtn").GetComponent<Toggle>().isOn);
         Product("1001");
         Do("click " + C + "/QuanjingBtn", "click OSKT130_720/floor");
-        Assert.Null(Mat("OSKT130_720/floor").mainTexture);
+        Assert.Equal("DefaultRoom", Mat("OSKT130_720/floor").mainTexture.name);
         Do("click " + C + "/QuanjingBtn", "click OSKT130_720/floor");
         Assert.Equal("常规铺贴@cg01@1001", Mat("OSKT130_720/floor").mainTexture.name);
     }
@@ -104,7 +104,7 @@ public class RoomTests : AppTest
         Assert.True(Find(Tools + "ChexiaoBtn").GetComponent<Button>().interactable);
         Do("click JXKT110_720/yaoxian01");
         Assert.Equal("当前产品不可用于所选位置", TextOf("NoticeBoxCanvas/Message"));
-        Assert.Null(Mat("JXKT110_720/yaoxian01").mainTexture);
+        Assert.Equal("DefaultRoom", Mat("JXKT110_720/yaoxian01").mainTexture.name);
     }
 
     [Fact]

@@ -55,7 +55,7 @@ namespace Server
             {
                 case "1": permissions = "111103"; expiry = DateTime.Today.AddDays(30); break;
                 case "4": permissions = "111105"; expiry = DateTime.Today.AddDays(365); break;
-                case "5": permissions = "010000"; expiry = new DateTime(2099, 12, 31); break;
+                case "5": permissions = "110000"; expiry = new DateTime(2099, 12, 31); break;
                 default: return Reply.Error("用户类型错误");
             }
 

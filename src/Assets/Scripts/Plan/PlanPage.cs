@@ -249,6 +249,7 @@ public class PlanPage : PageListBase
             yield return LoadFile;
             if (!string.IsNullOrEmpty(LoadFile.error))
             {
+                PlanController.IsLoadPlan = false;
                 UguiWaitingBox.Close();
                 UguiMessageBox.Show("提示", LoadFile.error);
             }
@@ -277,6 +278,8 @@ public class PlanPage : PageListBase
                 }
                 else
                 {
+                    PlanController.IsLoadPlan = false;
+                    UguiWaitingBox.Close();
                     UguiMessageBox.Show("提示", "该场景文件已经更新，无法还原方案！");
                 }
             }

@@ -34,6 +34,7 @@ public class RejectController : MonoBehaviour
         FloorReflectionScrollbar.value = floorReflection;
         WallReflectionScrollbar.value = wallReflection;
         ShadowToggle.isOn = isEnableShadow;
+        FloorReflectionDepth = floorReflection; WallReflectionDepth = wallReflection; IsEnableShadow = isEnableShadow;
     }
     public void InitializeReject()
     {

@@ -96,7 +96,7 @@ public class PlanController : MonoBehaviour
                 Texture2D tex = mat.mainTexture as Texture2D;
                 Vector3 Position = temp.transform.localPosition;
                 Vector3 Rotation = temp.transform.localRotation.eulerAngles;
-                Vector3 Scale = temp.transform.localScale;
+                Vector3 Scale = temp.GetComponent<DragMode>().DefaultScale;
                 DragMode DM = temp.GetComponent<DragMode>();
                 try
                 {
@@ -132,7 +132,7 @@ public class PlanController : MonoBehaviour
             PinhuaData temp = PinhuaController.UserController.PinhuaList[i];
             GameObject ParentObject = temp.PinhuaObject;
             string ParentName = ParentObject.name.Split('*')[0];
-            string ChildName = ParentObject.name.Split('*')[1];
+            string ChildName = ParentObject.name.Contains("*") ? ParentObject.name.Split('*')[1] : ParentObject.name + i;
             switch (ParentName)
             {
                 case "ph01":
@@ -794,7 +794,7 @@ public class PlanController : MonoBehaviour
             ModeStaticClass.ModeClass.LocationObject.SetActive(true);
         }
         CreatPlanXml(Dirpath);
-        UserDataHelper.InsertPlan(PlanName, GlobalClass.OpenSceneName, time.ToString("yyyy-MM-dd hh:mm"));
+        UserDataHelper.InsertPlan(PlanName, GlobalClass.OpenSceneName, time.ToString("yyyy-MM-dd HH:mm"));
         if (UserDataHelper.Role == "5")
         {
             UguiNoticeBox.Show("方案已经保存到本地，请前往个人中心查看");
