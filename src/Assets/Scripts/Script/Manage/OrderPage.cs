@@ -153,6 +153,7 @@ public class OrderPage : PageListBase
                 if (i < pageItems - 1)
                 {
                     OrderData OD = (OrderData)Items[ItemsIndex];
+                    GameObjectItems[i].name = OD.OrderId;
                     Sprite SP = GameObjectItems[i + 1].GetComponent<ManageOrderBase>().MinImage;
                     GameObjectItems[i].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay,
                         OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, SP, OD.OrderBigImage);
