@@ -48,6 +48,12 @@ namespace Server
             ["Get_Userfavorite"] = new Entry(GetUserFavorite, "username", "brandid"),
             ["Add_Userfavorite"] = new Entry(AddUserFavorite, "proid", "username", "brandid"),
             ["Del_Userfavorite"] = new Entry(DelUserFavorite, "id"),
+            ["uploadvr"] = new Entry(UploadVR, "userid", "brandid", "scenenumber"),
+            ["vrlist"] = new Entry(VRList, "username"),
+            ["vronline"] = new Entry(VROnlineList, "username"),
+            ["vr_reg"] = new Entry(VRRegister, "username", "name", "coutrycode", "tel"),
+            ["vr_resend"] = new Entry(VRResend, "userid"),
+            ["saveplanvr"] = new Entry(SavePlanVR, "userid", "scenename"),
         };
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, the product page, /files/ with bundles, the shop page), one-at-a-time handling and the request log.
+// Stand-in for the app's backend (app.tileplanner.example): HttpListener host, seed copy, routing (/front/, the product page, the VR page, /files/ with bundles, the shop page, the speech service's /recognize), one-at-a-time handling and the request log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +98,9 @@ namespace Server
         {
             try
             {
-                lock (requestLock) Route(ctx);
+                // the speech service keeps no state: it runs beside the other requests rather than holding them up
+                if ((ctx.Request.RawUrl ?? "").Split('?')[0] == "/recognize") Route(ctx);
+                else lock (requestLock) Route(ctx);
             }
             catch (Exception e)
             {
@@ -143,6 +145,27 @@ namespace Server
                 Log("GET /jiajushop.php product_id=" + OneLine(api.Field("product_id")) + " -> " + (page == null ? "404" : "200"));
                 if (page == null) Send(ctx, 404, "text/plain; charset=utf-8", Utf8.GetBytes("not found"));
                 else Send(ctx, 200, "text/html; charset=utf-8", Utf8.GetBytes(page));
+                return;
+            }
+            else if (path.StartsWith("/vr/", StringComparison.Ordinal) && req.HttpMethod == "GET")
+            {
+                // the VR page that uploadvr answers (shared, shown as a QR code, printed on labels): /vr/<id>
+                string id = Uri.UnescapeDataString(path.Substring("/vr/".Length));
+                var api = ApiRequest.Read(req, query, state, publicBase);
+                string page = id.Length == 0 || id.Contains('/') ? null : Actions.VRPage(api, id);
+                Log("GET /vr/" + OneLine(id) + " -> " + (page == null ? "404" : "200"));
+                if (page == null) Send(ctx, 404, "text/plain; charset=utf-8", Utf8.GetBytes("not found"));
+                else Send(ctx, 200, "text/html; charset=utf-8", Utf8.GetBytes(page));
+                return;
+            }
+            else if (path == "/recognize" && req.HttpMethod == "POST")
+            {
+                // the speech service (nlsapi.aliyun.com) that ASRController posts its recording to: JSON with the digits heard
+                byte[] body;
+                using (var ms = new MemoryStream()) { req.InputStream.CopyTo(ms); body = ms.ToArray(); }
+                int status = SpeechService.Recognize(body, req.ContentType, out string reply, out string said);
+                Log("ASR -> " + OneLine(said));
+                Send(ctx, status, "application/json; charset=utf-8", Utf8.GetBytes(reply));
                 return;
             }
             else if (path.StartsWith("/files/", StringComparison.Ordinal) && req.HttpMethod == "GET")
