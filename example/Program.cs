@@ -36,6 +36,7 @@ public static class Program
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
             if (!line.StartsWith("wait") && !line.StartsWith("show")) StandIn.Settle();
         }
+        Environment.Exit(0); // 退出时后台线程(扫码)也结束, 像播放器一样
         return 0;
     }
 

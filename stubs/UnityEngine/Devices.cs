@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: the camera (WebCamTexture: frames from the image file named by CAMERA_IMAGE), the
+// Stand-in for the Unity engine: the camera (WebCamTexture: frames from the image file named by CAMERA_IMAGE; the frame loop
+// waits up to 3 s of the wall clock after it starts, for readers on other threads), the
 // microphone (samples from the 16-bit PCM WAV file named by MICROPHONE_WAV, else silence), AudioClip and JsonUtility
 // (through System.Text.Json). Own code, written from the callers in src/.
 using System;
@@ -59,9 +60,29 @@ namespace UnityEngine
             if (!tex.LoadImage(File.ReadAllBytes(file))) { Debug.LogError("WebCamTexture.Play: cannot decode " + file); return; }
             frame = tex;
             isPlaying = true;
+            started = DateTime.UtcNow;
+            if (!cameras.Contains(this)) cameras.Add(this);
+            if (!registered)
+            {
+                // a camera works in real time: the frame loop waits a moment of the wall clock for what looks at its picture
+                registered = true;
+                StandIn.PendingWork.Add(() =>
+                {
+                    cameras.RemoveAll(c => !c.isPlaying || (DateTime.UtcNow - c.started).TotalSeconds > LookTime);
+                    if (cameras.Count == 0) return false;
+                    System.Threading.Thread.Sleep(2);
+                    return true;
+                });
+            }
         }
 
         public void Stop() { isPlaying = false; }
+
+        // seconds of the wall clock that the frame loop waits after a camera starts
+        const double LookTime = 3;
+        static readonly System.Collections.Generic.List<WebCamTexture> cameras = new System.Collections.Generic.List<WebCamTexture>();
+        static bool registered;
+        DateTime started;
 
         /// <summary>The frame's pixels, bottom row first; blank before the first frame.</summary>
         public Color32[] GetPixels32()

@@ -76,7 +76,7 @@ public class PrintListController : MonoBehaviour
             item.transform.SetParent(List, false);
 
 
-            item.transform.Find("Delete").GetComponent<UIEvent>().OnClick += DeleteItem;
+            item.transform.Find("Delete").GetComponent<UIEvent>().OnClick += Btn => DeleteItem(Btn.transform.parent.gameObject);
 
             if (!Item.ContainsKey(node_id))
             {
