@@ -124,24 +124,15 @@ namespace Server
         /// <summary>A product list as ManageOrderPaving reads it: &lt;note&gt; of elements, each with objectname, pavingname, pavingnum, productnames.</summary>
         static bool PavingValid(byte[] data)
         {
-            try
+            var doc = ReadXml(data);
+            if (doc?.DocumentElement?.Name != "note") return false;
+            foreach (XmlNode n in doc.DocumentElement.ChildNodes)
             {
-                var doc = new XmlDocument { XmlResolver = null };
-                using (var reader = XmlReader.Create(new MemoryStream(data), new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
-                    doc.Load(reader);
-                if (doc.DocumentElement?.Name != "note") return false;
-                foreach (XmlNode n in doc.DocumentElement.ChildNodes)
-                {
-                    if (!(n is XmlElement e)) return false;
-                    foreach (string a in new[] { "objectname", "pavingname", "pavingnum", "productnames" })
-                        if (!e.HasAttribute(a)) return false;
-                }
-                return true;
+                if (!(n is XmlElement e)) return false;
+                foreach (string a in new[] { "objectname", "pavingname", "pavingnum", "productnames" })
+                    if (!e.HasAttribute(a)) return false;
             }
-            catch (XmlException)
-            {
-                return false;
-            }
+            return true;
         }
 
         /// <summary>The image scaled to OrderThumbWidth wide (never up), as JPEG.</summary>

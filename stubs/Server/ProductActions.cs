@@ -25,7 +25,7 @@ namespace Server
         static string UserFolder(XmlElement account)
         {
             string name = account.GetAttribute("name");
-            if (name.Length == 0 || name == "." || name == ".." || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) return null;
+            if (!PlainFileName(name)) return null;
             return "user/" + name;
         }
 
@@ -102,6 +102,12 @@ namespace Server
             return Reply.Ok(cid, title, bigFile, smallFile, version);
         }
 
+        /// <summary>A name that stays one file in its folder: not empty, not . or .., no separator or other invalid character.</summary>
+        static bool PlainFileName(string name)
+        {
+            return name.Length > 0 && name != "." && name != ".." && name.IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
+        }
+
         /// <summary>The upload as JPEG bytes (a JPEG as sent, another image format re-encoded) with its size, or null when it is no image.</summary>
         static byte[] AsJpeg(byte[] data, out int width, out int height)
         {
@@ -141,7 +147,7 @@ namespace Server
             foreach (string attribute in new[] { "src", "puthumb" })
             {
                 string file = e.GetAttribute(attribute);
-                if (file.Length > 0 && file.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && file != "." && file != "..")
+                if (PlainFileName(file))
                     File.Delete(Path.Combine(r.State.FilesDir, folder, file));
             }
             catalogue.DocumentElement.RemoveChild(e);

@@ -27,8 +27,7 @@ namespace Server
         {
             foreach (string dir in System.IO.Directory.GetDirectories(r.State.FilesDir))
             {
-                var products = r.State.LoadFile(System.IO.Path.GetFileName(dir) + "/xml/products_content.xml");
-                var e = products?.DocumentElement == null ? null : StateStore.Find(products, "cid", id);
+                var e = BrandProduct(r, System.IO.Path.GetFileName(dir), id);
                 if (e != null) return e;
             }
             return null;

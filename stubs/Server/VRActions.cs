@@ -142,7 +142,7 @@ namespace Server
             {
                 if (!part.Name.StartsWith("post[", StringComparison.Ordinal)) continue;
                 string file = part.FileName;
-                if (file.Length == 0 || file == "." || file == ".." || file.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || file.Contains('\\'))
+                if (!PlainFileName(file) || file.Contains('\\'))
                     return Reply.Error("文件名错误：" + file);
                 files[file] = part.Data;
             }
