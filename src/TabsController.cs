@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-///     场景库的标签栏: 0场景, 1户型, 2楼盘. 切换时显示对应的筛选页并通知(ValueChange)
+///     标签栏(如场景库的 0场景, 1户型, 2楼盘): 切换时显示对应的页并通知(ValueChange)
 /// </summary>
 public class TabsController : MonoBehaviour
 {
@@ -21,7 +21,7 @@ public class TabsController : MonoBehaviour
         get { return TabIndex; }
     }
 
-    void Awake()
+    protected virtual void Awake()
     {
         for (int i = 0; i < TabList.Length; i++)
         {
