@@ -52,6 +52,10 @@ public class CatalogueTests : AppTest
         Assert.Equal("1003,1004", Names(Grid));
         Do("type " + P + "ProductPanel/SearchInputField xyz");
         Assert.Equal("没有搜索到符合条件的产品！", Message());
+        // 选着 300x600 系列时搜到的 PZ8001 显示它自己的系列
+        Do("click " + P + "FilterPanel/TreeView/List/9", "click " + P + "FilterPanel/TreeView/List/10", "type " + P + "ProductPanel/SearchInputField 8001", "click " + Grid + "/1001");
+        Assert.Equal("800x800", TextOf(Detail + "ProductText/XilieName"));
+        Do("click " + Detail + "BackBtn");
 
         Environment.SetEnvironmentVariable("ALBUM_IMAGE", Path.Combine(ServerData, "files", "1001", "uploadfile", "p1003.jpg"));
         try { Do("click " + P + "ProductPanel/ImageSearchBtn", "click ImageSearchCanvas/Box/PhotoBtn"); }

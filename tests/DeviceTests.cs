@@ -49,6 +49,11 @@ public class DeviceTests : AppTest
         Assert.StartsWith("产品加载完毕", TextOf("NoticeBoxCanvas/Message"));
         Do("click JXKT110_720/wall01");
         Assert.Contains("1009", Mat("JXKT110_720/wall01").mainTexture.name);
+
+        // 品牌页的二维码 (没有产品 id): 打开网页, 不加载产品
+        CameraSees("http://app.tileplanner.example/front/?a=news&brandid=1001");
+        Assert.Contains("a=news&brandid=1001", Printed(() => Do("click " + Tools + "QRScanBtn")));
+        Assert.False(Shown("MessageBoxCanvas"));
     }
 
     [Fact]
@@ -123,11 +128,11 @@ public class DeviceTests : AppTest
         Assert.False(Shown(List + "/" + printed));
     }
 
-    /// <summary>The microphone hears these words (espeak-ng's voice, 16 kHz mono); none: silence.</summary>
-    void MicrophoneHears(string words)
+    /// <summary>The microphone hears these words (espeak-ng's voice, 16 kHz mono), then silence up to seconds if given; none: silence.</summary>
+    void MicrophoneHears(string words, int seconds = 0)
     {
         string raw = Path.Combine(AppData, "voice.wav"), wav = Path.Combine(AppData, "mic.wav");
-        foreach (var (cmd, args) in new[] { ("espeak-ng", "-v en-us -s 130 -g 20 -w \"" + raw + "\" \"" + words + "\""), ("sox", "-D \"" + raw + "\" -r 16000 -c 1 -b 16 \"" + wav + "\"") })
+        foreach (var (cmd, args) in new[] { ("espeak-ng", "-v en-us -s 130 -g 20 -w \"" + raw + "\" \"" + words + "\""), ("sox", "-D \"" + raw + "\" -r 16000 -c 1 -b 16 \"" + wav + "\"" + (seconds > 0 ? " pad 0 " + seconds + " trim 0 " + seconds : "")) })
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(cmd, args) { RedirectStandardError = true }).WaitForExit();
         Environment.SetEnvironmentVariable("MICROPHONE_WAV", wav);
     }
@@ -152,6 +157,12 @@ public class DeviceTests : AppTest
             Do("click MenuCanvas/Menu/Product");
             Speak("MenuCanvas/ProductCanvas/ProductPanel/ASRBtn");
             Assert.Equal("1003", string.Join(",", Find("MenuCanvas/ProductCanvas/ProductPanel/ProductPage/List").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+
+            // 录满时间自动停止 (不按结束)
+            MicrophoneHears("one two three", 12);
+            Do("click MenuCanvas/ProductCanvas/ProductPanel/ASRBtn", "click ASRCanvas(Clone)/Box/ListenBtn", "wait 12");
+            StandIn.Settle();
+            Assert.Equal("123", Find("MenuCanvas/ProductCanvas/ProductPanel/SearchInputField").GetComponent<InputField>().text);
 
             Environment.SetEnvironmentVariable("MICROPHONE_WAV", null);
             Speak("MenuCanvas/ProductCanvas/ProductPanel/ASRBtn");

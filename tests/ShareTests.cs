@@ -10,12 +10,21 @@ public class ShareTests : AppTest
 {
     const string VR = C + "/VRGameObject/VRPanel/";
 
-    /// <summary>The panorama (room 3), paved, with the VR window open.</summary>
-    void OpenVRWindow()
+    /// <summary>The panorama (room 3), paved (with a ph02 medallion too), with the VR window open.</summary>
+    void OpenVRWindow(bool medallion = false)
     {
         OpenRoom("3");
-        Product("1001");
-        Do("toggle " + C + "/QuanjingBtn off", "click OSKT130_720/floor", "toggle " + Tools + "SaveVRButton on");
+        Product(medallion ? "1002" : "1001");
+        Do("toggle " + C + "/QuanjingBtn off", "click OSKT130_720/floor");
+        if (medallion)
+        {
+            const string Pinhua = C + "/BottomMiddle/PinhuaPanel/";
+            Do("click " + C + "/Bottom/BottomList/Pinhua", "click " + Pinhua + "PinhuaButtonPanel/CreatBtn", "click " + Pinhua + "PinhuaCreatPanel/PinhuaUIList/ph02",
+               "click " + C + "/PinhuaWindows/DefaultPanel/TextureList/Huapian");
+            Product("1001");
+            Do("click " + C + "/PinhuaWindows/ApplyBtn", "click OSKT130_720/floor");
+        }
+        Do("toggle " + Tools + "SaveVRButton on");
     }
 
     void AddViewer(string name, string phone)
@@ -62,15 +71,17 @@ public class ShareTests : AppTest
     }
 
     [Fact]
-    public void J56_RoomIsPushedToTheSelectedViewer()
+    public void J56_RoomWithAMedallionIsPushedToTheSelectedViewer()
     {
-        OpenVRWindow();
+        OpenVRWindow(true);
         AddViewer("张三", "91234567");
         Do("click " + VR + "UserList/List/1/Select", "click " + VR + "PushBtn", "wait 3");
         StandIn.Settle();
         Assert.Equal("已推送给张三", Message());
         var pushed = Directory.GetDirectories(Path.Combine(ServerData, "vrpush", "1")).Single();
         Assert.Contains("<version content='4.0'/>", File.ReadAllText(Path.Combine(pushed, "paving.xml")));
+        Assert.Contains("type='pinhua' ", File.ReadAllText(Path.Combine(pushed, "paving.xml")));
+        Assert.Contains(" huapian='HP.jpg'", File.ReadAllText(Path.Combine(pushed, "paving.xml")));
     }
 
     [Fact]
@@ -89,6 +100,7 @@ public class ShareTests : AppTest
         var shared = Shared("ShareCanvas");
         Assert.Equal("我的客厅VR", shared.Title);
         Assert.Equal(url, shared.Url);
+        Assert.Equal("分享成功", Message());
         Do("click ShareCanvas/Windows/SaveQRBtn");
         Assert.Equal("二维码保存成功", TextOf("NoticeBoxCanvas/Message"));
         Assert.True(File.Exists(Path.Combine(AppData, "Album", id + ".jpg")));

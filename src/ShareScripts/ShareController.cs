@@ -20,6 +20,7 @@ public class ShareController : MonoBehaviour {
 
     void Start()
     {
+        ssdk.shareHandler = ShareResultHandler;
         string[] Info = DataHelper.GetSceneStyleAndType(SceneNumber);
         Style = Info[0];
         Type = Info[1];

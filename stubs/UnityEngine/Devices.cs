@@ -140,7 +140,7 @@ namespace UnityEngine
 
         static AudioClip clip;
         static bool recording, looping;
-        static float startedAt;
+        static int startedAt;   // the frame it started in: counted in frames, so a recording is as long however long the loop has run
         static long written;   // samples recorded since Start
         static float[] source; // the WAV's mono samples
         static int sourceRate;
@@ -158,7 +158,7 @@ namespace UnityEngine
             clip = AudioClip.Create(Device, lengthSec * frequency, 1, frequency, false);
             clip.sync = Record;
             looping = loop;
-            startedAt = Time.time;
+            startedAt = Time.frameCount;
             written = 0;
             recording = true;
             return clip;
@@ -191,7 +191,7 @@ namespace UnityEngine
         static void Record()
         {
             if (!recording) return;
-            long due = (long)Math.Round((double)(Time.time - startedAt) * clip.frequency);
+            long due = (long)Math.Round((Time.frameCount - startedAt) * (double)StandIn.FrameTime * clip.frequency);
             if (!looping && due >= clip.samples) due = clip.samples;
             for (long k = Math.Max(written, due - clip.samples); k < due; k++)
             {

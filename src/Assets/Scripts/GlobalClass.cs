@@ -560,7 +560,7 @@ public class GlobalClass
     /// <returns></returns>
     public static string GetUrlParameter(string Url, string ParameterName)
         {
-        Regex reg = new Regex("(?:^|/?|&)"+ParameterName+"=([^&]*)(?:&|$)");
+        Regex reg = new Regex("(?:^|\\?|&)"+ParameterName+"=([^&]*)(?:&|$)");
         Match m;
         m = reg.Match(Url.ToLower());
         if (m.Success)

@@ -225,7 +225,7 @@ public class VRController : MonoBehaviour {
         {
             GameObject tempMode = PinhuaController.UserController.PinhuaMode;
             string textureName = string.Empty;
-            switch(tempMode.name)
+            switch(tempMode.name.Split('*')[0])
             {
                 case "ph01":
                     PinhuaChildPosition pinhua = tempMode.GetComponent<PinhuaChildPosition>();

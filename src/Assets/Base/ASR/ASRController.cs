@@ -72,7 +72,7 @@ public class ASRController : MonoBehaviour
             MicrophoneDevices = Microphone.devices[0];
             TimeText.text = "0S";
             //开始录音
-            m_clip = Microphone.Start(MicrophoneDevices, true, 10, 16000);
+            m_clip = Microphone.Start(MicrophoneDevices, true, 11, 16000);
 
             //设置录音状态，设置录音时间
             isRecording = true;

@@ -270,7 +270,7 @@ public class Product : MonoBehaviour {
             {
                 ContentNode = node;
                 Content.FindChild("Image").gameObject.SetActive(false);
-                Content.FindChild("ProductText/XilieName").GetComponent<Text>().text = TreeViewMenu.SelectItem != null ? TreeViewMenu.SelectItem.Data.Title : string.Empty;
+                Content.FindChild("ProductText/XilieName").GetComponent<Text>().text = node.Attributes["ptitle"] != null ? node.Attributes["ptitle"].Value : string.Empty;
                 Content.FindChild("ProductText/ProducnName").GetComponent<Text>().text = node.Attributes["title"].Value;
                 Content.FindChild("ProductText/ProductSize").GetComponent<Text>().text = node.Attributes["size"].Value;
 
