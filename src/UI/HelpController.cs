@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
-using System.Linq;
+using System.Collections.Generic;
 
 /// <summary>
 ///     帮助: 显示一个界面的帮助图片 (Files/help/界面名/)
@@ -28,8 +28,21 @@ public class HelpController : MonoBehaviour
     public static void HelpShowLocal(string Name)
     {
         string dir = GlobalClass.GetHelp_Path() + "/" + Name;
-        string[] pages = Directory.Exists(dir) ? Directory.GetFiles(dir).Where(f => f.EndsWith(".png") || f.EndsWith(".jpg")).OrderBy(f => f).ToArray() : new string[0];
-        if (pages.Length == 0)
+        List<string> pages = new List<string>();
+        if (Directory.Exists(dir))
+        {
+            foreach (string f in Directory.GetFiles(dir))
+            {
+                if (!f.EndsWith(".png") && !f.EndsWith(".jpg"))
+                    continue;
+                // 按文件名排序
+                int i = pages.Count;
+                while (i > 0 && string.Compare(pages[i - 1], f) > 0)
+                    i--;
+                pages.Insert(i, f);
+            }
+        }
+        if (pages.Count == 0)
         {
             UguiNoticeBox.Show("暂无帮助");
             return;
@@ -37,7 +50,7 @@ public class HelpController : MonoBehaviour
         GameObject Temp = Instantiate(Resources.Load("HelpCanvas")) as GameObject;
         Temp.name = "HelpCanvas";
         HelpController help = Temp.GetComponent<HelpController>();
-        help.Pages = pages;
+        help.Pages = pages.ToArray();
         help.ShowPage(0);
     }
 

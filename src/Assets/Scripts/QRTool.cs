@@ -37,7 +37,7 @@ public class QRTool
         Hints[EncodeHintType.ERROR_CORRECTION] = ErrorCorrectionLevel.M;
         Hints[EncodeHintType.MARGIN] = Margin;
         //按模块生成（每个模块1点），再放大到贴图大小，留白正好是 Margin 个模块
-        BitMatrix Matrix = new QRCodeWriter().encode(Text ?? "", BarcodeFormat.QR_CODE, 0, 0, Hints);
+        BitMatrix Matrix = new QRCodeWriter().encode(Text != null ? Text : "", BarcodeFormat.QR_CODE, 0, 0, Hints);
         int Modules = Matrix.Width;
         int Width = Size;
         int Height = Size;

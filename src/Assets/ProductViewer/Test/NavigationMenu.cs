@@ -27,15 +27,19 @@ public class NavigationMenu : TreeMenuBase
 
     public NavigationEvent MenuClick = new NavigationEvent();
 
+    private string fristSelectMenuId;
+
+    private string selectMenuId;
+
     /// <summary>
     ///     创建时选中的分类ID
     /// </summary>
-    public string FristSelectMenuId { get; private set; }
+    public string FristSelectMenuId { get { return fristSelectMenuId; } }
 
     /// <summary>
     ///     当前选中的分类ID(一级分类没有子分类时是它自己)
     /// </summary>
-    public string SelectMenuId { get; private set; }
+    public string SelectMenuId { get { return selectMenuId; } }
 
     public void Initialize(XmlNodeList MenuNodes, string rootId)
     {
@@ -43,7 +47,7 @@ public class NavigationMenu : TreeMenuBase
         GlobalClass.ClearList(MenuList);
         GlobalClass.ClearList(SubMenuList);
         LoadNodes(MenuNodes);
-        FristSelectMenuId = SelectMenuId = GetFirstLeafId(rootId);
+        fristSelectMenuId = selectMenuId = GetFirstLeafId(rootId);
         foreach (TreeViewData Data in GetChildren(rootId))
         {
             TreeViewItem Item = CreatItem(Data, MenuList);
@@ -72,7 +76,7 @@ public class NavigationMenu : TreeMenuBase
         }
         else
         {
-            SelectMenuId = Item.Data.Id;
+            selectMenuId = Item.Data.Id;
         }
         MenuClick.Invoke(this);
     }
@@ -85,7 +89,7 @@ public class NavigationMenu : TreeMenuBase
         GlobalClass.ClearList(SubMenuList);
         List<TreeViewData> Leaves = new List<TreeViewData>();
         GetLeaves(MenuItem.Data.Id, Leaves);
-        SelectMenuId = MenuItem.Data.Id;
+        selectMenuId = MenuItem.Data.Id;
         for (int i = 0; i < Leaves.Count; i++)
         {
             TreeViewItem Item = CreatItem(Leaves[i], SubMenuList);
@@ -93,7 +97,7 @@ public class NavigationMenu : TreeMenuBase
             if (i == 0)
             {
                 Item.GetComponent<Toggle>().isOn = true;
-                SelectMenuId = Leaves[i].Id;
+                selectMenuId = Leaves[i].Id;
             }
         }
     }

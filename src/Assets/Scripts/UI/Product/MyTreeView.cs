@@ -31,15 +31,19 @@ public class MyTreeView : TreeMenuBase
 
     private Dictionary<string, TreeViewItem> Items = new Dictionary<string, TreeViewItem>();
 
+    private string fristSelectItemId;
+
+    private TreeViewItem selectItem;
+
     /// <summary>
     ///     第一次创建时选中的节点ID
     /// </summary>
-    public string FristSelectItemId { get; private set; }
+    public string FristSelectItemId { get { return fristSelectItemId; } }
 
     /// <summary>
     ///     最后点击的行(有子节点的行也算), 还没有选中时为null
     /// </summary>
-    public TreeViewItem SelectItem { get; private set; }
+    public TreeViewItem SelectItem { get { return selectItem; } }
 
     /// <summary>
     ///     菜单文本: &lt;note root="根节点ID"&gt;&lt;xml tid="" parentid="" title=""/&gt;...&lt;/note&gt;, 在 Start 里创建
@@ -72,11 +76,11 @@ public class MyTreeView : TreeMenuBase
         IsBuilding = true;
         GlobalClass.ClearList(List);
         Items.Clear();
-        SelectItem = null;
+        selectItem = null;
         LoadNodes(MenuNodes);
         CreatItems(rootId);
 
-        FristSelectItemId = GetFirstLeafId(rootId);
+        fristSelectItemId = GetFirstLeafId(rootId);
         TreeViewItem First;
         if (Items.TryGetValue(FristSelectItemId, out First))
         {
@@ -85,7 +89,7 @@ public class MyTreeView : TreeMenuBase
                 Parent.GetComponent<Toggle>().isOn = true;
             }
             First.GetComponent<Toggle>().isOn = true;
-            SelectItem = First;
+            selectItem = First;
         }
         RefreshItems();
         IsBuilding = false;
@@ -129,7 +133,7 @@ public class MyTreeView : TreeMenuBase
                 }
             }
         }
-        SelectItem = Item;
+        selectItem = Item;
         MenuClick.Invoke(this);
     }
 

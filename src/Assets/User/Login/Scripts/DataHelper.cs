@@ -21,7 +21,7 @@ public static class DataHelper
     private const string SceneTable = "scene_list";
 
     //场景目录的字段, 与scene.xml的属性同名
-    private static readonly string[] SceneColumns = new string[]
+    private static string[] SceneColumns = new string[]
     {
         "id", "scene_number", "scene_image", "scene_path", "scene_istour", "scene_text", "scene_area", "scene_vip",
         "scene_layout", "scene_version", "scene_url", "scene_space", "scene_style", "scene_cate", "scene_isvr",
@@ -153,7 +153,7 @@ public static class DataHelper
     /// </summary>
     private static string EscapeLike(string Text)
     {
-        return (Text ?? string.Empty).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_");
+        return (Text != null ? Text : string.Empty).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_");
     }
 
     #endregion
@@ -222,8 +222,8 @@ public static class DataHelper
                     if (!string.IsNullOrEmpty(UserName) || !string.IsNullOrEmpty(Password))
                     {
                         Command.CommandText = "INSERT INTO " + LoginUserTable + " (user_name, user_password) VALUES (@name, @password)";
-                        Command.Parameters.Add(new SqliteParameter("@name", UserName ?? string.Empty));
-                        Command.Parameters.Add(new SqliteParameter("@password", Password ?? string.Empty));
+                        Command.Parameters.Add(new SqliteParameter("@name", UserName != null ? UserName : string.Empty));
+                        Command.Parameters.Add(new SqliteParameter("@password", Password != null ? Password : string.Empty));
                         Command.ExecuteNonQuery();
                     }
                     Transaction.Commit();
@@ -250,7 +250,7 @@ public static class DataHelper
         {
             DataTable Table = ExecuteTable(OpenConnection, new string[0],
                 "SELECT user_password, user_brand, user_brandname, user_permissions, user_expiration, user_role, user_offlinenum FROM "
-                + UserInformationTable + " WHERE user_name = @name", "@name", UserName ?? string.Empty);
+                + UserInformationTable + " WHERE user_name = @name", "@name", UserName != null ? UserName : string.Empty);
             if (Table.Rows.Count == 0)
             {
                 return null;
@@ -283,7 +283,7 @@ public static class DataHelper
             ExecuteNonQuery(OpenConnection, "INSERT OR REPLACE INTO " + UserInformationTable
                 + " (user_name, user_password, user_brand, user_brandname, user_permissions, user_expiration, user_role, user_offlinenum)"
                 + " VALUES (@name, @password, @brand, @brandname, @permissions, @expiration, @role, @offlinenum)",
-                "@name", UserName ?? string.Empty, "@password", Password, "@brand", Brand, "@brandname", Brand_Name,
+                "@name", UserName != null ? UserName : string.Empty, "@password", Password, "@brand", Brand, "@brandname", Brand_Name,
                 "@permissions", Permissions, "@expiration", ExpirationTime, "@role", Role, "@offlinenum", OfflineNum);
         }
         catch (Exception e)
@@ -300,7 +300,7 @@ public static class DataHelper
         try
         {
             ExecuteNonQuery(OpenConnection, "UPDATE " + UserInformationTable + " SET user_offlinenum = @offlinenum WHERE user_name = @name",
-                "@offlinenum", OfflineNum, "@name", UserName ?? string.Empty);
+                "@offlinenum", OfflineNum, "@name", UserName != null ? UserName : string.Empty);
         }
         catch (Exception e)
         {
@@ -410,7 +410,7 @@ public static class DataHelper
     {
         string[] Result = new string[] { string.Empty, string.Empty };
         DataTable Table = ExecuteTable(OpenConnection, new string[0], "SELECT scene_stylename, scene_type FROM " + SceneTable
-            + " WHERE scene_number = @number LIMIT 1", "@number", SceneNumber ?? string.Empty);
+            + " WHERE scene_number = @number LIMIT 1", "@number", SceneNumber != null ? SceneNumber : string.Empty);
         if (Table.Rows.Count > 0)
         {
             Result[0] = ToText(Table.Rows[0]["scene_stylename"]);
@@ -425,7 +425,7 @@ public static class DataHelper
     public static DataTable SelectSceneBySceneNumber(string SceneNumber)
     {
         return ExecuteTable(OpenConnection, SceneColumns, "SELECT * FROM " + SceneTable + " WHERE scene_number = @number",
-            "@number", SceneNumber ?? string.Empty);
+            "@number", SceneNumber != null ? SceneNumber : string.Empty);
     }
 
     /// <summary>
@@ -433,7 +433,7 @@ public static class DataHelper
     /// </summary>
     public static DataTable SelectSceneBySceneId(string Id)
     {
-        return ExecuteTable(OpenConnection, SceneColumns, "SELECT * FROM " + SceneTable + " WHERE id = @id", "@id", Id ?? string.Empty);
+        return ExecuteTable(OpenConnection, SceneColumns, "SELECT * FROM " + SceneTable + " WHERE id = @id", "@id", Id != null ? Id : string.Empty);
     }
 
     /// <summary>
@@ -496,7 +496,7 @@ public static class DataHelper
         Sql.Append(" AND (IFNULL(scene_number, '') LIKE @text ESCAPE '\\' OR IFNULL(scene_text, '') LIKE @text ESCAPE '\\'"
             + " OR IFNULL(scene_type, '') LIKE @text ESCAPE '\\' OR IFNULL(scene_stylename, '') LIKE @text ESCAPE '\\')");
         Parameters.Add("@text");
-        Parameters.Add("%" + EscapeLike((Text ?? string.Empty).Trim()) + "%");
+        Parameters.Add("%" + EscapeLike((Text != null ? Text : string.Empty).Trim()) + "%");
         Sql.Append(SortOrder(Sort));
         return ExecuteTable(OpenConnection, SceneColumns, Sql.ToString(), Parameters.ToArray());
     }
@@ -529,7 +529,7 @@ public static class DataHelper
     /// </summary>
     private static string SortOrder(string Sort)
     {
-        string Key = (Sort ?? string.Empty).ToLowerInvariant();
+        string Key = (Sort != null ? Sort : string.Empty).ToLowerInvariant();
         string ByTime = "CAST(scene_time AS REAL) DESC, scene_time DESC, CAST(id AS INTEGER) DESC";
         if (Key.Contains("hot") || Key.Contains("click") || Key.Contains("popular") || Key.Contains("use")
             || Key.Contains("热") || Key.Contains("人气"))

@@ -72,7 +72,7 @@ public class FileDownloaded : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(ListResult.error) || ListResult.text.StartsWith("-1"))
             {
-                throw new System.Exception(ListResult.error ?? ListResult.text);
+                throw new System.Exception(ListResult.error != null ? ListResult.error : ListResult.text);
             }
             ServerList.LoadXml(ListResult.text);
         }

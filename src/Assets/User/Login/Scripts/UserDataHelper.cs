@@ -11,25 +11,25 @@ public static class UserDataHelper
     #region 登录用户信息
 
     //登录账号
-    public static string User_Name { get; set; } = string.Empty;
+    public static string User_Name = string.Empty;
     //部门ID(品牌)
-    public static string Brand { get; set; } = string.Empty;
+    public static string Brand = string.Empty;
     //部门名称
-    public static string Brand_Name { get; set; } = string.Empty;
+    public static string Brand_Name = string.Empty;
     //权限, 按位置的0/1标记: [0]方案 [1]自定义产品 [2]DIY模型 [3]保存VR [4..5]离线登录次数
-    public static string Permissions { get; set; } = string.Empty;
+    public static string Permissions = string.Empty;
     //角色, 5免费用户
-    public static string Role { get; set; } = string.Empty;
+    public static string Role = string.Empty;
     //登录方式, 1联网 0离线
-    public static string Loginway { get; set; } = string.Empty;
+    public static string Loginway = string.Empty;
     //真实姓名
-    public static string PeopleName { get; set; } = string.Empty;
+    public static string PeopleName = string.Empty;
     //联系电话
-    public static string PhoneNumber { get; set; } = string.Empty;
+    public static string PhoneNumber = string.Empty;
     //性别
-    public static string Sex { get; set; } = string.Empty;
+    public static string Sex = string.Empty;
     //过期时间
-    public static DateTime ExpirationTime { get; set; }
+    public static DateTime ExpirationTime;
 
     #endregion
 
@@ -111,7 +111,7 @@ public static class UserDataHelper
         {
             DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + PlanTable + " WHERE plan_name = @name;"
                 + "INSERT INTO " + PlanTable + " (plan_name, scene_number, plan_time) VALUES (@name, @number, @time)",
-                "@name", PlanName ?? string.Empty, "@number", SceneNumber, "@time", PlanTime);
+                "@name", PlanName != null ? PlanName : string.Empty, "@number", SceneNumber, "@time", PlanTime);
             return true;
         }
         catch (Exception e)
@@ -128,7 +128,7 @@ public static class UserDataHelper
     {
         try
         {
-            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + PlanTable + " WHERE plan_name = @name", "@name", PlanName ?? string.Empty);
+            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + PlanTable + " WHERE plan_name = @name", "@name", PlanName != null ? PlanName : string.Empty);
             return true;
         }
         catch (Exception e)
@@ -163,7 +163,7 @@ public static class UserDataHelper
             using (SqliteCommand Command = Connection.CreateCommand())
             {
                 Command.CommandText = "SELECT COUNT(*) FROM " + ModeTable + " WHERE mode_type = @type";
-                Command.Parameters.Add(new SqliteParameter("@type", Type ?? string.Empty));
+                Command.Parameters.Add(new SqliteParameter("@type", Type != null ? Type : string.Empty));
                 return Convert.ToInt32(Command.ExecuteScalar());
             }
         }
@@ -180,7 +180,7 @@ public static class UserDataHelper
     public static DataTable SelectModeByType(string Type)
     {
         return DataHelper.ExecuteTable(OpenConnection, new string[] { "mode_name", "mode_type" },
-            "SELECT mode_name, mode_type FROM " + ModeTable + " WHERE mode_type = @type ORDER BY rowid", "@type", Type ?? string.Empty);
+            "SELECT mode_name, mode_type FROM " + ModeTable + " WHERE mode_type = @type ORDER BY rowid", "@type", Type != null ? Type : string.Empty);
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ public static class UserDataHelper
         try
         {
             return DataHelper.ExecuteNonQuery(OpenConnection, "INSERT OR IGNORE INTO " + ModeTable + " (mode_name, mode_type) VALUES (@name, @type)",
-                "@name", ModeName ?? string.Empty, "@type", ModeType) > 0;
+                "@name", ModeName != null ? ModeName : string.Empty, "@type", ModeType) > 0;
         }
         catch (Exception e)
         {
@@ -207,7 +207,7 @@ public static class UserDataHelper
     {
         try
         {
-            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + ModeTable + " WHERE mode_name = @name", "@name", ModeName ?? string.Empty);
+            DataHelper.ExecuteNonQuery(OpenConnection, "DELETE FROM " + ModeTable + " WHERE mode_name = @name", "@name", ModeName != null ? ModeName : string.Empty);
             return true;
         }
         catch (Exception e)
@@ -228,7 +228,7 @@ public static class UserDataHelper
             using (SqliteCommand Command = Connection.CreateCommand())
             {
                 Command.CommandText = "SELECT COUNT(*) FROM " + ModeTable + " WHERE mode_name = @name";
-                Command.Parameters.Add(new SqliteParameter("@name", ModeName ?? string.Empty));
+                Command.Parameters.Add(new SqliteParameter("@name", ModeName != null ? ModeName : string.Empty));
                 return Convert.ToInt32(Command.ExecuteScalar()) > 0;
             }
         }
