@@ -28,7 +28,7 @@ public static class Program
         Console.OutputEncoding = Encoding.UTF8;
         Start(server, data);
         string line;
-        while (!Application.isQuitting && (line = Console.ReadLine()) != null)
+        while (!StandIn.Quitting && (line = Console.ReadLine()) != null)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;

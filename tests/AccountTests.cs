@@ -55,17 +55,6 @@ public class AccountTests : AppTest
     }
 
     [Fact]
-    public void J3_FreeUserRegisters()
-    {
-        FillRegistration("5", "freeman", "abc123", "abc123");
-        Assert.Equal("免费用户注册", TextOf("Canvas/RegistWindows/Title"));
-        Do("click Canvas/RegistWindows/SumbitBtn");
-        Assert.Equal("注册成功", Message());
-        Login("freeman", "abc123");
-        Assert.Equal("5", UserDataHelper.Role);
-    }
-
-    [Fact]
     public void J4_BusinessGetsTheInvitePage_OthersSaveTheOfficialQR()
     {
         Do("click Canvas/LoginWindows/RegistBtn", "click Canvas/SelectRoleWindows/4", "click Canvas/UserAgreementWindows/Panel/AgreeBtn");

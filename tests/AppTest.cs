@@ -60,7 +60,7 @@ public abstract class AppTest : IDisposable
 
     protected void StartServer() { server = Server.StubServer.Start(new Uri(ServerUrl).Port, ServerData); }
     protected void StopServer() { server?.Dispose(); server = null; }
-    public void Dispose() { StopServer(); }
+    public virtual void Dispose() { StopServer(); }
 
     /// <summary>One line of the start's input, then frames until nothing is pending.</summary>
     protected void Do(params string[] lines)

@@ -21,7 +21,7 @@ public class DeviceTests : AppTest
         Environment.SetEnvironmentVariable("CAMERA_IMAGE", file);
     }
 
-    public new void Dispose()
+    public override void Dispose()
     {
         Environment.SetEnvironmentVariable("CAMERA_IMAGE", null);
         Environment.SetEnvironmentVariable("PRINTERS", null);

@@ -71,12 +71,16 @@ public class ManagementTests : AppTest
     }
 
     [Fact]
-    public void J53_CalculatorCountsTheTiles()
+    public void J53_CalculatorCountsWholeTiles_WrongSizeIsRefused()
     {
         Login("trial", "123456");
-        Do("click Canvas/JSQBtn", "type JSQCanvas/Box/RoomLength 4", "type JSQCanvas/Box/RoomWidth 3", "type JSQCanvas/Box/TileLength 800",
-           "type JSQCanvas/Box/TileWidth 800", "click JSQCanvas/Box/CalculateBtn");
-        Assert.Equal("需要瓷砖：20块", TextOf("JSQCanvas/Box/Result"));
+        Do("click Canvas/JSQBtn", "type JSQCanvas/Box/RoomLength 3.3", "type JSQCanvas/Box/RoomWidth 3",
+           "type JSQCanvas/Box/TileLength 600", "type JSQCanvas/Box/TileWidth 600", "click JSQCanvas/Box/CalculateBtn");
+        Assert.Equal("需要瓷砖：30块", TextOf("JSQCanvas/Box/Result"));
+        Do("type JSQCanvas/Box/TileWidth 0", "click JSQCanvas/Box/CalculateBtn");
+        Assert.Equal("请输入正确的尺寸", TextOf("JSQCanvas/Box/Result"));
+        Do("click JSQCanvas/Box/CloseBtn");
+        Assert.False(Shown("JSQCanvas"));
     }
 
     [Fact]

@@ -208,17 +208,4 @@ public class SceneLibraryTests : AppTest
         Assert.Equal("3,1,17,16,15,14,13,12", Cards());
         Assert.DoesNotContain("id=\"10\"", File.ReadAllText(Path.Combine(user, "SceneCollection.xml")));
     }
-
-    [Fact]
-    public void CalculatorCountsWholeTiles()
-    {
-        Login("trial", "123456");
-        Do("click Canvas/JSQBtn", "type JSQCanvas/Box/RoomLength 3.3", "type JSQCanvas/Box/RoomWidth 3",
-           "type JSQCanvas/Box/TileLength 600", "type JSQCanvas/Box/TileWidth 600", "click JSQCanvas/Box/CalculateBtn");
-        Assert.Equal("需要瓷砖：30块", TextOf("JSQCanvas/Box/Result"));
-        Do("type JSQCanvas/Box/TileWidth 0", "click JSQCanvas/Box/CalculateBtn");
-        Assert.Equal("请输入正确的尺寸", TextOf("JSQCanvas/Box/Result"));
-        Do("click JSQCanvas/Box/CloseBtn");
-        Assert.False(Shown("JSQCanvas"));
-    }
 }

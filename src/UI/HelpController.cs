@@ -33,14 +33,10 @@ public class HelpController : MonoBehaviour
         {
             foreach (string f in Directory.GetFiles(dir))
             {
-                if (!f.EndsWith(".png") && !f.EndsWith(".jpg"))
-                    continue;
-                // 按文件名排序
-                int i = pages.Count;
-                while (i > 0 && string.Compare(pages[i - 1], f) > 0)
-                    i--;
-                pages.Insert(i, f);
+                if (f.EndsWith(".png") || f.EndsWith(".jpg"))
+                    pages.Add(f);
             }
+            pages.Sort(); // 按文件名排序
         }
         if (pages.Count == 0)
         {

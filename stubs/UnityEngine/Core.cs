@@ -427,6 +427,8 @@ namespace UnityEngine
         }
         /// <summary>The UI object the start's input presses, while it does (EventSystem.IsPointerOverGameObject, RaycastAll).</summary>
         public static GameObject PointerUI;
+        /// <summary>Set once Application.Quit was called: the start ends its loop.</summary>
+        public static bool Quitting;
     }
 
     internal static class Engine

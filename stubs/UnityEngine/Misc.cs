@@ -34,9 +34,7 @@ namespace UnityEngine
         public static string version { get { return "1.0"; } }
         public static int targetFrameRate { get; set; }
         public static bool runInBackground { get; set; }
-        /// <summary>Set once Quit was called: the start ends its loop.</summary>
-        public static bool isQuitting { get; private set; }
-        public static void Quit() { isQuitting = true; Console.WriteLine("[Application.Quit]"); }
+        public static void Quit() { StandIn.Quitting = true; Console.WriteLine("[Application.Quit]"); }
         /// <summary>No browser here: the address is printed.</summary>
         public static void OpenURL(string url) { Console.WriteLine("[OpenURL] " + url); }
     }
