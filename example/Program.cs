@@ -1,8 +1,9 @@
 // The start: plays the Unity player's part. It points the outside hosts that the code names at the given server,
 // opens the first scene (Login) and runs frames, reading the user's input from standard input, one line each:
-//   type PATH TEXT | click PATH [TIMES] | toggle PATH on|off | pointer PATH | drag PATH DX DY | wait SECONDS | show | quit
-// click and drag on a 3D object (one without a RectTransform) put it under the pointer and press the mouse on it;
-// click PATH 2 is a double tap.
+//   type PATH TEXT | click PATH [TIMES] | hold PATH SECONDS | toggle PATH on|off | pointer PATH [PATH...] | drag PATH DX DY | wait SECONDS | show | quit
+// pointer: the 3D objects under the pointer, the front one first (a raycast that leaves out the front one hits the next).
+// click and drag on a 3D object (one without a RectTransform) put it under the pointer (in front of those behind it, if it
+// already is the front one) and press the mouse on it; click PATH 2 is a double tap. Exceptions are printed on stderr.
 using System;
 using System.IO;
 using System.Linq;
@@ -46,6 +47,7 @@ public static class Program
         var address = new Uri(server).Authority;
         Environment.SetEnvironmentVariable("UNITY_DATA", Path.GetFullPath(data));
         Environment.SetEnvironmentVariable("UNITY_HOSTS", string.Join(" ", Hosts.Select(h => h + "=" + address)));
+        StandIn.Failed = Failed;
         SceneManager.LoadScene("Login");
         StandIn.Settle();
     }
@@ -69,7 +71,10 @@ public static class Program
                 if (toggle.isOn != (parts[2] == "on")) Click(toggle.gameObject);
                 break;
             case "hold": Click(Find(parts[1]), 1, float.Parse(parts[2])); break;
-            case "pointer": StandIn.Pointed = Find(parts[1]); break;
+            case "pointer":
+                StandIn.Pointed.Clear();
+                StandIn.Pointed.AddRange(line.Split(' ').Skip(1).Where(p => p.Length > 0).Select(Find));
+                break;
             case "drag":
                 var xy = parts[2].Split(' ').Select(float.Parse).ToArray();
                 Drag(Find(parts[1]), new Vector2(xy[0], xy[1]));
@@ -104,7 +109,7 @@ public static class Program
     static void Click(GameObject go, int times = 1, float hold = 0)
     {
         // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it (times taps)
-        if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(Vector2.zero, times); return; }
+        if (!(go.transform is RectTransform)) { Point(go); StandIn.Press(Vector2.zero, times); return; }
         for (int i = 1; i < times; i++) Click(go);
         var e = new PointerEventData(EventSystem.current) { position = Vector2.zero, button = PointerEventData.InputButton.Left, clickCount = 1, eligibleForClick = true, pointerPress = go };
         StandIn.PointerUI = go;
@@ -115,20 +120,51 @@ public static class Program
         StandIn.PointerUI = null;
     }
 
-    static void Drag(GameObject go, Vector2 delta)
+    /// <summary>A 3D object goes under the pointer; those behind it stay if it already is the front one.</summary>
+    static void Point(GameObject go)
     {
-        if (!(go.transform is RectTransform)) { StandIn.Pointed = go; StandIn.Press(delta); return; }
-        var e = new PointerEventData(EventSystem.current) { pointerDrag = go, dragging = true };
-        ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.beginDragHandler);
-        e.delta = delta; e.position = delta;
-        ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.dragHandler);
-        ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.endDragHandler);
+        if (StandIn.Pointed.Count > 0 && StandIn.Pointed[0] == go) return;
+        StandIn.Pointed.Clear();
+        StandIn.Pointed.Add(go);
     }
 
-    /// <summary>Prints the screen: every active UI object with its text, input, toggle or image.</summary>
+    /// <summary>As Unity does: the button goes down on the object, the drag begins with the first movement, frames run with the
+    /// button held while the pointer moves (a drag event each), then the button comes up and the drag ends.</summary>
+    static void Drag(GameObject go, Vector2 delta)
+    {
+        if (!(go.transform is RectTransform)) { Point(go); StandIn.Press(delta); return; }
+        StandIn.PointerUI = go;
+        int up = StandIn.Press(delta);
+        StandIn.Step();
+        var e = new PointerEventData(EventSystem.current) { pointerDrag = go, button = PointerEventData.InputButton.Left, position = Input.mousePosition };
+        e.pressPosition = e.position;
+        for (int i = 2; i < up; i++)
+        {
+            StandIn.Step();
+            Vector2 p = Input.mousePosition;
+            e.delta = p - e.position;
+            e.position = p;
+            if (!e.dragging) { e.dragging = true; ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.beginDragHandler); }
+            ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.dragHandler);
+        }
+        if (e.dragging) ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.endDragHandler);
+        StandIn.PointerUI = null;
+    }
+
+    /// <summary>An exception that the app's code threw: its type, message and first frames, whether or not the app's logger is on.</summary>
+    static void Failed(Exception e)
+    {
+        var frames = (e.StackTrace ?? "").Split('\n').Take(4).Select(f => f.TrimEnd());
+        Console.Error.WriteLine("! " + e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", frames));
+    }
+
+    /// <summary>Prints the screen: the main camera, every active UI object with its text, input, toggle or image, and every
+    /// active 3D object with a renderer with its material's texture, tiling and offset.</summary>
     public static void Show()
     {
         Console.WriteLine("== scene " + SceneManager.GetActiveScene().name);
+        var camera = Camera.main;
+        if (camera != null) Console.WriteLine("camera position=" + Xyz(camera.transform.position) + " rotation=" + Xyz(camera.transform.eulerAngles));
         foreach (var root in SceneRoots())
             if (root.activeInHierarchy) Show(root.transform, root.name);
     }
@@ -151,8 +187,19 @@ public static class Program
         var image = go.GetComponent<Image>();
         if (image != null && image.sprite != null) state.Append(" image=" + image.sprite.rect.width + "x" + image.sprite.rect.height);
         if (image != null && image.type == Image.Type.Filled) state.Append(" fill=" + image.fillAmount.ToString("0.00"));
+        var renderer = go.GetComponent<Renderer>();
+        if (renderer != null)
+        {
+            var m = renderer.sharedMaterials.FirstOrDefault();
+            state.Append(" texture=" + (m != null && m.mainTexture != null ? "\"" + m.mainTexture.name + "\"" : "none"));
+            if (m != null) state.Append(" tiling=" + Xy(m.mainTextureScale) + " offset=" + Xy(m.mainTextureOffset));
+            if (!renderer.enabled) state.Append(" (hidden)");
+        }
         if (state.Length > 0) Console.WriteLine(path + state);
         foreach (Transform c in t)
             if (c.gameObject.activeSelf) Show(c, path + "/" + c.name);
     }
+
+    static string Xy(Vector2 v) { return "(" + v.x.ToString("0.###") + "," + v.y.ToString("0.###") + ")"; }
+    static string Xyz(Vector3 v) { return "(" + v.x.ToString("0.###") + "," + v.y.ToString("0.###") + "," + v.z.ToString("0.###") + ")"; }
 }

@@ -105,6 +105,9 @@ public class RoomTests : AppTest
         Do("click JXKT110_720/yaoxian01");
         Assert.Equal("当前产品不可用于所选位置", TextOf("NoticeBoxCanvas/Message"));
         Assert.Equal("DefaultRoom", Mat("JXKT110_720/yaoxian01").mainTexture.name);
+        // 从产品栏拖到墙上
+        Do("pointer JXKT110_720/wall02", "drag " + Products + "/1002 -200 0");
+        Assert.Equal("常规铺贴@cg01@1002", Mat("JXKT110_720/wall02").mainTexture.name);
     }
 
     [Fact]
@@ -153,6 +156,10 @@ public class RoomTests : AppTest
         }
         Do("click " + C + "/MoveButton", "drag JXKT110_720/wall01 50 20");
         Assert.NotEqual(Vector2.zero, Mat("JXKT110_720/wall01").mainTextureOffset);
+        // 地面: 砖跟着鼠标下的地面点移动
+        Do("drag JXKT110_720/floor 50 0");
+        Assert.NotEqual(0f, Mat("JXKT110_720/floor").mainTextureOffset.x);
+        Assert.Equal(0f, Mat("JXKT110_720/floor").mainTextureOffset.y, 3);
         Assert.False(Find(C + "/RotateButton").GetComponent<Toggle>().isOn);
     }
 
@@ -179,7 +186,7 @@ public class RoomTests : AppTest
     {
         OpenRoom();
         Do("click " + Tools + "RejectButton", "drag " + C + "/RejectWindows/FloorReflection -40 0");
-        Assert.Equal(0f, Mat("JXKT110_720/FloorReflection").color.a);
+        Assert.Equal(0f, Mat("JXKT110_720/FloorReflection").color.a, 3);
         Do("click " + C + "/RejectWindows/CanelBtn");
         Assert.Equal(0.5f, Mat("JXKT110_720/FloorReflection").color.a);
         Do("click " + Tools + "RejectButton", "click " + C + "/RejectWindows/Shadow", "click " + C + "/RejectWindows/ApplyBtn");

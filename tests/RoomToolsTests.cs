@@ -24,6 +24,10 @@ public class RoomToolsTests : AppTest
     public void J19_CreativeBlockRotatesResizesAndIsDeleted()
     {
         var block = PlaceBlock();
+        // 移动: 砖块在它后面的墙上跟着鼠标走
+        Do("click " + C + "/MoveButton", "pointer PSB001/Product0/Zhuan PSB001/wall01", "drag PSB001/Product0/Zhuan 100 0", "click " + C + "/MoveButton");
+        Assert.True(block.transform.position.x > 0.3f);
+        Assert.Equal(3f, block.transform.position.z, 3);
         Do("click " + C + "/RotateButton", "click PSB001/Product0/Zhuan");
         Assert.Equal(45, block.Angle);
         Do("click " + C + "/RotateButton", "click PSB001/Product0/Zhuan 2", "type " + Set + "WidthInputField 1.6");

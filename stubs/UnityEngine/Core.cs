@@ -409,13 +409,20 @@ namespace UnityEngine
         public static bool Busy { get { return Engine.Busy(); } }
         /// <summary>Plug-in stand-ins (tweens) add their own pending work here.</summary>
         public static readonly List<Func<bool>> PendingWork = new List<Func<bool>>();
-        /// <summary>The 3D object under the pointer (what Physics.Raycast hits), set by the start's input.</summary>
-        public static GameObject Pointed;
-        /// <summary>The start's press on the 3D view: the mouse button goes down at the next frame, the pointer moves by
-        /// delta over the frames after it (a drag; zero for a click), then the button comes up; taps presses one after another.</summary>
-        public static void Press(Vector2 delta, int taps = 1)
+        /// <summary>The 3D objects under the pointer, the front one first (what Physics.Raycast hits), set by the start's input.</summary>
+        public static readonly List<GameObject> Pointed = new List<GameObject>();
+        /// <summary>The start's press: the pointer goes onto the front object under it, the mouse button goes down at the next
+        /// frame, the pointer moves by delta over the frames after it (a drag; zero for a click), then the button comes up;
+        /// taps presses one after another. Returns the frames from now until the last button comes up.</summary>
+        public static int Press(Vector2 delta, int taps = 1)
         {
             const int moves = 5;
+            var camera = Camera.main;
+            if (Pointed.Count > 0 && Pointed[0] != null && camera != null)
+            {
+                var s = camera.WorldToScreenPoint(Pointed[0].transform.position);
+                if (s.z > 0) Input.mouse = new Vector3(s.x, s.y, 0);
+            }
             int down = Time.frameCount + 1;
             for (int i = 0; i < taps; i++)
             {
@@ -424,9 +431,12 @@ namespace UnityEngine
                 down = up + 1;
             }
             Input.moveBy = delta / moves;
+            return down - 1 - Time.frameCount;
         }
         /// <summary>The UI object the start's input presses, while it does (EventSystem.IsPointerOverGameObject, RaycastAll).</summary>
         public static GameObject PointerUI;
+        /// <summary>Gets every exception that a handler, a frame method or a coroutine throws (Debug.LogException), logger on or off.</summary>
+        public static Action<Exception> Failed;
         /// <summary>Set once Application.Quit was called: the start ends its loop.</summary>
         public static bool Quitting;
     }
@@ -825,7 +835,7 @@ namespace UnityEngine
         public static void LogWarning(object m, Object context) { Write("Warning: ", m); }
         public static void LogError(object m) { Write("Error: ", m); }
         public static void LogError(object m, Object context) { Write("Error: ", m); }
-        public static void LogException(Exception e) { Write("Exception: ", e); }
+        public static void LogException(Exception e) { if (StandIn.Failed != null) StandIn.Failed(e); Write("Exception: ", e); }
         public static void LogFormat(string f, params object[] a) { Write("", string.Format(f, a)); }
         public static void LogErrorFormat(string f, params object[] a) { Write("Error: ", string.Format(f, a)); }
         public static void DrawLine(Vector3 a, Vector3 b) { }

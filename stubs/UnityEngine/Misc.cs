@@ -185,17 +185,28 @@ namespace UnityEngine
     }
     public static class Physics
     {
-        /// <summary>Hits the object under the pointer (the start's input), if it has a collider and is in the mask.</summary>
+        /// <summary>Hits the front object under the pointer (the start's input) that has a collider and is in the mask, where the
+        /// ray meets its surface (the object's own XZ plane, like a Plane mesh); edge on, or behind the ray, at the object's position.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = -1)
         {
             hit = default(RaycastHit);
-            var go = StandIn.Pointed;
-            if (go == null || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) return false;
-            var c = go.GetComponent<Collider>();
-            if (c == null || !c.enabled) return false;
-            var p = go.transform.position;
-            hit = new RaycastHit { collider = c, point = p, normal = -ray.direction, distance = Vector3.Distance(ray.origin, p) };
-            return hit.distance <= maxDistance;
+            foreach (var go in StandIn.Pointed)
+            {
+                if (go == null || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+                var c = go.GetComponent<Collider>();
+                if (c == null || !c.enabled) continue;
+                Vector3 p = go.transform.position, n = go.transform.up;
+                float d = Vector3.Dot(n, ray.direction);
+                if (d > 0) { n = -n; d = -d; }
+                if (d < -1e-6f)
+                {
+                    float t = Vector3.Dot(p - ray.origin, n) / d;
+                    if (t > 0) p = ray.GetPoint(t);
+                }
+                hit = new RaycastHit { collider = c, point = p, normal = n, distance = Vector3.Distance(ray.origin, p) };
+                return hit.distance <= maxDistance;
+            }
+            return false;
         }
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
         public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity) { RaycastHit h; return Raycast(ray, out h, maxDistance); }
