@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -27,6 +28,12 @@ public class SceneLibraryTests : AppTest
     {
         var file = Path.Combine(ServerData, "files/1001/xml/scene.xml");
         File.WriteAllText(file, change(File.ReadAllText(file)));
+    }
+
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("NETWORK", null);
+        base.Dispose();
     }
 
     [Fact]
@@ -159,6 +166,20 @@ public class SceneLibraryTests : AppTest
         Assert.True(File.Exists(Path.Combine(AppData, "Files/scene/JXKT110_720.unity3d")));
         Assert.DoesNotContain("id=", File.ReadAllText(Path.Combine(AppData, "Files/DownList.xml")));
         Assert.Equal("已下载", TextOf(List + "/1/State"));
+
+        // 移动数据: 先问是否下载, 取消就只排队, 确定才下载
+        Environment.SetEnvironmentVariable("NETWORK", "mobile");
+        Do("click " + List + "/3");
+        Assert.Equal("您当前使用的是移动数据连接，需要耗费流量，是否要开启下载？", TextOf("MessageBoxCanvas/Box/Message"));
+        Do("click MessageBoxCanvas/Box/CanelBtn", "click Canvas/DownListBtn");
+        Assert.Equal("等待中", TextOf(List + "/3/State"));
+        Assert.Equal("等待中...", TextOf(Rows + "3/State"));
+        Do("click DownListCanvas(Clone)/UI/Window/Bottom/StartBtn");
+        Assert.Equal("您当前使用的是移动数据连接，需要耗费流量，是否要开启下载？", Message());
+        Assert.Equal("已下载", TextOf(List + "/3/State"));
+        Assert.False(Shown(Rows + "3"));
+        Do("click DownListCanvas(Clone)/UI/Window/Title/Close");
+        Environment.SetEnvironmentVariable("NETWORK", null);
 
         Do("click " + List + "/2", "click Canvas/DownListBtn");
         Assert.Equal("下载失败！", TextOf(Rows + "2/State"));

@@ -28,7 +28,19 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "Cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        /// <summary>The device's network: NETWORK ("wifi", "mobile" or "none"), read at each use, else wifi.</summary>
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                switch (Environment.GetEnvironmentVariable("NETWORK"))
+                {
+                    case "mobile": return NetworkReachability.ReachableViaCarrierDataNetwork;
+                    case "none": return NetworkReachability.NotReachable;
+                    default: return NetworkReachability.ReachableViaLocalAreaNetwork;
+                }
+            }
+        }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get { return "1.0"; } }
