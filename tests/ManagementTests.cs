@@ -55,10 +55,15 @@ public class ManagementTests : AppTest
         Manage("trial", "DIYMode");
         Assert.True(Shown(Content + "DIYMode"));
         Assert.True(Shown(Menu + "Order"));
+        Restart();
+        Login("limited", "123456");
+        Do("click MenuCanvas/Menu/Manage");
+        Assert.Equal("您的账号没有该功能权限，是否获取权限？", Message());
+        Assert.False(Shown(Content + "Plan"));
     }
 
     [Fact]
-    public void J52_AddedTemplateIsTheRoomsOnlyTemplate_TooFewToDelete()
+    public void J52_AddedTemplateIsTheRoomsOnlyTemplate_RemovedOnlyAboveTen()
     {
         Manage("trial", "DIYMode");
         Do("click " + Content + "DIYMode/Square/List/cg02/AddBtn", "click " + Content + "DIYMode/Bottom/IsSelect");
@@ -68,6 +73,19 @@ public class ManagementTests : AppTest
 
         Do("click MenuCanvas/Menu/PeiZhuan", "click Canvas/ScenePage/List/1", "click Canvas/ScenePage/List/1", "click " + C + "/Bottom/BottomList/Convention");
         Assert.Equal("cg02", string.Join(",", Find(C + "/BottomMiddle/ConventionPanel/ConventionList").transform.Cast<Transform>().Select(t => t.name)));
+
+        // 同一类型超过10个才可以删除
+        Do("click " + Tools + "BackBtn", "click MenuCanvas/Menu/Manage", "click " + Menu + "DIYMode", "click " + Content + "DIYMode/Bottom/All");
+        foreach (var n in new[] { "cg01", "cg03", "cg04", "cg05", "cg06", "cg07", "cg08", "cg09", "cg10", "cg11" })
+            Do("click " + Content + "DIYMode/Square/List/" + n + "/AddBtn");
+        Do("click " + Content + "DIYMode/Bottom/IsSelect", "click " + Content + "DIYMode/Square/List/cg02/DeleteBtn");
+        Assert.Equal("您确定要删除该模型吗", Message());
+        Assert.False(Shown(Content + "DIYMode/Square/List/cg02"));
+        Assert.Equal(10, UserDataHelper.GetModeSumByType("Convention"));
+        Do("click " + Content + "DIYMode/Square/List/cg03/DeleteBtn");
+        Assert.Equal("每个类型最少需要10个以上才可以删除", Message());
+        Do("click " + Content + "DIYMode/Bottom/All");
+        Assert.True(Shown(Content + "DIYMode/Square/List/cg02/AddBtn"));
     }
 
     [Fact]

@@ -114,7 +114,7 @@ public class RoomTests : AppTest
         Product("1001");
         Do("click " + C + "/Bottom/BottomList/Convention");
         const string List = C + "/BottomMiddle/ConventionPanel/ConventionList";
-        Assert.Equal("cg01,cg02,cg03", Names(List));
+        Assert.Equal("cg01,cg02,cg03,cg04,cg05,cg06,cg07,cg08,cg09,cg10,cg11", Names(List));
         Do("click " + List + "/cg02", "click JXKT110_720/floor");
         Assert.Equal("常规铺贴@cg02@1001", Mat("JXKT110_720/floor").mainTexture.name);
         Assert.Equal(new Vector2(0.625f, 0.625f), Mat("JXKT110_720/floor").mainTextureScale);

@@ -63,9 +63,8 @@ public class ShareTests : AppTest
         StandIn.Settle();
         Assert.Equal("在线", TextOf(Row + "StateText"));
 
-        File.WriteAllText(State("accounts.xml"), File.ReadAllText(State("accounts.xml")).Replace("permissions=\"111103\"", "permissions=\"111003\""));
         Restart();
-        Login("trial", "123456");
+        Login("limited", "123456");
         Do("click Canvas/ScenePage/List/3", "toggle " + Tools + "SaveVRButton on");
         Assert.Equal("您的账号没有该功能权限，是否获取权限？", Message());
     }
