@@ -85,14 +85,11 @@ public class RoomToolsTests : AppTest
     [Fact]
     public void J24_AlbumWithoutPermissionOffersTheUpgradeAndWithoutPhotoFails()
     {
-        string accounts = State("accounts.xml");
-        File.WriteAllText(accounts, File.ReadAllText(accounts).Replace("permissions=\"111103\"", "permissions=\"101103\""));
-        OpenRoom();
-        Do("click " + Tools + "PhotoBtn");
+        Login("limited", "123456");
+        Do("click Canvas/ScenePage/List/1", "click Canvas/ScenePage/List/1", "click " + Tools + "PhotoBtn");
         Assert.Equal("您的账号没有该功能权限，是否获取权限？", TextOf("MessageBoxCanvas/Box/Message"));
-        Assert.Contains("a=updatepermissions&username=trial", Printed(() => Do("click MessageBoxCanvas/Box/OkBtn")));
+        Assert.Contains("a=updatepermissions&username=limited", Printed(() => Do("click MessageBoxCanvas/Box/OkBtn")));
 
-        File.WriteAllText(accounts, File.ReadAllText(accounts).Replace("permissions=\"101103\"", "permissions=\"111103\""));
         Restart();
         Login("trial", "123456");
         Do("click Canvas/ScenePage/List/1", "click " + Tools + "PhotoBtn");
