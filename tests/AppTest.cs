@@ -124,5 +124,12 @@ public abstract class AppTest : IDisposable
 
     protected void Product(string id) { Do("click " + Products + "/" + id); }
 
+    /// <summary>In a room: the medallion window of a new medallion from this template.</summary>
+    protected void NewMedallion(string template)
+    {
+        const string Panel = C + "/BottomMiddle/PinhuaPanel/";
+        Do("click " + C + "/Bottom/BottomList/Pinhua", "click " + Panel + "PinhuaButtonPanel/CreatBtn", "click " + Panel + "PinhuaCreatPanel/PinhuaUIList/" + template);
+    }
+
     protected static Material Mat(string path) { return Find(path).GetComponent<MeshRenderer>().material; }
 }

@@ -21,7 +21,7 @@ public class MedallionTests : AppTest
     void Make(string template)
     {
         OpenRoom();
-        Do("click " + C + "/Bottom/BottomList/Pinhua", "click " + Panel + "PinhuaButtonPanel/CreatBtn", "click " + Panel + "PinhuaCreatPanel/PinhuaUIList/" + template);
+        NewMedallion(template);
     }
 
     /// <summary>ph01 with tile 1002 in the middle, 0.2 m borders, turned once, placed on the floor.</summary>

@@ -18,9 +18,8 @@ public class ShareTests : AppTest
         Do("toggle " + C + "/QuanjingBtn off", "click OSKT130_720/floor");
         if (medallion)
         {
-            const string Pinhua = C + "/BottomMiddle/PinhuaPanel/";
-            Do("click " + C + "/Bottom/BottomList/Pinhua", "click " + Pinhua + "PinhuaButtonPanel/CreatBtn", "click " + Pinhua + "PinhuaCreatPanel/PinhuaUIList/ph02",
-               "click " + C + "/PinhuaWindows/DefaultPanel/TextureList/Huapian");
+            NewMedallion("ph02");
+            Do("click " + C + "/PinhuaWindows/DefaultPanel/TextureList/Huapian");
             Product("1001");
             Do("click " + C + "/PinhuaWindows/ApplyBtn", "click OSKT130_720/floor");
         }
@@ -78,9 +77,10 @@ public class ShareTests : AppTest
         StandIn.Settle();
         Assert.Equal("已推送给张三", Message());
         var pushed = Directory.GetDirectories(Path.Combine(ServerData, "vrpush", "1")).Single();
-        Assert.Contains("<version content='4.0'/>", File.ReadAllText(Path.Combine(pushed, "paving.xml")));
-        Assert.Contains("type='pinhua' ", File.ReadAllText(Path.Combine(pushed, "paving.xml")));
-        Assert.Contains(" huapian='HP.jpg'", File.ReadAllText(Path.Combine(pushed, "paving.xml")));
+        string paving = File.ReadAllText(Path.Combine(pushed, "paving.xml"));
+        Assert.Contains("<version content='4.0'/>", paving);
+        Assert.Contains("type='pinhua' ", paving);
+        Assert.Contains(" huapian='HP.jpg'", paving);
     }
 
     [Fact]
