@@ -33,16 +33,24 @@ public class DeviceTests : AppTest
     [Fact]
     public void J68_ScannedProductBecomesTheTile_FetchedWhenNotHeldLocally()
     {
+        string catalogue = Path.Combine(ServerData, "files", "1001", "xml", "products_content.xml");
+        void AddProduct(string cid, string protype) => File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("</note>",
+            "<xml cid=\"" + cid + "\" title=\"PZ" + cid + "\" size=\"800X800mm\" parentid=\"8\" ptitle=\"800x800\" protype=\"" + protype + "\" src=\"s1003.jpg\" puthumb=\"p1003.jpg\" bigthumb=\"b1003.jpg\" type=\"1\" /></note>"));
+        AddProduct("1021", "yaoxian");
         OpenRoom();
+        // 先铺了腰线, 扫到的是地砖
+        Product("1021");
+        Do("click JXKT110_720/yaoxian01");
         CameraSees(ProductPage("1002"));
         Do("click " + Tools + "QRScanBtn");
         Assert.Equal("产品加载完毕，您可以直接点击铺贴位置进行铺贴！", Message());
         Do("click JXKT110_720/floor");
         Assert.Equal("常规铺贴@cg01@1002", Mat("JXKT110_720/floor").mainTexture.name);
 
-        // 服务器的产品目录里新加的产品, 本机还没有
-        string catalogue = Path.Combine(ServerData, "files", "1001", "xml", "products_content.xml");
-        File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("</note>", "<xml cid=\"1009\" title=\"PZ8009\" size=\"800X800mm\" parentid=\"8\" ptitle=\"800x800\" protype=\"public\" src=\"s1003.jpg\" puthumb=\"p1003.jpg\" bigthumb=\"b1003.jpg\" type=\"1\" /></note>"));
+        // 服务器的产品目录里新加的产品, 本机还没有 (也在腰线之后)
+        AddProduct("1009", "public");
+        Product("1001");
+        Product("1021");
         CameraSees(ProductPage("1009"));
         Do("click " + Tools + "QRScanBtn");
         Assert.Contains("type=peizhuanbao", File.ReadAllText(Path.Combine(ServerData, "server.log")));

@@ -53,6 +53,7 @@ public class LoginTests : AppTest
         Assert.Equal("请输入账号", Message());
         Login("trial", "654321");
         Assert.Equal("密码错误", Message());
+        Assert.False(Shown("WaitingBoxCanvas"));
         Assert.Equal("Login", SceneManager.GetActiveScene().name);
     }
 

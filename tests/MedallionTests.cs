@@ -52,8 +52,13 @@ public class MedallionTests : AppTest
     public void J31_MonomerMedallionTakesItsDiameter()
     {
         Make("phdt01");
-        Do("type " + W + "MonomerPanel/Diameter 1500", "click " + W + "ApplyBtn", "click JXKT110_720/floor");
-        Assert.Equal(1.5f, Placed().Single().transform.localScale.x, 3);
+        Do("click " + W + "MonomerPanel/ButtonList/0");
+        Product("1001");
+        Do("type " + W + "MonomerPanel/Diameter 1200", "click " + W + "ApplyBtn", "click JXKT110_720/floor");
+        var placed = Placed().Single();
+        Assert.Equal(1.2f, placed.transform.localScale.x, 3);
+        // 800 mm 的砖铺在 1200 mm 的单体上: 1.5 块
+        Assert.Equal(1.5f, Mat(placed.name).mainTextureScale.x, 3);
     }
 
     [Fact]
@@ -128,13 +133,19 @@ public class MedallionTests : AppTest
         Do("click " + Series);
         Assert.Equal("您还未保存组合方案", Message());
 
-        File.Copy(Path.Combine(ServerData, "files", "1001", "uploadfile", "p1001.jpg"), GlobalClass.GetZDYHP_Path() + "/hp01@1002.jpg");
+        // 从产品选择窗口填入的组合
+        Do("click " + C + "/Bottom/BottomList/Combination", "click " + Cmb + "CombinationUIList/hp01", "click " + C + "/CombinationWindows/SelectBtn",
+           "click ProductViewerCanvas(Clone)/Windows/ProductPage/List/1001", "click ProductViewerCanvas(Clone)/Windows/ProductPage/List/1002",
+           "click ProductViewerCanvas(Clone)/Windows/AddBtn", "click " + C + "/CombinationWindows/SaveBtn");
+        // 选择窗口的产品放在 Hashtable 里, 先后不定
+        string saved = Path.GetFileName(Directory.GetFiles(GlobalClass.GetZDYHP_Path()).Single());
+        Assert.Contains(saved, new[] { "hp01@1001$1002.jpg", "hp01@1002$1001.jpg" });
         Do("click " + C + "/ProductPanel/Product/XiLie1/ScrollView/Viewport/XiLie1List/ZJBDX");
         Assert.Equal("您还未保存转角波导线方案", Message());
-        Do("click " + Series, "click " + Products + "/hp01@1002.jpg");
-        Assert.Equal("组合铺贴@hp01@1002", TextureController.UserTexture.SelectTextureName);
-        Do("click " + Products + "/hp01@1002.jpg/DeleteBtn");
-        Assert.False(File.Exists(GlobalClass.GetZDYHP_Path() + "/hp01@1002.jpg"));
-        Assert.False(Shown(Products + "/hp01@1002.jpg"));
+        Do("click " + Series, "click " + Products + "/" + saved);
+        Assert.Equal("组合铺贴@" + saved.Replace(".jpg", ""), TextureController.UserTexture.SelectTextureName);
+        Do("click " + Products + "/" + saved + "/DeleteBtn");
+        Assert.False(File.Exists(GlobalClass.GetZDYHP_Path() + "/" + saved));
+        Assert.False(Shown(Products + "/" + saved));
     }
 }

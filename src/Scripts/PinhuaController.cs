@@ -187,7 +187,7 @@ public class PinhuaController : MonoBehaviour
                     }
                     break;
                 case PinhuaType.monomer:
-                    UIPinhua.GetComponent<MeshRenderer>().materials[MonomerIndex].mainTexture = ImageTool.ZoomPinHuaTexture(TextureController.UserTexture.SelectTexture);
+                    UIPinhua.GetComponent<PinhuaMonomer>().ChangeTexture(MonomerIndex, TextureController.UserTexture.SelectTexture);
                     ButtonList.FindChild(MonomerIndex.ToString()).transform.FindChild("ProductImage").GetComponent<RawImage>().texture = UIPinhua.GetComponent<MeshRenderer>().materials[MonomerIndex].mainTexture;
                     if (TextureController.UserTexture.SelectTexture.width > TextureController.UserTexture.SelectTexture.height)
                     {

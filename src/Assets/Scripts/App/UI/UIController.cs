@@ -1088,6 +1088,7 @@ public class UIController : MonoBehaviour
                     if (node.Attributes["cid"].Value.Trim() == product_id.Trim())
                     {
                         ImagePath = "file://" + GlobalClass.EscapeURL(GlobalClass.GetProduct_Path() + "/" + node.Attributes["puthumb"].Value);
+                        LoadProduct.LoadProductObject.ProductType = node.Attributes["protype"].Value;
                         break;
                     }
                 }
@@ -1108,6 +1109,7 @@ public class UIController : MonoBehaviour
                                     int w = Result.texture.width;
                                     int h = Result.texture.height;
                                     TextureController.UserTexture.SelectTextureName = product_id;
+                                    LoadProduct.LoadProductObject.ProductType = "public";
                                     TextureController.UserTexture.SetSelectTexture(ImageTool.ApplyTextureByTexture(Result.textureNonReadable), w, h);
                                     if (TextureController.UserTexture.PavingType == PavingMethod.Irregular && TextureController.UserTexture.PM == ProductModel.Creat)
                                     {

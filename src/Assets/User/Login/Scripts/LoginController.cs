@@ -385,7 +385,7 @@ public class LoginController : MonoBehaviour
 
     void LoginCallBack(WWW WWWResult)
     {
-       
+        UguiWaitingBox.Close();
         if (string.IsNullOrEmpty(WWWResult.error))
         {
             LoginResults = WWWResult.text.Split('*');
