@@ -49,7 +49,6 @@ public class DeviceTests : AppTest
 
         // 服务器的产品目录里新加的产品, 本机还没有 (也在腰线之后)
         AddProduct("1009", "public");
-        Product("1001");
         Product("1021");
         CameraSees(ProductPage("1009"));
         Do("click " + Tools + "QRScanBtn");

@@ -100,6 +100,12 @@ public class MedallionTests : AppTest
         Do("click " + C + "/CombinationWindows/SaveBtn", "click JXKT110_720/floor");
         Assert.True(File.Exists(GlobalClass.GetZDYHP_Path() + "/hp01@1002.jpg"));
         Assert.Equal("组合铺贴@hp01@1002", Mat("JXKT110_720/floor").mainTexture.name);
+
+        // 同一模板再做一个: 已经打开的 hp01 再点一次也打开组合窗口
+        Do("click " + C + "/Bottom/BottomList/Combination", "click " + Cmb + "CombinationUIList/hp01", "click " + C + "/CombinationWindows/ButtonList/1");
+        Product("1001");
+        Do("click " + C + "/CombinationWindows/SaveBtn");
+        Assert.True(File.Exists(GlobalClass.GetZDYHP_Path() + "/hp01@1001.jpg"));
     }
 
     [Fact]

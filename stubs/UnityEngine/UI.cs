@@ -160,7 +160,7 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return;
             // 组里最后一个打开的开关不能自己关掉
-            if (isOnValue && groupValue != null && !groupValue.allowSwitchOff) return;
+            if (isOnValue && groupValue != null && !groupValue.allowSwitchOff) { onValueChanged.Invoke(true); return; }
             isOn = !isOn;
         }
     }
