@@ -60,7 +60,7 @@ public static class Program
         {
             case "type":
                 var dropdown = Find(parts[1]).GetComponent<Dropdown>();
-                if (dropdown != null) { dropdown.value = dropdown.options.FindIndex(o => o.text == parts[2]); break; } // 下拉框: 选这一项
+                if (dropdown != null) { int at = dropdown.options.FindIndex(o => o.text == parts[2]); if (at < 0) throw new Exception("no option " + parts[2]); dropdown.value = at; break; } // 下拉框: 选这一项
                 var field = Find(parts[1]).GetComponent<InputField>();
                 field.text = parts.Length > 2 ? parts[2] : "";
                 field.onEndEdit.Invoke(field.text);
@@ -108,8 +108,8 @@ public static class Program
 
     static void Click(GameObject go, int times = 1, float hold = 0)
     {
-        // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it (times taps)
-        if (!(go.transform is RectTransform)) { Point(go); StandIn.Press(Vector2.zero, times); return; }
+        // a 3D object (no RectTransform): it is under the pointer and the mouse button is pressed on it (times taps, each held hold seconds)
+        if (!(go.transform is RectTransform)) { Point(go); StandIn.Press(Vector2.zero, times, Mathf.CeilToInt(hold / StandIn.FrameTime)); return; }
         for (int i = 1; i < times; i++) Click(go);
         var e = new PointerEventData(EventSystem.current) { position = Vector2.zero, button = PointerEventData.InputButton.Left, clickCount = 1, eligibleForClick = true, pointerPress = go };
         StandIn.PointerUI = go;

@@ -118,7 +118,12 @@ public class RoomToolsTests : AppTest
         Do("click " + C + "/ProductButtonPanel/Style");
         Assert.True(Find(Strip + "1").GetComponent<Toggle>().isOn);
         Assert.Equal(0.5f, Find(Strip + "2").GetComponent<ImageItem>().ImageBase.color.a);
+        StopServer();
         Do("click " + Strip + "2");
+        Assert.Equal("文件下载失败", Message());
+        StartServer();
+        // 下载失败后点回本场景的产品, 就能再选一次
+        Do("click " + Strip + "1", "click " + Strip + "2");
         Assert.Equal("PSB002", SceneManager.GetActiveScene().name);
         Do("click " + C + "/ProductButtonPanel/Style");
         Assert.True(Find(Strip + "2").GetComponent<Toggle>().isOn);

@@ -187,6 +187,9 @@ public class SceneLibraryTests : AppTest
         Assert.False(Shown("DownListCanvas(Clone)/UI/Window/Bottom/StopBtn"));
         Do("click DownListCanvas(Clone)/UI/Window/Title/Close");
         Assert.False(Shown("DownListCanvas(Clone)"));
+        // 失败的留在队尾, 之后加的照样下载
+        Do("click " + List + "/5");
+        Assert.Equal("已下载", TextOf(List + "/5/State"));
     }
 
     [Fact]

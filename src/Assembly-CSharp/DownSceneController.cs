@@ -143,11 +143,11 @@ public class DownSceneController : MonoBehaviour
                     }
                     else if (File.Exists(path))
                     {
-                        this.DownSceneItem.State = SceneItem.ItemState.Update;
+                        component.State = SceneItem.ItemState.Update;
                     }
                     else
                     {
-                        this.DownSceneItem.State = SceneItem.ItemState.NoDownLoad;
+                        component.State = SceneItem.ItemState.NoDownLoad;
                     }
                 }
                 break;
@@ -344,6 +344,7 @@ public class DownSceneController : MonoBehaviour
                     this.DownUI.transform.Find("Slider").gameObject.SetActive(true);
                     this.DownUI.transform.Find("Edit/DeleteBtn").gameObject.SetActive(false);
                 }
+                this.DownSceneItem = null;
                 if ((this.SceneList != null) && (this.SceneList.FindChild(Temp.Id) != null))
                 {
                     this.DownSceneItem = this.SceneList.Find(Temp.Id).GetComponent<SceneItem>();
@@ -509,7 +510,9 @@ public class DownSceneController : MonoBehaviour
         if (this.ExiteNumber(SceneNumber) == -2)
         {
             this.AddElement(Id, SceneNumber, "Scene");
-            this.HTList.Add(new DownScene(Id, SceneNumber, 0));
+            int At = this.HTList.Count;
+            while ((At > 0) && (((DownScene) this.HTList[At - 1]).State == -1)) At--; //失败的留在队尾, 新加的排在它们前面
+            this.HTList.Insert(At, new DownScene(Id, SceneNumber, 0));
             if (!this.IsStartDown)
             {
                 switch (Application.internetReachability)
@@ -545,7 +548,9 @@ public class DownSceneController : MonoBehaviour
                 list.Add(node.Attributes["scene"].Value);
             }
             this.AddElement(Id, Number, "HX");
-            this.HTList.Add(new DownScene(Id, Number, 0, list));
+            int At = this.HTList.Count;
+            while ((At > 0) && (((DownScene) this.HTList[At - 1]).State == -1)) At--; //失败的留在队尾, 新加的排在它们前面
+            this.HTList.Insert(At, new DownScene(Id, Number, 0, list));
             if (!this.IsStartDown)
             {
                 switch (Application.internetReachability)

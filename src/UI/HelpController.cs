@@ -53,6 +53,7 @@ public class HelpController : MonoBehaviour
     void ShowPage(int index)
     {
         PageIndex = Mathf.Clamp(index, 0, Pages.Length - 1);
+        Destroy(Page.texture); //上一页的图不再用
         Page.texture = ImageTool.LoadTexture2DByPath(Pages[PageIndex]);
         Page.texture.name = Path.GetFileName(Pages[PageIndex]);
         PageText.text = (PageIndex + 1) + "/" + Pages.Length;
@@ -70,6 +71,7 @@ public class HelpController : MonoBehaviour
 
     public void Close_Click()
     {
+        Destroy(Page.texture);
         Destroy(gameObject);
     }
 }

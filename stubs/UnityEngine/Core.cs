@@ -412,9 +412,9 @@ namespace UnityEngine
         /// <summary>The 3D objects under the pointer, the front one first (what Physics.Raycast hits), set by the start's input.</summary>
         public static readonly List<GameObject> Pointed = new List<GameObject>();
         /// <summary>The start's press: the pointer goes onto the front object under it, the mouse button goes down at the next
-        /// frame, the pointer moves by delta over the frames after it (a drag; zero for a click), then the button comes up;
+        /// frame, the pointer moves by delta over the frames after it (a drag; zero for a click, held down held frames), then the button comes up;
         /// taps presses one after another. Returns the frames from now until the last button comes up.</summary>
-        public static int Press(Vector2 delta, int taps = 1)
+        public static int Press(Vector2 delta, int taps = 1, int held = 1)
         {
             const int moves = 5;
             var camera = Camera.main;
@@ -426,7 +426,7 @@ namespace UnityEngine
             int down = Time.frameCount + 1;
             for (int i = 0; i < taps; i++)
             {
-                int up = down + (delta == Vector2.zero ? 1 : moves + 1);
+                int up = down + (delta == Vector2.zero ? Math.Max(1, held) : moves + 1);
                 Input.presses.Add(new KeyValuePair<int, int>(down, up));
                 down = up + 1;
             }

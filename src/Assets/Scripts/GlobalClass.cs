@@ -560,9 +560,9 @@ public class GlobalClass
     /// <returns></returns>
     public static string GetUrlParameter(string Url, string ParameterName)
         {
-        Regex reg = new Regex("(?:^|\\?|&)"+ParameterName+"=([^&]*)(?:&|$)");
+        Regex reg = new Regex("(?:^|\\?|&)"+ParameterName+"=([^&]*)(?:&|$)", RegexOptions.IgnoreCase);
         Match m;
-        m = reg.Match(Url.ToLower());
+        m = reg.Match(Url);
         if (m.Success)
         {
         return m.Groups[1].Value;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 [System.Serializable]
@@ -54,6 +55,7 @@ public class PressData
         T _mystructemp;
 
         BinaryFormatter bf = new BinaryFormatter();
+        bf.Binder = new OnlyTypeBinder(typeof(T));
         _mystructemp = (T)bf.Deserialize(ms);
 
         ms.Close();
@@ -84,5 +86,26 @@ public class PressData
     public static byte[] StructToByte(MySceneFile msf)
     {
         return Serialization<MySceneFile>(msf);
+    }
+}
+
+/// <summary>
+/// 反序列化时只认目标结构体, 文件里的其它类型一律拒绝
+/// </summary>
+class OnlyTypeBinder : SerializationBinder
+{
+    private System.Type Allowed;
+    public OnlyTypeBinder(System.Type allowed)
+    {
+        this.Allowed = allowed;
+    }
+
+    public override System.Type BindToType(string assemblyName, string typeName)
+    {
+        if (typeName == Allowed.FullName)
+        {
+            return Allowed;
+        }
+        throw new SerializationException("不允许的类型: " + typeName);
     }
 }

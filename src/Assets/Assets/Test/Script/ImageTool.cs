@@ -78,7 +78,9 @@ public class ImageTool
             Texture2D tex = new Texture2D(1, 1, format, false);
             tex.LoadImage(data);
             tex.Apply();
+            Texture2D Source = tex;
             tex = ZoomTextureByTexture(tex, width, height, false, markNonReadable);
+            UnityEngine.Object.Destroy(Source); //解码出来的原图不再用
             return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
         }
         catch (Exception ex)
@@ -110,6 +112,7 @@ public class ImageTool
                 width = Mathf.FloorToInt(tex.width / scale);
                 height = Mathf.FloorToInt(tex.height / scale);
             }
+            Texture2D Source = tex;
             if (width < tex.width && height < tex.height)
             { tex = ZoomTextureByTexture(tex, width, height, false, markNonReadable); }
             else if (width > tex.width || height > tex.height)
@@ -119,6 +122,7 @@ public class ImageTool
                     tex = ZoomTextureByTexture(tex, width, height, false, markNonReadable);
                 }
             }
+            if (tex != Source) UnityEngine.Object.Destroy(Source); //缩放过的, 原图不再用
             return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
         }
         catch (Exception ex)

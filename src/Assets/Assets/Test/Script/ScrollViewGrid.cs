@@ -46,6 +46,7 @@ public class ScrollViewGrid : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     public void OnEndDrag(PointerEventData eventData)
     {
         IsUpdate = true;
+        StopCoroutine("SetItemLoadImage");
         if (MoveDirection == Direction.横向)
         {
             StartCoroutine("SetItemLoadImage", eventData.position.x - distance);

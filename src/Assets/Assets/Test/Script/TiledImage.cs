@@ -9,6 +9,6 @@ public class TiledImage : RawImage
     {
         base.OnRectTransformDimensionsChange();
         Vector2 sizeDetail = rectTransform.sizeDelta;
-        uvRect = new Rect(0, 0, sizeDetail.x / texture.width, sizeDetail.y / texture.height);
+        if (texture != null) uvRect = new Rect(0, 0, sizeDetail.x / texture.width, sizeDetail.y / texture.height);
     }
 }

@@ -75,7 +75,7 @@ public class PSBLoadProduct : MonoBehaviour {
             Tog.interactable = false;
             StartCoroutine(LoadScene(Tog.name));
         } else {
-            Tog.interactable = false;
+            Tog.interactable = true;
         }
     }
 

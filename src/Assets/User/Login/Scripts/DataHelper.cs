@@ -49,7 +49,7 @@ public static class DataHelper
         Connection.Open();
         if (CreatedPath != path)
         {
-            CreateTables(Connection);
+            try { CreateTables(Connection); } catch { Connection.Dispose(); throw; } //建表失败也要关掉连接
             CreatedPath = path;
         }
         return Connection;
