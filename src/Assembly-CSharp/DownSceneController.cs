@@ -505,14 +505,22 @@ public class DownSceneController : MonoBehaviour
         document.Save(filename);
     }
 
+    /// <summary>
+    ///     加入下载队列: 失败的留在队尾, 新加的排在它们前面
+    /// </summary>
+    private void Enqueue(DownScene Scene)
+    {
+        int At = this.HTList.Count;
+        while ((At > 0) && (((DownScene) this.HTList[At - 1]).State == -1)) At--;
+        this.HTList.Insert(At, Scene);
+    }
+
     public void AddDown(string Id, string SceneNumber)
     {
         if (this.ExiteNumber(SceneNumber) == -2)
         {
             this.AddElement(Id, SceneNumber, "Scene");
-            int At = this.HTList.Count;
-            while ((At > 0) && (((DownScene) this.HTList[At - 1]).State == -1)) At--; //失败的留在队尾, 新加的排在它们前面
-            this.HTList.Insert(At, new DownScene(Id, SceneNumber, 0));
+            this.Enqueue(new DownScene(Id, SceneNumber, 0));
             if (!this.IsStartDown)
             {
                 switch (Application.internetReachability)
@@ -548,9 +556,7 @@ public class DownSceneController : MonoBehaviour
                 list.Add(node.Attributes["scene"].Value);
             }
             this.AddElement(Id, Number, "HX");
-            int At = this.HTList.Count;
-            while ((At > 0) && (((DownScene) this.HTList[At - 1]).State == -1)) At--; //失败的留在队尾, 新加的排在它们前面
-            this.HTList.Insert(At, new DownScene(Id, Number, 0, list));
+            this.Enqueue(new DownScene(Id, Number, 0, list));
             if (!this.IsStartDown)
             {
                 switch (Application.internetReachability)
