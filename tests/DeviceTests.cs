@@ -129,6 +129,8 @@ public class DeviceTests : AppTest
         Do("click MenuCanvas/Menu/Product", "click MenuCanvas/ProductCanvas/ProductPanel/PrintListBtn");
         Assert.Equal(printed, string.Join(",", Find(List).transform.Cast<Transform>().Select(t => t.name)));
         Connect("PrintListCanvas");
+        Do("type " + List + "/" + printed + "/NumberInputField", "click PrintListCanvas/Windows/PrintBtn");
+        Assert.Equal("请输入打印份数", Message());
         Do("type " + List + "/" + printed + "/NumberInputField 2", "click PrintListCanvas/Windows/PrintBtn", "wait 4");
         StandIn.Settle();
         Assert.Equal(2, Directory.GetFiles(Path.Combine(AppData, "Printed")).Length);

@@ -61,6 +61,7 @@ public class ShareTests : AppTest
         Do("wait 31");
         StandIn.Settle();
         Assert.Equal("在线", TextOf(Row + "StateText"));
+        Assert.Single(File.ReadLines(Path.Combine(ServerData, "server.log")), l => l.StartsWith("vronline ")); // 加人后重载列表, 只有一个刷新在跑
 
         Restart();
         Login("limited", "123456");

@@ -133,6 +133,7 @@ public class WebViewClass : MonoBehaviour
 
     public void Close()
     {
+        StopAllCoroutines();
         if (WebViewObject != null)
         {
             Destroy(WebViewObject.GetComponent<UniWebView>());
@@ -165,7 +166,7 @@ public class WebViewClass : MonoBehaviour
         using (WWW load = new WWW(path))
         {
             yield return load;
-            if (load.isDone)
+            if (string.IsNullOrEmpty(load.error))
             {
                 WebViewObject.GetComponent<UniWebView>().LoadHTMLString(load.text,string.Empty);
             }

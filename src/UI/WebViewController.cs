@@ -23,7 +23,7 @@ public class WebViewController : MonoBehaviour
             }
             WebViewObj.GetComponent<UniWebView>().SetBackgroundColor(Color.clear);
             WebViewObj.transform.position = new Vector3(0, 0, 0);
-            if (Url.Contains("http"))
+            if (Url.StartsWith("http"))
             {
                 WebViewObj.GetComponent<UniWebView>().Load(Url.Replace(" ", "%20"));
             }
@@ -40,7 +40,7 @@ public class WebViewController : MonoBehaviour
 
     public static void LoadNetUrl(GameObject webview,string Url)
     {
-        if (Url.Contains("http"))
+        if (Url.StartsWith("http"))
         {
             webview.GetComponent<UniWebView>().Load(Url.Replace(" ", "%20")); ;
         }
@@ -72,7 +72,7 @@ public class WebViewController : MonoBehaviour
             WebViewObj.GetComponent<UniWebView>().SetSpinnerLabelText(SpinnerLabelText);
             WebViewObj.GetComponent<UniWebView>().SetBackgroundColor(Color.clear);
             WebViewObj.transform.position = new Vector3(0, 0, 0);
-            if (Url.Contains("http"))
+            if (Url.StartsWith("http"))
             {
                 WebViewObj.GetComponent<UniWebView>().Load(Url.Replace(" ", "%20"));
             }

@@ -54,7 +54,7 @@ public class VRController : MonoBehaviour {
                 }
             }
         }
-        yield return StartCoroutine("RefreshState");
+        StartCoroutine("RefreshState");
     }
 
     public void UpLoadFileVr()
@@ -552,6 +552,7 @@ public class VRController : MonoBehaviour {
                 TempList.Add(new VRUserItem(node.Attributes["id"].Value, node.Attributes["name"].Value, node.Attributes["tel"].Value, node.Attributes["password"].Value, node.Attributes["online"].Value == "0" ? "离线" : "在线"));
             }
             VRList.SetItems(TempList);
+            StopCoroutine("RefreshState");
             StartCoroutine("RefreshState");
         }
         else

@@ -89,8 +89,9 @@ public class ASRController : MonoBehaviour
             isRecording = false;
             Length = Microphone.GetPosition(MicrophoneDevices);
             Microphone.End(MicrophoneDevices);
-            ListenBtn.transform.Find("Text").GetComponent<Text>().text = "识别中...";
-            StartCoroutine(UploadAli(GetRecordData(m_clip)));
+            ListenBtn.transform.Find("Text").GetComponent<Text>().text = Length > 0 ? "识别中..." : "按下说话";
+            if (Length > 0)
+                StartCoroutine(UploadAli(GetRecordData(m_clip)));
         }
     }
 

@@ -34,6 +34,7 @@ public class CreateImageView : MonoBehaviour
                 Init.Title.text = _title;
                 Init.ShowImage.texture = _Texture;
                 Init.CallBack = _callback;
+                Init.StopCoroutine("IGetRTexture");
                 Init.StartCoroutine("IGetRTexture");
             }
         }

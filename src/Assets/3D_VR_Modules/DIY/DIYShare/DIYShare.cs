@@ -73,6 +73,7 @@ public class DIYShare : MonoBehaviour
         //保存截图
         string ImagePath = GlobalClass.GetUser_FilePath() + "/SceneImage.jpg";
         File.WriteAllBytes(ImagePath, t.EncodeToJPG(90));
+        Destroy(t);
 
         if (LocationShow)
             ModeStaticClass.ModeClass.LocationObject.SetActive(true);
@@ -296,7 +297,7 @@ public class DIYShare : MonoBehaviour
         xel.SetAttribute("id", PlanInIndex.ToString());
         xel.SetAttribute("title", GlobalClass.OpenSceneName);
         xel.SetAttribute("url", Url);
-        xel.SetAttribute("time", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
+        xel.SetAttribute("time", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 
         PlanInIndex++;
         PlanXMLIndex.Attributes["vrindex"].Value = PlanInIndex.ToString();

@@ -13,12 +13,12 @@ public class TextVertical : MonoBehaviour {
     public void SetVerticalText(string text)
     {
         string VerticalText = string.Empty;
-        for (int i = 0; i < gameObject.GetComponent<Text>().text.Length; i++)
+        for (int i = 0; i < text.Length; i++)
         {
-            if (i != gameObject.GetComponent<Text>().text.Length - 1)
-                VerticalText += gameObject.GetComponent<Text>().text.Substring(i, 1) + "\n";
+            if (i != text.Length - 1)
+                VerticalText += text.Substring(i, 1) + "\n";
             else
-                VerticalText += gameObject.GetComponent<Text>().text.Substring(i, 1);
+                VerticalText += text.Substring(i, 1);
         }
         gameObject.GetComponent<Text>().text = VerticalText;
     }

@@ -83,6 +83,7 @@ public class CreatPrint : MonoBehaviour
                 Pixels[(Y + y) * Size + X + x] = QRPixels[y * QR.width + x];
             }
         }
+        Destroy(QR);
         //二维码下面 Y 高的区域是文字行的位置，替身不画文字，留白
 
         Texture2D Tex = new Texture2D(Size, Size, TextureFormat.RGB24, false);

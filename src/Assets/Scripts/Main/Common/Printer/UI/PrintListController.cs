@@ -123,11 +123,11 @@ public class PrintListController : MonoBehaviour
     IEnumerator IStart()
     {
         yield return null;
+        blueToothManage = BlueToothManage.getInstance(gameObject.name);
 
         Windows.DOAnchorPosY(0, 0.3f).OnComplete(() =>
         {
             //初始化连接
-            blueToothManage = BlueToothManage.getInstance(gameObject.name);
             if (!blueToothManage.IsConn && !string.IsNullOrEmpty(blueToothManage.LastDeviceAddress))
             {
                 StartCoroutine(IRetryConn());
@@ -397,7 +397,13 @@ public class PrintListController : MonoBehaviour
             {
                 if (List.GetChild(i).Find("Select").GetComponent<Toggle>().isOn)
                 {
-                    Ids.Add(List.GetChild(i).name, int.Parse(List.GetChild(i).Find("NumberInputField").GetComponent<InputField>().text));
+                    int Number;
+                    if (!int.TryParse(List.GetChild(i).Find("NumberInputField").GetComponent<InputField>().text, out Number))
+                    {
+                        UguiMessageBox.Show("提示", "请输入打印份数");
+                        return;
+                    }
+                    Ids.Add(List.GetChild(i).name, Number);
                 }
             }
 
@@ -433,6 +439,7 @@ public class PrintListController : MonoBehaviour
             Tex.Apply();
 
             blueToothManage.PrintBitmap(Tex.width, Tex.height, Convert.ToBase64String(convertToBMW(Tex, 128)), Ids[key]);
+            Destroy(Tex);
 
 
             DeleteItem(List.Find(key).gameObject);

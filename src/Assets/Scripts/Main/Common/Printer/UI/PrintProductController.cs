@@ -50,6 +50,7 @@ public class PrintProductController : MonoBehaviour {
         CreatPrint.CreatProduct(Url, Number, Brand, Size, PriceInput.text, (Texture2D Tex) =>
         {
             BlueToothPrintController.Show(ImageTool.ZoomTextureByTexture(Tex, 384, 384, false, false));
+            if (CallBack != null) CallBack(Tex);
             Close();
         });
 
@@ -62,6 +63,7 @@ public class PrintProductController : MonoBehaviour {
             if (PrintListController.AddPrintItem(ImageTool.ZoomTextureByTexture(Tex, 384, 384, false, false), Number, PriceInput.text))
             {
                 UguiNoticeBox.Show("已添加到打印列表");
+                if (CallBack != null) CallBack(Tex);
                 Close();
             }
         });
