@@ -116,7 +116,7 @@ public class ManagementTests : AppTest
     {
         OpenCart();
         const string Line = Cart + "Product/ProductPanel/Viewport/List/1001/";
-        Do("type " + Line + "PriceInputField 100", "click " + Line + "Add", "type " + Line + "NoteInputField 客厅", "type " + Cart + "Other/Expenses/ExpensesInputField 50");
+        Do("type " + Line + "PriceInputField 100", "click " + Line + "Add", "type " + Line + "NoteInputField 客厅$2", "type " + Cart + "Other/Expenses/ExpensesInputField 50");
         Assert.Equal("250.00", TextOf(Cart + "Other/Total/TotalText"));
         Do("click " + Cart + "Product/ProductEditor/AddProductBtn", "click ProductViewerCanvas(Clone)/Windows/ProductPage/List/1002", "click ProductViewerCanvas(Clone)/Windows/AddBtn",
            "click " + Cart + "Product/ProductEditor/DeleteProductBtn", "click " + Cart + "Product/ProductPanel/Viewport/List/1002/DeletePanel/DeleteBtn");
@@ -130,7 +130,7 @@ public class ManagementTests : AppTest
         Assert.StartsWith("订单提交成功。\n订单编号是：", Message());
         var order = File.ReadAllText(State("orders.xml"));
         Assert.Contains("1001", order);
-        Assert.Contains("客厅", order);
+        Assert.Contains("remaks=\"客厅2\"", order);
         Assert.False(Shown(Cart + "SumbitBtn"));
     }
 
@@ -180,6 +180,12 @@ public class ManagementTests : AppTest
         Assert.Equal("删除成功", Message());
         var left = Find(List).transform.GetChild(0);
         Assert.NotEqual(first, left.name);
+        StopServer();
+        Do("click " + List + "/" + left.name + "/Edit/InformationBtn");
+        Assert.Equal("网络连接错误", Message());
+        Assert.False(Shown("WaitingBoxCanvas"));
+        StartServer();
+        Do("click " + Content + "OrderManage/OrderInformation/CloseBtn");
         Do("click " + List + "/" + left.name + "/Edit/InformationBtn");
         Assert.Equal("10", TextOf(Content + "OrderManage/OrderInformation/OrderPanel/Product/ProductPanel/Viewport/List/1001/PeiceText"));
         Do("click " + Content + "OrderManage/OrderInformation/PavingBtn");

@@ -100,9 +100,10 @@ public class Customer : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
     {
         if (ShowCustomerBase && ShowCustomerBase.IsShow)
         {
-            ShowCustomerBase.ButtonPanel.DOAnchorPos(new Vector2(0, 0), 0.3f, true).OnComplete(() => {
-                ShowCustomerBase.ButtonPanel.gameObject.SetActive(false);
-                ShowCustomerBase.IsShow = false;
+            Customer Opened = ShowCustomerBase;
+            Opened.ButtonPanel.DOAnchorPos(new Vector2(0, 0), 0.3f, true).OnComplete(() => {
+                Opened.ButtonPanel.gameObject.SetActive(false);
+                Opened.IsShow = false;
                 ShowCustomerBase = null;
             }); ;
         }

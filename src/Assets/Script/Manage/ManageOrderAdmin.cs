@@ -140,7 +140,7 @@ public class ManageOrderAdmin : MonoBehaviour
 
     public void UpdateDate()
     {
-        StartCoroutine("GetNetOrder");
+        GetNetOrder();
     }
 
     //触发搜索
@@ -172,6 +172,7 @@ public class ManageOrderAdmin : MonoBehaviour
         WWW OrderInfo = new WWW(GlobalClass.NetworkApi, form);
         UguiWaitingBox.Show("获取数据中...", OrderInfo, (WWW WWWResult) =>
         {
+            UguiWaitingBox.Close();
             //网络连接失败检查
             if (string.IsNullOrEmpty(WWWResult.error))
             {

@@ -115,6 +115,7 @@ public class ManageOrderBase : MonoBehaviour
         CustomerNameText.text = string.Empty;
         CustomerPhoneText.text = string.Empty;
         CustomerAddressText.text = string.Empty;
+        OrderStateText.text = string.Empty;
 
         OrderNumber = string.Empty;
         OrderTime = string.Empty;

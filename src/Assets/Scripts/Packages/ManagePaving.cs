@@ -48,7 +48,7 @@ public class ManagePaving : MonoBehaviour
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.LoadXml(LoadXml.text);
             XmlNodeList pavnodes = xmldoc.SelectSingleNode("note").ChildNodes; //加载节点
-            Hashtable PavingModes = new Hashtable(); //方案集合
+            System.Collections.Specialized.OrderedDictionary PavingModes = new System.Collections.Specialized.OrderedDictionary(); //方案集合
             foreach (XmlNode node in pavnodes) //获取方案
             {
                 ArrayList pns = new ArrayList(); //方案产品列表
@@ -123,6 +123,7 @@ public class ManagePaving : MonoBehaviour
                                 pack.transform.localScale = new Vector3(1f, 1f, 1f);
                                 //点击进入预览
                                 pack.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += ShowProduct;
+                                LoadTexture.Dispose();
                                 LoadTexture = null;
                                 yield return null;
                             }

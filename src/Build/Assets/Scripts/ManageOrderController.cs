@@ -148,7 +148,8 @@ public class ManageOrderController : MonoBehaviour
     /// </summary>
     public void OtherExpensesEndEdit()
     {
-        if (OtherExpenses.text == string.Empty)
+        double Expenses;
+        if (!double.TryParse(OtherExpenses.text, out Expenses))
         {
             OtherExpenses.text = "0";
         }

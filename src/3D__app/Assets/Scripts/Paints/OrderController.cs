@@ -92,7 +92,8 @@ public class OrderController : MonoBehaviour {
 
 	public void OtherExpensesEndEdit()
 	{
-		if (OtherExpenses.text == string.Empty) 
+		double Expenses;
+		if (!double.TryParse(OtherExpenses.text, out Expenses)) 
 		{
 			OtherExpenses.text = "0";
 		}

@@ -33,7 +33,7 @@ public class OrderPaving : MonoBehaviour {
 
             XmlNodeList PavNodes = Doc.SelectSingleNode("note").ChildNodes;
 
-            Hashtable PavingModes = new Hashtable();
+            System.Collections.Specialized.OrderedDictionary PavingModes = new System.Collections.Specialized.OrderedDictionary();
 
             foreach (XmlNode node in PavNodes) {
                 ArrayList ProductNames = new ArrayList();

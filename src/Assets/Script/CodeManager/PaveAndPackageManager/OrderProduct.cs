@@ -30,7 +30,8 @@ public class OrderProduct : MonoBehaviour {
     }
 
     public void PriceEndEdit() {
-        if (PriceInput.text == string.Empty) {
+        double Value;
+        if (!double.TryParse(PriceInput.text, out Value)) {
             PriceInput.text = "0";
             Price = 0;
         }
@@ -90,7 +91,7 @@ public class OrderProduct : MonoBehaviour {
         }
     }
     public void NoteEndEdit() {
-        NoteInput.text = NoteInput.text.Replace("*", string.Empty);
+        NoteInput.text = NoteInput.text.Replace("*", string.Empty).Replace("$", string.Empty);
         Note = NoteInput.text;
     }
 }

@@ -34,7 +34,7 @@ public class ManageOrderPaving : MonoBehaviour
                 doc.XmlResolver = null;
                 doc.LoadXml(WWWResult.text);
                 XmlNodeList nodeList = doc.SelectSingleNode("note").ChildNodes;
-                Hashtable paving = new Hashtable();
+                System.Collections.Specialized.OrderedDictionary paving = new System.Collections.Specialized.OrderedDictionary();
                 foreach (XmlNode node in nodeList)
                 {
                     ArrayList temp = new ArrayList();
@@ -57,7 +57,7 @@ public class ManageOrderPaving : MonoBehaviour
         });
     }
 
-    IEnumerator SetProducts(Hashtable PavingModes)
+    IEnumerator SetProducts(System.Collections.Specialized.OrderedDictionary PavingModes)
     {
         foreach (DictionaryEntry temp in PavingModes)
         {

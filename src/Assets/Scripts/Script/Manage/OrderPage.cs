@@ -184,7 +184,7 @@ public class OrderPage : PageListBase
         yield return LoadTexture;
         if (string.IsNullOrEmpty(LoadTexture.error))
         {
-            Sprite ImageSprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 200, 200, true, true, false);
+            Sprite ImageSprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 120, 90, true, true, false);
             GameObjectItems[pageItems - 1].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay,
                 OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, ImageSprite, OD.OrderBigImage);
         }

@@ -63,6 +63,7 @@ public class SquarePage : PageListBase
             {
                 GameObjectItems[i].transform.Find("Image").GetComponent<UnityEngine.UI.RawImage>().texture = LoadTexture.texture;
             }
+            LoadTexture.Dispose();
         }
         LoadTexture = null;
         Resources.UnloadUnusedAssets();
@@ -176,5 +177,6 @@ public class SquarePage : PageListBase
         {
             GameObjectItems[pageItems - 1].transform.Find("Image").GetComponent<UnityEngine.UI.RawImage>().texture = LoadTexture.texture;
         }
+        LoadTexture.Dispose();
     }
 }
