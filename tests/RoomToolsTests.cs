@@ -178,7 +178,11 @@ public class RoomToolsTests : AppTest
     [Fact]
     public void J62_HotspotWalksToADownloadedRoomOnly()
     {
+        string layout = Path.Combine(ServerData, "files", "1001", "xml", "layout_move.xml");
+        File.WriteAllText(layout, File.ReadAllText(layout).Replace("</xml>", "<xml title=\"留在这里\" position=\"(0.5, 1.0, 2.0)\" movescene=\"OSKT130_720\" /></xml>"));
         OpenRoom("3");
+        Do("click " + C + "/MovingFocusPanel/OSKT130_720"); // 已在这个场景
+        Assert.False(Shown("WaitingBoxCanvas"));
         Do("click " + C + "/MovingFocusPanel/JXKT110_720");
         Assert.Equal("场景文件不存在", Message());
         Assert.False(Shown("WaitingBoxCanvas"));

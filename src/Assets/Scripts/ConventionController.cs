@@ -66,6 +66,7 @@ public class ConventionController : MonoBehaviour
                 return;
             }
         }
+        StopAllCoroutines();
         StartCoroutine(LoadAssetMode(name, GlobalClass.GetAssetBunlde_Path() + "/" + name));
     }
 
@@ -101,6 +102,7 @@ public class ConventionController : MonoBehaviour
         {
             UguiMessageBox.Show("提示", "缺少文件，加载失败");
         }
+        LoadAsset.Dispose();
     }
    
     public void setModeTexture()

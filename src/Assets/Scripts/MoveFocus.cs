@@ -122,7 +122,7 @@ public class MoveFocus : MonoBehaviour
                     UguiWaitingBox.Close();
                     UguiMessageBox.Show("提示", "文件加载失败");
                 }
-
+                LoadScene.Dispose();
             }
             else
             {
@@ -130,5 +130,7 @@ public class MoveFocus : MonoBehaviour
                 UguiMessageBox.Show("提示", "场景文件不存在");
             }
         }
+        else
+            UguiWaitingBox.Close();
     }
 }

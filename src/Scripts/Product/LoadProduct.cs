@@ -496,6 +496,8 @@ public class LoadProduct : MonoBehaviour {
 				int h = Tex.height;
 				if(Tog.name.Contains("@"))
 				TextureController.UserTexture.SelectTextureName = "组合铺贴@" + Tog.name.Split('.')[0];
+				else
+				TextureController.UserTexture.SelectTextureName = "组合铺贴@" + Tog.name.Split('.')[0] + "@";
 				TextureController.UserTexture.SetSelectTexture(ImageTool.ApplyTextureByTexture(Tex),w,h);
 				CombinationClass.CmbObject.IsChangedTexture = true;
                 if (CombinationClass.CmbObject.IsChangeTexture)

@@ -294,6 +294,11 @@ public class DragMode : MonoBehaviour
                 }
             }
         }
+        else if (Input.GetMouseButtonUp(0))
+        {
+            IsMove = false;
+            transform.FindChild("Zhuan").GetComponent<MeshRenderer>().material.color = Color.white;
+        }
     }
 
     void Click()

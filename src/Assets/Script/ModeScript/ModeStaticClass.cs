@@ -101,7 +101,7 @@ public class ModeStaticClass : MonoBehaviour {
             ModeClass = this;                                                       //如果这个的static类为空，就自己
         }
         else
-            Destroy(this.gameObject);                                               //已存在，销毁场景
+        { Destroy(this.gameObject); return; }                                       //已存在，销毁场景
         HideOldScene();                                                             //启用或者隐藏新场景
         StartMode();                                                                //场景启用
         Instantiate(Resources.Load("PublicMode"));                                 //创建UI逻辑

@@ -127,13 +127,13 @@ public class IrregularController : MonoBehaviour {
 				}
 				BtnBase.GetComponent<Toggle>().group=ButtonList.GetComponent<ToggleGroup>();
 				BtnBase.GetComponent<ToggleValueChange>().ValueChange+=IrregularButton_ValueChange;
-				if(i==0){
+				if(ButtonList.childCount==1){
 					BtnBase.GetComponent<Toggle>().isOn=true;
 				}else{
 					BtnBase.GetComponent<Toggle>().isOn=false;
 				}
 				images=null;
-				Index=0;
+				Index=int.Parse(ButtonList.GetChild(0).name);
 			}
 		}
 		Resources.UnloadUnusedAssets();

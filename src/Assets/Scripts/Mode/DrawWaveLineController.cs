@@ -32,7 +32,7 @@ public class DrawWaveLineController : MonoBehaviour, IBeginDragHandler, IDragHan
     {
         if (Tog.isOn)
         {
-            Width = float.Parse(Tog.name);
+            Width = float.Parse(Tog.name, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 

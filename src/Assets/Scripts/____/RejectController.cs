@@ -69,7 +69,7 @@ public class RejectController : MonoBehaviour
 	public void RejectCanel()
 	{
         RejectWindows.gameObject.SetActive(true);
-        RejectWindows.DOAnchorPos(new Vector2(0, 700), GlobalClass.AnimSpeed);
+        RejectWindows.DOAnchorPos(new Vector2(0, 700), GlobalClass.AnimSpeed).OnComplete(() => RejectWindows.gameObject.SetActive(false));
         if (FloorReflectionScrollbar.interactable) FloorReflectionScrollbar.value = FloorReflectionDepth;
         if (WallReflectionScrollbar.interactable) WallReflectionScrollbar.value = WallReflectionDepth;
         if (ShadowToggle.interactable) ShadowToggle.isOn = IsEnableShadow;

@@ -559,7 +559,12 @@ public class UIController : MonoBehaviour
         if (DragMode.ModeBase != null)
         {
             Slider WidthSlider = SetCreatWindows.transform.FindChild("ProductSet/WidthSlider").GetComponent<Slider>();
-            float value = float.Parse(TextBox.text);
+            float value;
+            if (!float.TryParse(TextBox.text, out value))
+            {
+                value = WidthSlider.value;
+                TextBox.text = value.ToString();
+            }
 
             if (value > WidthSlider.maxValue)
             {
@@ -609,7 +614,12 @@ public class UIController : MonoBehaviour
         if (DragMode.ModeBase != null)
         {
             Slider HeightSlider = SetCreatWindows.transform.FindChild("ProductSet/HeightSlider").GetComponent<Slider>();
-            float value = float.Parse(TextBox.text);
+            float value;
+            if (!float.TryParse(TextBox.text, out value))
+            {
+                value = HeightSlider.value;
+                TextBox.text = value.ToString();
+            }
 
             if (value > HeightSlider.maxValue)
             {
