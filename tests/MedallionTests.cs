@@ -46,6 +46,13 @@ public class MedallionTests : AppTest
 
         Do("click " + C + "/Bottom/BottomList/Pinhua", "click " + Panel + "PinhuaButtonPanel/ManageBtn");
         Assert.Equal(120, Find(Panel + "PinhuaManagePanel/PinhuaManageUIList/" + medallion.name + "/PinhuaImage").GetComponent<RawImage>().texture.width);
+
+        // 两圈波打线的拼花: 中间段的贴图按它改过的长度铺
+        NewMedallion("ph02");
+        Do("type " + W + "DefaultPanel/Width 1200", "type " + W + "DefaultPanel/Height 2000", "click " + W + "ApplyBtn", "click JXKT110_720/floor");
+        string two = Placed().Single(p => p.name.StartsWith("ph02*")).name;
+        foreach (var side in new[] { "/centenupcenten", "/centenleftcenten" })
+            Assert.Equal(Find(two + side).transform.localScale.x / 0.8f, Mat(two + side).mainTextureScale.x, 3);
     }
 
     [Fact]

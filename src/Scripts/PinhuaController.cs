@@ -209,6 +209,7 @@ public class PinhuaController : MonoBehaviour
     //保存品画
     public void SavePinhua()
     {
+        if (UIPinhua == null) return;
         if (PinhuaMode != null)
         {
             if (UIPinhua.GetComponent<PinhuaTypeObject>().Type != PinhuaType.monomer)
@@ -393,7 +394,7 @@ public class PinhuaController : MonoBehaviour
         }
         PinhuaMode = Pinhua;
         CreatPinhua = false;
-        PinhuaList.Add(new PinhuaData(GetRTPixelsPinhuaImage(PublicModeClass.UserMode.PinhuaCamera.GetComponent<Camera>().targetTexture), Pinhua));
+        if (Pinhua != null) PinhuaList.Add(new PinhuaData(GetRTPixelsPinhuaImage(PublicModeClass.UserMode.PinhuaCamera.GetComponent<Camera>().targetTexture), Pinhua));
         Destroy(UIPinhua);
 
     }
@@ -477,7 +478,7 @@ public class PinhuaController : MonoBehaviour
                 //=====================group===================
                 MonomerBtn.GetComponent<Toggle>().group = ButtonList.GetComponent<ToggleGroup>();
                 MonomerBtn.GetComponent<ToggleValueChange>().ValueChange += new ToggleValueChange.ToggleValueChangeEventHandler(MonomerButton_ValueChange);
-                if (i == 0)
+                if (ButtonList.childCount == 1)
                     MonomerBtn.GetComponent<Toggle>().isOn = true;
                 else
                     MonomerBtn.GetComponent<Toggle>().isOn = false;

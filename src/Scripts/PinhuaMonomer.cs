@@ -17,7 +17,7 @@ public class PinhuaMonomer : MonoBehaviour
                 if (GetComponent<MeshRenderer>().materials[i].shader.name == "Unlit/Texture" && GetComponent<MeshRenderer>().materials[i].mainTexture != null)
                 {
                     GetComponent<MeshRenderer>().materials[i].mainTextureScale = new Vector2(value * m.bounds.size.x * 1000 / GetComponent<MeshRenderer>().materials[i].mainTexture.width,
-                            value * m.bounds.size.x * 1000 / GetComponent<MeshRenderer>().materials[i].mainTexture.height);
+                            value * m.bounds.size.y * 1000 / GetComponent<MeshRenderer>().materials[i].mainTexture.height);
                 }
             }
         }

@@ -224,12 +224,12 @@ public class Pinhua2ChildPosition : MonoBehaviour
         //应该是波打线的方向 横向：上下
         if (IsDaZhuanCut)
         {
-            scalex = centenupcenten.localScale.x / 0.8f;
+            scalex = (centen.localScale.x / 3f < 0.8f ? centen.localScale.x / 3f : centen.localScale.x - 0.8f * 2) / 0.8f;
             scaley = BodaxianWidth * 1000 / Bodaxian.height * ImageTool.PinhuaScale();
         }
         else
         {
-            scalex = centenupcenten.localScale.x / 0.8f;
+            scalex = (centen.localScale.x / 3f < 0.8f ? centen.localScale.x / 3f : centen.localScale.x - 0.8f * 2) / 0.8f;
             scaley = 1;
         }
         //上下方波打线
@@ -280,12 +280,12 @@ public class Pinhua2ChildPosition : MonoBehaviour
         //应该是波打线的方向 竖向：左右
         if (IsDaZhuanCut)
         {
-            scalex = centenleftcenten.localScale.x / 0.8f;
+            scalex = (centen.localScale.z / 3f < 0.8f ? centen.localScale.z / 3f : centen.localScale.z - 0.8f * 2) / 0.8f;
             scaley = BodaxianWidth * 1000 / Bodaxian.height * ImageTool.PinhuaScale();
         }
         else
         {
-            scalex = centenleftcenten.localScale.x / 0.8f;
+            scalex = (centen.localScale.z / 3f < 0.8f ? centen.localScale.z / 3f : centen.localScale.z - 0.8f * 2) / 0.8f;
             scaley = 1;
         }
         //左右方波打线

@@ -161,7 +161,7 @@ public class CombinationClass:MonoBehaviour
 
                             btn.GetComponent<Toggle>().group = ButtonList.GetComponent<ToggleGroup>();
                             btn.GetComponent<ToggleValueChange>().ValueChange += Texture_Click;
-                            if (i == 0)
+                            if (ButtonList.childCount == 1)
                             {
                                 btn.GetComponent<Toggle>().isOn = true;
                                 SelectTexture = btn;
@@ -214,7 +214,7 @@ public class CombinationClass:MonoBehaviour
 
                             btn.GetComponent<Toggle>().group = ButtonList.GetComponent<ToggleGroup>();
                             btn.GetComponent<ToggleValueChange>().ValueChange += Texture_Click;
-                            if (i == 0)
+                            if (ButtonList.childCount == 1)
                             {
                                 btn.GetComponent<Toggle>().isOn = true;
                                 SelectTexture = btn;
@@ -244,6 +244,7 @@ public class CombinationClass:MonoBehaviour
                 }
                 break;
         }
+       if (LoadAsset != null) LoadAsset.Dispose();
        LoadAsset = null;
        Resources.UnloadUnusedAssets();
     }
@@ -634,6 +635,7 @@ public class CombinationClass:MonoBehaviour
                         }
                         else { ButtonList.FindChild(Index + "/ProductImage").GetComponent<RectTransform>().sizeDelta = new Vector2(80, 80); }
                     }
+                    LoadTexture.Dispose();
                     break;
                 }
             }
