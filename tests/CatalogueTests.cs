@@ -118,6 +118,20 @@ public class CatalogueTests : AppTest
         Assert.Equal("您确定要删除这个收藏吗？", Message());
         Assert.Equal(items[1], Names(List));
         Assert.DoesNotContain("proid=\"1001\"", File.ReadAllText(State("favorites.xml")));
+
+        // 一页8个, 删了第一页的一个, 最后一格补上第9个收藏
+        string catalogue = Path.Combine(ServerData, "files", "1001", "xml", "products_content.xml"), favorites = "";
+        for (int i = 1; i <= 9; i++)
+        {
+            if (i > 4) File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("</note>", "<xml cid=\"101" + i + "\" title=\"PZ101" + i + "\" size=\"800X800mm\" parentid=\"8\" ptitle=\"800x800\" protype=\"public\" src=\"s1003.jpg\" puthumb=\"p1003.jpg\" bigthumb=\"b1003.jpg\" type=\"1\" /></note>"));
+            favorites += "<favorite id=\"f" + i + "\" username=\"trial\" brandid=\"1001\" proid=\"" + (i > 4 ? "101" : "100") + i + "\" />";
+        }
+        File.WriteAllText(State("favorites.xml"), "<favorites>" + favorites + "</favorites>");
+        Restart();
+        OpenCatalogue();
+        Do("click " + P + "ProductPanel/FavoritesBtn", "click " + List + "/f1*1001/DeleteBtn");
+        Message();
+        Assert.Equal("f2*1002,f3*1003,f4*1004,f5*1015,f6*1016,f7*1017,f8*1018,f9*1019", Names(List));
     }
 
     [Fact]
@@ -181,6 +195,9 @@ public class CatalogueTests : AppTest
     public void J38_OwnProductsAndCategoriesAreEditedAndDeleted()
     {
         AddOwnProduct();
+        Do("click " + E + "EditProductPanel/AddProductBtn", "type " + Form + "ProductName MY002", "type " + Form + "Width 600", "type " + Form + "Height 600", "click " + Form + "SaveBtn");
+        Assert.Equal("请选择产品图片", Message());
+        Do("click " + Form + "CancelBtn");
         Do("click " + E + "EditProductPanel/ProductPanel/List/1005/EditBtn", "type " + Form + "Width 300", "click " + Form + "SaveBtn");
         Assert.Contains("size=\"300X600mm\"", File.ReadAllText(GlobalClass.GetXml_Path() + "/products_content.xml"));
         Do("click " + E + "EditProductPanel/ProductPanel/List/1005/DeleteBtn");

@@ -91,6 +91,11 @@ public class PlanTests : AppTest
     public void J44_RestoreIsRefusedForAMissingOrVIPScene()
     {
         var row = SavedPlan();
+        File.Delete(PlanFolder() + "/plan.xml");
+        Do("click " + row + "/Restore");
+        Assert.Equal("缺少文件，加载失败", Message());
+        Assert.False(Shown("WaitingBoxCanvas"));
+        Do("click " + Tools + "BackBtn", "click MenuCanvas/Menu/Manage");
         File.Delete(GlobalClass.GetScene_Path() + "/JXKT110_720.unity3d");
         Do("click " + row + "/Restore");
         Assert.Equal("您尚未下载该方案所需的场景，请去下载", Message());

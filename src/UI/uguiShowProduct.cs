@@ -9,6 +9,7 @@ public class uguiShowProduct : MonoBehaviour
 {
     public Image ProductImage;
     public Text Caption;
+    private bool IsLoaded = false;      // 图片是按地址加载的, 关闭时销毁
 
     private static uguiShowProduct Open(string Text)
     {
@@ -42,15 +43,22 @@ public class uguiShowProduct : MonoBehaviour
         if (string.IsNullOrEmpty(LoadTexture.error))
         {
             ProductImage.sprite = ImageTool.CreatSprite(LoadTexture.texture);
+            IsLoaded = true;
         }
         else
         {
             UguiMessageBox.Show("提示", "图片加载失败");
         }
+        LoadTexture.Dispose();
     }
 
     public void Close()
     {
+        if (IsLoaded)
+        {
+            Destroy(ProductImage.sprite.texture);
+            Destroy(ProductImage.sprite);
+        }
         Destroy(gameObject);
     }
 }

@@ -90,6 +90,7 @@ public class PlanPage : PageListBase
                 //方案图片比例适应
                 GameObjectItems[i].transform.Find("PlanImage").GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, 160, 90, true, true);
             }
+            LoadTexture.Dispose();
             GameObjectItems[i].name = temp.Plan_Id + "*" + temp.Plan_Name;
             GameObjectItems[i].transform.Find("PlanNumber").GetComponent<Text>().text = "方案：" + (i + 1).ToString();
             GameObjectItems[i].transform.Find("SceneNumber").GetComponent<Text>().text = temp.Scene_Number;
@@ -200,6 +201,7 @@ public class PlanPage : PageListBase
             int width = Mathf.FloorToInt((float)LoadTexture.texture.width * 90 / (float)LoadTexture.texture.height);
             GameObjectItems[pageItems - 1].transform.Find("PlanImage").GetComponent<Image>().sprite = ImageTool.LoadSpritSelfZoomByPath(LoadTexture.texture, width, 90, true, true);
         }
+        LoadTexture.Dispose();
     }
 
     /// <summary>

@@ -166,15 +166,20 @@ public class LoadPhothAndCamera : MonoBehaviour
 						}
 						else
 						{
-							string NoteString="<?xml version=\"1.0\" encoding=\"UTF-8\" ?><note version='"+Str[5]+"'>content</note>";
-							string XmlString="<xml src='"+Str[4]+"' puthumb='"+Str[3]+"' parentid='"+GlobalClass.UserProductPid+"' cid='"+Str[1]+"' title='"+Str[2]+"' ptitle='自定义产品' size='"+BigTexture.width.ToString()+"X"+BigTexture.height.ToString()+"mm' />";
+							string NoteString="<?xml version=\"1.0\" encoding=\"UTF-8\" ?><note version='"+System.Security.SecurityElement.Escape(Str[5])+"'>content</note>";
+							string XmlString="<xml src='"+System.Security.SecurityElement.Escape(Str[4])+"' puthumb='"+System.Security.SecurityElement.Escape(Str[3])+"' parentid='"+GlobalClass.UserProductPid+"' cid='"+System.Security.SecurityElement.Escape(Str[1])+"' title='"+System.Security.SecurityElement.Escape(Str[2])+"' ptitle='自定义产品' size='"+BigTexture.width.ToString()+"X"+BigTexture.height.ToString()+"mm' />";
 							File.WriteAllText(dirPath+"/products_content.xml",NoteString.Replace("content",XmlString));
 						}
 						GlobalClass.ResetProductContent();
                         LoadProduct.LoadProductObject.GetComponent<LoadProduct>().RefreshUserProduct();
 						break;
+					default:
+						UguiMessageBox.Show("提示", "操作失败");
+						break;
 				}
 			}
+			else
+				UguiMessageBox.Show("提示", "网络连接失败");
             TextureController.UserTexture.SelectTextureName = BigTexture.name;
             TextureController.UserTexture.SetSelectTexture(BigTexture, BigTexture.width, BigTexture.height);
 			BigTexture =null;

@@ -561,6 +561,10 @@ public class EditProduct : MonoBehaviour {
         if (ProductName.text!=string.Empty) {
             if (Width.text!=string.Empty) {
                 if (Height.text!=string.Empty) {
+                    if (ShowImage.sprite==null) {
+                        UguiMessageBox.Show("提示","请选择产品图片");
+                        return;
+                    }
                     if (OldId==string.Empty) {
                         for (int i = 0; i < Products.Count; i++) {
                             if (Products[i].Name==ProductName.text) {
@@ -587,7 +591,7 @@ public class EditProduct : MonoBehaviour {
                         File.WriteAllBytes(GlobalClass.GetProduct_Path()+"/"+SrcName, PutThumb.EncodeToJPG(100));
 
                         //二级缩略图
-                        float BigThumbScale = Mathf.Max(width/1024f,height/1024f);
+                        float BigThumbScale = Mathf.Max(OriTex.width/1024f,OriTex.height/1024f);
                         if (BigThumbScale>1)
                         {
                             Texture2D BigThumb = ImageTool.ZoomTextureByTexture(OriTex, Mathf.FloorToInt(OriTex.width/BigThumbScale), Mathf.FloorToInt(OriTex.height/BigThumbScale), false, false);
@@ -666,7 +670,7 @@ public class EditProduct : MonoBehaviour {
                             File.WriteAllBytes(GlobalClass.GetProduct_Path()+"/"+SrcName, PutThumb.EncodeToJPG(100));
 
                             //二级缩略图
-                            float BigThumbScale = Mathf.Max(width/1024f, height/1024f);
+                            float BigThumbScale = Mathf.Max(OriTex.width/1024f, OriTex.height/1024f);
                             if (BigThumbScale>1)
                             {
                                 Texture2D BigThumb = ImageTool.ZoomTextureByTexture(OriTex, Mathf.FloorToInt(OriTex.width/BigThumbScale), Mathf.FloorToInt(OriTex.height/BigThumbScale), false, false);

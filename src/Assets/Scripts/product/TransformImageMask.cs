@@ -28,6 +28,7 @@ public class TransformImageMask : MonoBehaviour
     public int MinSize = 100;
 
     private Texture2D Tex;
+    private Texture2D Original;         // 传进来的原图, 不销毁
     private float Scale;                // 显示尺寸 / 像素
     private Vector2 ImageSize;          // 图片的显示尺寸
     private bool KeepSize;
@@ -51,6 +52,7 @@ public class TransformImageMask : MonoBehaviour
             return false;
         }
         this.KeepSize = KeepSize;
+        Original = Texture;
         ShowImage(Texture);
         return true;
     }
@@ -122,6 +124,7 @@ public class TransformImageMask : MonoBehaviour
         Texture2D NewTex = new Texture2D(Width, Height, TextureFormat.RGB24, false);
         NewTex.SetPixels(Colors);
         NewTex.Apply();
+        if (Tex != Original) Destroy(Tex);
         ShowImage(NewTex);
     }
 }

@@ -312,15 +312,20 @@ public class CutController : MonoBehaviour {
                     }
                     else
                     {
-                        string xmlStr = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><note version='"+strs[5]+"'>content</note>";
-                        string str = "<xml src='" + strs[4] + "' puthumb='" + strs[3] + "' parentid='" + GlobalClass.UserProductPid + "' cid='" + strs[1] + "' title='" + strs[2] + "' ptitle='自定义产品' size='" + BigTexture.width.ToString() + "X" + BigTexture.height.ToString() + "mm' />";
+                        string xmlStr = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?><note version='"+System.Security.SecurityElement.Escape(strs[5])+"'>content</note>";
+                        string str = "<xml src='" + System.Security.SecurityElement.Escape(strs[4]) + "' puthumb='" + System.Security.SecurityElement.Escape(strs[3]) + "' parentid='" + GlobalClass.UserProductPid + "' cid='" + System.Security.SecurityElement.Escape(strs[1]) + "' title='" + System.Security.SecurityElement.Escape(strs[2]) + "' ptitle='自定义产品' size='" + BigTexture.width.ToString() + "X" + BigTexture.height.ToString() + "mm' />";
                         File.WriteAllText(dirPath + "/products_content.xml",xmlStr.Replace("content",str));
                     }
                     GlobalClass.ResetProductContent();
 					LoadProduct.LoadProductObject.GetComponent<LoadProduct>().RefreshUserProduct();
                     break;
+				default:
+					UguiMessageBox.Show("提示", "操作失败");
+					break;
 				}
 			}
+			else
+				UguiMessageBox.Show("提示", "网络连接失败");
 
 			TextureController.UserTexture.SelectTextureName = BigTexture.name;
 			TextureController.UserTexture.SetSelectTexture(BigTexture,BigTexture.width,BigTexture.height);//设置选中贴图

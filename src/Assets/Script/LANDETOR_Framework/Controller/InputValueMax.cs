@@ -14,14 +14,15 @@ public class InputValueMax : MonoBehaviour {
     void Update()
     {
         AddButton.interactable = MinusButton.interactable = true;
-        if (TextBox.text != string.Empty)
+        double Value;
+        if (double.TryParse(TextBox.text, out Value))
         {
-            if (int.Parse(TextBox.text) >= 10000)
+            if (Value >= 10000)
             {
                 TextBox.text = "10000";
                 AddButton.interactable = false;
             }
-            if (int.Parse(TextBox.text) <= 0)
+            if (Value <= 0)
             {
                 TextBox.text = "0";
                 MinusButton.interactable = false;

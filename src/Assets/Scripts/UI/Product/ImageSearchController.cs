@@ -55,6 +55,7 @@ public class ImageSearchController : MonoBehaviour
         form.AddField("a", "imagesearch");
         form.AddField("brandid", UserDataHelper.Brand);
         form.AddBinaryData("image", SearchTex.EncodeToJPG(90), "search.jpg", "image/jpeg");
+        Destroy(SearchTex);
         WWW w = new WWW(GlobalClass.NetworkApi, form);
         UguiWaitingBox.Show("图片检索中...", w, (WWW WWWResult) =>
         {

@@ -788,6 +788,7 @@ public class PlanController : MonoBehaviour
         Texture2D t = new Texture2D(Texturewidth, Textureheight, TextureFormat.RGB24, false);
         t.ReadPixels(new Rect(0, 0, Texturewidth, Textureheight), 0, 0, false);
         File.WriteAllBytes(Dirpath + "/SceneImage.jpg", t.EncodeToJPG(90));
+        Destroy(t);
         //恢复单位缩放组件的状态
         if (LocationShow)
         {
@@ -1581,6 +1582,12 @@ public class PlanController : MonoBehaviour
                 UguiMessageBox.Show("提示", "由于系统功能更新，您当前的方案已经不可用！");
             }
         }
+        else
+        {
+            UguiWaitingBox.Close();
+            UguiMessageBox.Show("提示", "缺少文件，加载失败");
+        }
+        LoadXml.Dispose();
         IsLoadPlan = false;
         LoadPlanName = string.Empty;
     }

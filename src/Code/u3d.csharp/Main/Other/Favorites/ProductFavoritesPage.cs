@@ -108,11 +108,13 @@ public class ProductFavoritesPage : PageListBase
                     case "1":
                         DeleteItem(Item);
                         break;
-                    case "-1":
+                    default:
                         UguiMessageBox.Show("提示", "删除失败");
                         break;
                 }
             }
+            else
+                UguiMessageBox.Show("提示", "网络连接失败");
         });
     }
 
@@ -137,7 +139,7 @@ public class ProductFavoritesPage : PageListBase
                 }
                 else
                 {
-                    ProductFavoriteData temp = (ProductFavoriteData)Items[ItemsIndex + (pageItems - index - 1)];
+                    ProductFavoriteData temp = (ProductFavoriteData)Items[ItemsIndex];
                     for (int j = 0; j < GlobalClass.ProductNodes.Count; j++)
                     {
                         XmlNode node = GlobalClass.ProductNodes[j];
