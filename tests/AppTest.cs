@@ -103,6 +103,13 @@ public abstract class AppTest : IDisposable
     }
 
     protected string State(string file) { return Path.Combine(ServerData, "state", file); }
+    /// <summary>A new 800×800 product (the pictures of 1003) in the server's catalogue of brand 1001.</summary>
+    protected void AddProduct(string cid, string protype)
+    {
+        string catalogue = Path.Combine(ServerData, "files", "1001", "xml", "products_content.xml");
+        File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("</note>",
+            "<xml cid=\"" + cid + "\" title=\"PZ" + cid + "\" size=\"800X800mm\" parentid=\"8\" ptitle=\"800x800\" protype=\"" + protype + "\" src=\"s1003.jpg\" puthumb=\"p1003.jpg\" bigthumb=\"b1003.jpg\" type=\"1\" /></note>"));
+    }
 
     protected void Login(string name, string password)
     {

@@ -120,10 +120,10 @@ public class CatalogueTests : AppTest
         Assert.DoesNotContain("proid=\"1001\"", File.ReadAllText(State("favorites.xml")));
 
         // 一页8个, 删了第一页的一个, 最后一格补上第9个收藏
-        string catalogue = Path.Combine(ServerData, "files", "1001", "xml", "products_content.xml"), favorites = "";
+        string favorites = "";
         for (int i = 1; i <= 9; i++)
         {
-            if (i > 4) File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("</note>", "<xml cid=\"101" + i + "\" title=\"PZ101" + i + "\" size=\"800X800mm\" parentid=\"8\" ptitle=\"800x800\" protype=\"public\" src=\"s1003.jpg\" puthumb=\"p1003.jpg\" bigthumb=\"b1003.jpg\" type=\"1\" /></note>"));
+            if (i > 4) AddProduct("101" + i, "public");
             favorites += "<favorite id=\"f" + i + "\" username=\"trial\" brandid=\"1001\" proid=\"" + (i > 4 ? "101" : "100") + i + "\" />";
         }
         File.WriteAllText(State("favorites.xml"), "<favorites>" + favorites + "</favorites>");

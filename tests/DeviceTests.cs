@@ -33,9 +33,6 @@ public class DeviceTests : AppTest
     [Fact]
     public void J68_ScannedProductBecomesTheTile_FetchedWhenNotHeldLocally()
     {
-        string catalogue = Path.Combine(ServerData, "files", "1001", "xml", "products_content.xml");
-        void AddProduct(string cid, string protype) => File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("</note>",
-            "<xml cid=\"" + cid + "\" title=\"PZ" + cid + "\" size=\"800X800mm\" parentid=\"8\" ptitle=\"800x800\" protype=\"" + protype + "\" src=\"s1003.jpg\" puthumb=\"p1003.jpg\" bigthumb=\"b1003.jpg\" type=\"1\" /></note>"));
         AddProduct("1021", "yaoxian");
         OpenRoom();
         // 先铺了腰线, 扫到的是地砖
