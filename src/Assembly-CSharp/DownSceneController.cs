@@ -64,15 +64,15 @@ public class DownSceneController : MonoBehaviour
     {
         for (int j = 0; j < this.HTList.Count; j++)
         {
-            DownScene scene2 = (DownScene) this.HTList[j];
-            scene2.State = 0;
-            this.HTList[j] = scene2;
-            if ((this.List != null) && (this.List.Find(scene2.Id) != null))
+            DownScene scene = (DownScene) this.HTList[j];
+            scene.State = 0;
+            this.HTList[j] = scene;
+            if ((this.List != null) && (this.List.Find(scene.Id) != null))
             {
-                this.List.FindChild(scene2.Id).Find("State").gameObject.SetActive(true);
-                this.List.FindChild(scene2.Id).Find("State").GetComponent<Text>().text = "等待中...";
-                this.List.FindChild(scene2.Id).Find("Slider").gameObject.SetActive(false);
-                this.List.FindChild(scene2.Id).Find("Edit/DeleteBtn").gameObject.SetActive(true);
+                this.List.FindChild(scene.Id).Find("State").gameObject.SetActive(true);
+                this.List.FindChild(scene.Id).Find("State").GetComponent<Text>().text = "等待中...";
+                this.List.FindChild(scene.Id).Find("Slider").gameObject.SetActive(false);
+                this.List.FindChild(scene.Id).Find("Edit/DeleteBtn").gameObject.SetActive(true);
             }
         }
         this.DownCanvasUI.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(true);
@@ -112,8 +112,8 @@ public class DownSceneController : MonoBehaviour
         string name = Btn.transform.parent.parent.name;
         for (int j = 0; j < this.HTList.Count; j++)
         {
-            DownScene scene2 = (DownScene) this.HTList[j];
-            if (scene2.Id == name)
+            DownScene scene = (DownScene) this.HTList[j];
+            if (scene.Id == name)
             {
                 this.HTList.RemoveAt(j);
                 Btn.transform.parent.parent.parent = null;
@@ -121,9 +121,9 @@ public class DownSceneController : MonoBehaviour
                 Destroy(Btn.transform.parent.parent.gameObject);
                 if ((this.SceneList != null) && (this.SceneList.Find(name) != null))
                 {
-                    SceneItem component = this.SceneList.Find(scene2.Id).GetComponent<SceneItem>();
+                    SceneItem component = this.SceneList.Find(scene.Id).GetComponent<SceneItem>();
                     string path = GlobalClass.GetApp_FilePath() + "/" + component.Data.Scene_Path;
-                    if (scene2.Type == "Scene")
+                    if (scene.Type == "Scene")
                     {
                         if (File.Exists(path))
                         {
@@ -169,59 +169,59 @@ public class DownSceneController : MonoBehaviour
 
     public void ShowDownSceneList()
     {
-        GameObject obj2 = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("DownListCanvas"));
-        this.List = obj2.transform.FindChild("UI/Window/ScrollView/Viewport/Content").GetComponent<RectTransform>();
-        obj2.transform.Find("UI/Window/Title/Close").GetComponent<UIEvent>().OnClick += new UIEvent.UnityUIHandle<GameObject>(this.Close);
-        obj2.transform.Find("UI/Window/Bottom/StartBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(this.StartButton_Click);
-        obj2.transform.Find("UI/Window/Bottom/StopBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(this.StopDownLoad);
+        GameObject canvas = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("DownListCanvas"));
+        this.List = canvas.transform.FindChild("UI/Window/ScrollView/Viewport/Content").GetComponent<RectTransform>();
+        canvas.transform.Find("UI/Window/Title/Close").GetComponent<UIEvent>().OnClick += new UIEvent.UnityUIHandle<GameObject>(this.Close);
+        canvas.transform.Find("UI/Window/Bottom/StartBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(this.StartButton_Click);
+        canvas.transform.Find("UI/Window/Bottom/StopBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(this.StopDownLoad);
         if (this.HTList.Count > 0)
         {
             if (this.IsStartDown)
             {
-                obj2.transform.Find("UI/Window/Bottom/StartBtn").gameObject.SetActive(false);
-                obj2.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(true);
+                canvas.transform.Find("UI/Window/Bottom/StartBtn").gameObject.SetActive(false);
+                canvas.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(true);
             }
             else
             {
-                obj2.transform.Find("UI/Window/Bottom/StartBtn").gameObject.SetActive(true);
-                obj2.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(false);
+                canvas.transform.Find("UI/Window/Bottom/StartBtn").gameObject.SetActive(true);
+                canvas.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(false);
             }
         }
         else
         {
-            obj2.transform.Find("UI/Window/Bottom/StartBtn").gameObject.SetActive(false);
-            obj2.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(false);
+            canvas.transform.Find("UI/Window/Bottom/StartBtn").gameObject.SetActive(false);
+            canvas.transform.Find("UI/Window/Bottom/StopBtn").gameObject.SetActive(false);
         }
-        this.DownCanvasUI = obj2;
+        this.DownCanvasUI = canvas;
         for (int j = 0; j < this.HTList.Count; j++)
         {
             DownScene scene = (DownScene) this.HTList[j];
-            GameObject obj3 = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("DownBase"));
-            obj3.name = scene.Id;
-            obj3.transform.Find("SceneNumber").GetComponent<Text>().text = scene.Number;
-            obj3.transform.Find("Edit/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(this.DeleteDownBase);
+            GameObject item = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("DownBase"));
+            item.name = scene.Id;
+            item.transform.Find("SceneNumber").GetComponent<Text>().text = scene.Number;
+            item.transform.Find("Edit/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(this.DeleteDownBase);
             if (scene.State == 1)
             {
-                obj3.transform.Find("State").gameObject.SetActive(false);
-                obj3.transform.Find("Slider").gameObject.SetActive(true);
-                obj3.transform.Find("Edit/DeleteBtn").gameObject.SetActive(false);
-                this.DownUI = obj3;
+                item.transform.Find("State").gameObject.SetActive(false);
+                item.transform.Find("Slider").gameObject.SetActive(true);
+                item.transform.Find("Edit/DeleteBtn").gameObject.SetActive(false);
+                this.DownUI = item;
             }
             else if (scene.State == 0)
             {
-                obj3.transform.Find("State").gameObject.SetActive(true);
-                obj3.transform.Find("State").GetComponent<Text>().text = "等待中...";
-                obj3.transform.Find("Slider").gameObject.SetActive(false);
-                obj3.transform.Find("Edit/DeleteBtn").gameObject.SetActive(true);
+                item.transform.Find("State").gameObject.SetActive(true);
+                item.transform.Find("State").GetComponent<Text>().text = "等待中...";
+                item.transform.Find("Slider").gameObject.SetActive(false);
+                item.transform.Find("Edit/DeleteBtn").gameObject.SetActive(true);
             }
             else if (scene.State == -1)
             {
-                obj3.transform.Find("State").gameObject.SetActive(true);
-                obj3.transform.Find("State").GetComponent<Text>().text = "下载失败！";
-                obj3.transform.Find("Slider").gameObject.SetActive(false);
-                obj3.transform.Find("Edit/DeleteBtn").gameObject.SetActive(true);
+                item.transform.Find("State").gameObject.SetActive(true);
+                item.transform.Find("State").GetComponent<Text>().text = "下载失败！";
+                item.transform.Find("Slider").gameObject.SetActive(false);
+                item.transform.Find("Edit/DeleteBtn").gameObject.SetActive(true);
             }
-            obj3.transform.SetParent(this.List, false);
+            item.transform.SetParent(this.List, false);
         }
         base.StartCoroutine(this.IStart());
     }
@@ -295,12 +295,12 @@ public class DownSceneController : MonoBehaviour
                 }
                 else if (GlobalClass.HXLayout.Contains(list[i].Attributes["id"].Value))
                 {
-                    System.Collections.ArrayList list4 = new System.Collections.ArrayList();
+                    System.Collections.ArrayList sceneNumbers = new System.Collections.ArrayList();
                     foreach (XmlNode node in ((XmlNode) GlobalClass.HXLayout[list[i].Attributes["id"].Value]).ChildNodes)
                     {
-                        list4.Add(node.Attributes["scene"].Value);
+                        sceneNumbers.Add(node.Attributes["scene"].Value);
                     }
-                    this.HTList.Add(new DownScene(list[i].Attributes["id"].Value, list[i].Attributes["number"].Value, 0, list4));
+                    this.HTList.Add(new DownScene(list[i].Attributes["id"].Value, list[i].Attributes["number"].Value, 0, sceneNumbers));
                 }
             }
             else
@@ -364,16 +364,16 @@ public class DownSceneController : MonoBehaviour
                         if (table.Rows.Count > 0)
                         {
                             string uri = table.Rows[0]["scene_url"].ToString();
-                            string destinationPath = table.Rows[0]["scene_version"].ToString();
+                            string version = table.Rows[0]["scene_version"].ToString();
                             string path = GlobalClass.GetApp_FilePath() + "/" + table.Rows[0]["scene_path"].ToString();
-                            if (!SceneItem.EqualsVersion(destinationPath, path))
+                            if (!SceneItem.EqualsVersion(version, path))
                             {
                                 this.NetWorkObject = UnityWebRequest.Get(uri);
                                 yield return this.NetWorkObject.Send();
                                 if (string.IsNullOrEmpty(this.NetWorkObject.error) && (this.NetWorkObject.responseCode == 200L))
                                 {
-                                    File.WriteAllBytes(path, PressData.StructToByte(new MySceneFile(this.NetWorkObject.downloadHandler.data, destinationPath)));
-                                    File.WriteAllText(path + ".version", destinationPath);
+                                    File.WriteAllBytes(path, PressData.StructToByte(new MySceneFile(this.NetWorkObject.downloadHandler.data, version)));
+                                    File.WriteAllText(path + ".version", version);
                                 }
                                 else
                                 {
