@@ -103,7 +103,7 @@ public class DownSceneController : MonoBehaviour
             this.NetWorkObject.Abort();
         }
         this.IsStartDown = false;
-        Screen.sleepTimeout = -2;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
         base.StopCoroutine("StartDown");
     }
 
@@ -332,7 +332,7 @@ public class DownSceneController : MonoBehaviour
     {
         if (this.HTList.Count > 0)
         {
-            Screen.sleepTimeout = -1;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
             DownScene Temp = (DownScene) this.HTList[0];
             bool IsError = false;
             if (Temp.State != -1)
@@ -406,10 +406,10 @@ public class DownSceneController : MonoBehaviour
                 }
                 else
                 {
-                    Screen.sleepTimeout = -2;
+                    Screen.sleepTimeout = SleepTimeout.SystemSetting;
                 }
             }
-            else { this.IsStartDown = false; Screen.sleepTimeout = -2; }
+            else { this.IsStartDown = false; Screen.sleepTimeout = SleepTimeout.SystemSetting; }
         }
     }
 
