@@ -48,9 +48,7 @@ public class PressData
     public static T  DescSerialization<T>(byte[] temp)
     {
 
-        MemoryStream ms = new MemoryStream();
-
-        ms = new MemoryStream(temp);
+        MemoryStream ms = new MemoryStream(temp);
         ms.Position = 0;
         T _mystructemp;
 
