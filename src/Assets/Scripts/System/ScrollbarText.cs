@@ -11,6 +11,6 @@ public class ScrollbarText : MonoBehaviour
     }
     private void Update()
     {
-        ScrollbarTextO.text = (Scroll.value / 1 * 100).ToString("0") + "%";
+        ScrollbarTextO.text = (Scroll.value * 100).ToString("0") + "%";
     }
 }
