@@ -650,8 +650,8 @@ public class PeiZhuanController : MonoBehaviour
     /// <param name="Tog"></param>
     private void HouseChange(Toggle Tog)
     {
-        (Tog as Toggle).interactable = !(Tog as Toggle).isOn;
-        if ((Tog as Toggle).isOn)
+        Tog.interactable = !Tog.isOn;
+        if (Tog.isOn)
         {
             House = Tog.name;
 
