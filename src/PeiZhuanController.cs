@@ -417,7 +417,7 @@ public class PeiZhuanController : MonoBehaviour
         if (Index == 0)
         {
             string TempFunction = "all";
-            string TempSpacit = "all";
+            string TempSpaceStyle = "all";
             string TempProduct = "all";
 
             foreach (string Keyword in FunctionDictionary.Keys)
@@ -433,7 +433,7 @@ public class PeiZhuanController : MonoBehaviour
             {
                 if (InputText.Contains(Keyword))
                 {
-                    TempSpacit = SpaceDictionary[Keyword];
+                    TempSpaceStyle = SpaceDictionary[Keyword];
                     break;
                 }
             }
@@ -447,14 +447,14 @@ public class PeiZhuanController : MonoBehaviour
                 }
             }
 
-            Debug.Log(TempFunction + ":" + TempSpacit + ":" + TempProduct);
+            Debug.Log(TempFunction + ":" + TempSpaceStyle + ":" + TempProduct);
 
-            if (TempFunction != "all" || TempSpacit != "all" || TempProduct != "all")
+            if (TempFunction != "all" || TempSpaceStyle != "all" || TempProduct != "all")
             {
                 ArrayList TempList = new ArrayList();
 
                 DataTable Table = DataHelper.SelectSceneByTypeAndStyle(
-                            TempFunction, TempSpacit, TempProduct, false, "New", "0", true);
+                            TempFunction, TempSpaceStyle, TempProduct, false, "New", "0", true);
                 for (int i = 0; i < Table.Rows.Count; i++)
                 {
                     AddSceneInformation(TempList, Table.Rows[i]);
