@@ -8,7 +8,7 @@ public class TiledImage : RawImage
     protected override void OnRectTransformDimensionsChange()
     {
         base.OnRectTransformDimensionsChange();
-        Vector2 sizeDetail = rectTransform.sizeDelta;
-        if (texture != null) uvRect = new Rect(0, 0, sizeDetail.x / texture.width, sizeDetail.y / texture.height);
+        Vector2 size = rectTransform.sizeDelta;
+        if (texture != null) uvRect = new Rect(0, 0, size.x / texture.width, size.y / texture.height);
     }
 }
