@@ -514,8 +514,7 @@ public class GlobalClass
     public static UniWebViewEdgeInsets GetInsetsByHeight(UniWebViewEdgeInsets insets)
     {
         float HeightRatio = UniWebViewHelper.screenHeight / 768f;
-        UniWebViewEdgeInsets newInsets = insets;
-        newInsets = new UniWebViewEdgeInsets(
+        UniWebViewEdgeInsets newInsets = new UniWebViewEdgeInsets(
                           Mathf.FloorToInt(insets.top * HeightRatio), Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024 * HeightRatio) / 2 + insets.left * HeightRatio),
                           Mathf.FloorToInt(insets.bottom * HeightRatio), Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024 * HeightRatio) / 2 + insets.right * HeightRatio)
                   );
@@ -529,8 +528,7 @@ public class GlobalClass
     public static UniWebViewEdgeInsets GetInsetByWidth(UniWebViewEdgeInsets insets)
     {
         float WidthRatio = UniWebViewHelper.screenWidth / 1024f;
-        UniWebViewEdgeInsets newInsets = insets;
-        newInsets = new UniWebViewEdgeInsets(
+        UniWebViewEdgeInsets newInsets = new UniWebViewEdgeInsets(
                           Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768 * WidthRatio) / 2 + insets.top * WidthRatio), Mathf.FloorToInt(insets.left * WidthRatio),
                           Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768 * WidthRatio) / 2 + insets.bottom * WidthRatio), Mathf.FloorToInt(insets.right * WidthRatio)
                   );
