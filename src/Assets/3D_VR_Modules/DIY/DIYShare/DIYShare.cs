@@ -173,22 +173,22 @@ public class DIYShare : MonoBehaviour
             UguiWaitingBox.Close();
             if (string.IsNullOrEmpty(WWWResult.error))
             {
-                string[] WWWResulr2 = WWWResult.text.Split('*');
-                switch (WWWResulr2[0])
+                string[] infoList = WWWResult.text.Split('*');
+                switch (infoList[0])
                 {
                     case "-1":
                         AddUserVR(string.Empty, PavingString);
                         ClearMemory();
-                        UguiMessageBox.Show("提示", WWWResulr2[1] + "\n文件已保存在本地，请前往\"我的VR\"查看");
+                        UguiMessageBox.Show("提示", infoList[1] + "\n文件已保存在本地，请前往\"我的VR\"查看");
                         break;
                     case "1":
-                        string CutImagePath = AddUserVR(WWWResulr2[1], PavingString);
+                        string CutImagePath = AddUserVR(infoList[1], PavingString);
                         ClearMemory();
                         if (!IsVRImage)
-                            ShareController.CreatShare(WWWResulr2[1], CutImagePath, GlobalClass.OpenSceneName);
+                            ShareController.CreatShare(infoList[1], CutImagePath, GlobalClass.OpenSceneName);
                         else
                         {
-                            QRImage.texture = QRTool.CreatQRTextureForString(WWWResulr2[1], false);
+                            QRImage.texture = QRTool.CreatQRTextureForString(infoList[1], false);
                             QRImage.gameObject.SetActive(true);
                             StartCoroutine("GetImage");
                         }
