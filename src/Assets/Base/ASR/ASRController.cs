@@ -176,8 +176,8 @@ public class ASRController : MonoBehaviour
         Byte[] subChunk1 = BitConverter.GetBytes(16);
         stream.Write(subChunk1, 0, 4);
 
-        UInt16 two = 1;
-        Byte[] audioFormat = BitConverter.GetBytes(two);
+        UInt16 pcm = 1;
+        Byte[] audioFormat = BitConverter.GetBytes(pcm);
         stream.Write(audioFormat, 0, 2);
 
         Byte[] numChannels = BitConverter.GetBytes(channels);
@@ -288,8 +288,8 @@ public class ASRController : MonoBehaviour
             memoryStream.Write(fmt, 0, 4);
             Byte[] subChunk1 = BitConverter.GetBytes(16);
             memoryStream.Write(subChunk1, 0, 4);
-            UInt16 two = 1;
-            Byte[] audioFormat = BitConverter.GetBytes(two);
+            UInt16 pcm = 1;
+            Byte[] audioFormat = BitConverter.GetBytes(pcm);
             memoryStream.Write(audioFormat, 0, 2);
             Byte[] numChannels = BitConverter.GetBytes(clip.channels);
             memoryStream.Write(numChannels, 0, 2);
