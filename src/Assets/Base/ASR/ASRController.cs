@@ -406,9 +406,7 @@ public class ASRController : MonoBehaviour
     {
         //首先Byte转换成为Md5
         MD5 md5 = new MD5CryptoServiceProvider();
-        string strOutput = string.Empty;
-        strOutput = Convert.ToBase64String(md5.ComputeHash(EncryptByte));
-        return strOutput;
+        return Convert.ToBase64String(md5.ComputeHash(EncryptByte));
     }
 
     public static string HMACSha1(string data, string key)
