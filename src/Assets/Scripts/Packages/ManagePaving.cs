@@ -15,7 +15,6 @@ public class ManagePaving : MonoBehaviour
     public RectTransform PavingList;
     public GameObject NullText;
     public static ManagePaving UserPaving;
-    private static Dictionary<string, int> sj;
 
     void Awake()
     {

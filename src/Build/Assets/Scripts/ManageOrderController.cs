@@ -59,11 +59,6 @@ public class ManageOrderController : MonoBehaviour
     /// </summary>
     public double OrderTotal;
 
-    static Dictionary<string, int> rs;
-    static Dictionary<string, int> ru;
-    static Dictionary<string, int> rv;
-    static Dictionary<string, int> rw;
-
     private string PlanPath = string.Empty;
     private string SceneNumber = string.Empty;
 
