@@ -97,13 +97,13 @@ public class OrderPage : PageListBase
     //删除订单
     public void DeleteOrder(GameObject Item)
     {
-        UguiMessageBox.Show("提示", "您确定要删除该订单吗？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageBox.MessageBoxButtonEventArgs)((Ubtn) =>
+        UguiMessageBox.Show("提示", "您确定要删除该订单吗？", UguiMessageButtonStyle.OkAndCanel, (Ubtn) =>
         {
             if (Ubtn == UguiMessageButton.Left)
             {
                 DeleteNetOrder(Item);
             }
-        }));
+        });
     }
 
     void DeleteNetOrder(GameObject Item)

@@ -95,7 +95,7 @@ public class SquarePage : PageListBase
     {
         if (UserDataHelper.GetModeSumByType(((PavingTemplateData)Items[0]).Mode_Type) > 10)
         {
-            UguiMessageBox.Show("提示", "您确定要删除该模型吗", UguiMessageButtonStyle.OkAndCanel, (UguiMessageBox.MessageBoxButtonEventArgs)((Ubtn) =>
+            UguiMessageBox.Show("提示", "您确定要删除该模型吗", UguiMessageButtonStyle.OkAndCanel, (Ubtn) =>
             {
                 if (Ubtn == UguiMessageButton.Left)
                 {
@@ -109,7 +109,7 @@ public class SquarePage : PageListBase
                         UguiMessageBox.Show("提示", "删除失败，请重试");
                     }
                 }
-            }));
+            });
         }
         else
         {
