@@ -70,10 +70,10 @@ public class Customer : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
         if (IsEdit)
             return;
 
-        float xx = eventData.position.x;
+        float endX = eventData.position.x;
 
         //当往右边移动
-        if (xx - OldX > 10)
+        if (endX - OldX > 10)
         {
             if (IsShow)
             {
@@ -83,7 +83,7 @@ public class Customer : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
                 }); ;
             }
         }
-        else if (xx - OldX < -10)
+        else if (endX - OldX < -10)
         {
             //当如果没有打开的情况
             if (!IsShow && ShowCustomerBase == null)
