@@ -8,8 +8,8 @@ public class PavingItem : MonoBehaviour
     void Update()
     {
         //当铺贴产品列表现在的健度值和上一次不同时
-        float temp = transform.FindChild("ProductList").GetComponent<RectTransform>().sizeDelta.y;
-        if (temp != Height)
+        float currentHeight = transform.FindChild("ProductList").GetComponent<RectTransform>().sizeDelta.y;
+        if (currentHeight != Height)
         {
             //铺贴编号赋值
             for (int i = 0; i < transform.FindChild("ProductList").childCount; i++)
@@ -26,8 +26,8 @@ public class PavingItem : MonoBehaviour
             }
 
             //铺贴高度改变
-            GetComponent<LayoutElement>().minHeight = temp;
-            Height = temp;
+            GetComponent<LayoutElement>().minHeight = currentHeight;
+            Height = currentHeight;
         }
     }
 }
