@@ -210,10 +210,10 @@ public class ManagePaving : MonoBehaviour
     //以方案建立订单
     public void ShowCreatOrderByPlan(Button Btn)
     {
-        string temp = Btn.transform.parent.name.Split('*')[1];
+        string planName = Btn.transform.parent.name.Split('*')[1];
         string scenenum = Btn.transform.parent.Find("SceneNumber").GetComponent<Text>().text;
-        string plan_path = GlobalClass.GetUserPlan_Path() + "/" + temp;
-        ManageOrderController.Init.SetOrderInformation(temp, scenenum, plan_path);
+        string plan_path = GlobalClass.GetUserPlan_Path() + "/" + planName;
+        ManageOrderController.Init.SetOrderInformation(planName, scenenum, plan_path);
     }
 
     //返回方案列表
