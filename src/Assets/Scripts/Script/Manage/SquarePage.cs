@@ -46,8 +46,8 @@ public class SquarePage : PageListBase
         WWW LoadTexture = null;
         for (int i = 0; i < Items.Count; i++)
         {
-            PavingTemplateData temp = (PavingTemplateData)Items[i];
-            GameObjectItems[i].name = temp.Mode_Name;
+            PavingTemplateData template = (PavingTemplateData)Items[i];
+            GameObjectItems[i].name = template.Mode_Name;
             if (IsAll)
             {
                 GameObjectItems[i].transform.Find("AddBtn").gameObject.SetActive(true);
@@ -57,7 +57,7 @@ public class SquarePage : PageListBase
                 GameObjectItems[i].transform.Find("DeleteBtn").gameObject.SetActive(true);
             }
             GameObjectItems[i].SetActive(true);
-            LoadTexture = new WWW(@"file://" + GlobalClass.EscapeURL(temp.Mode_Ipath));
+            LoadTexture = new WWW(@"file://" + GlobalClass.EscapeURL(template.Mode_Ipath));
             yield return LoadTexture;
             if (string.IsNullOrEmpty(LoadTexture.error))
             {
@@ -74,8 +74,8 @@ public class SquarePage : PageListBase
         if (UserDataHelper.GetModeSumByType(((PavingTemplateData)Items[0]).Mode_Type) < 50)
         {
             int index = GetIndexInItems(Item);
-            PavingTemplateData temp = (PavingTemplateData)Items[index];
-            if (UserDataHelper.InsertMode(temp.Mode_Name, temp.Mode_Type))
+            PavingTemplateData template = (PavingTemplateData)Items[index];
+            if (UserDataHelper.InsertMode(template.Mode_Name, template.Mode_Type))
             {
                 DeleteItem(Item);
             }
@@ -160,8 +160,8 @@ public class SquarePage : PageListBase
 
     IEnumerator IDeleteUpdateItems(int ItemIndex)
     {
-        PavingTemplateData temp = (PavingTemplateData)Items[ItemIndex];
-        GameObjectItems[pageItems - 1].name = temp.Mode_Name;
+        PavingTemplateData template = (PavingTemplateData)Items[ItemIndex];
+        GameObjectItems[pageItems - 1].name = template.Mode_Name;
         if (IsAll)
         {
             GameObjectItems[pageItems - 1].transform.Find("AddBtn").gameObject.SetActive(true);
@@ -171,7 +171,7 @@ public class SquarePage : PageListBase
             GameObjectItems[pageItems - 1].transform.Find("DeleteBtn").gameObject.SetActive(true);
         }
         GameObjectItems[pageItems - 1].SetActive(true);
-        WWW LoadTexture = new WWW(@"file://" + GlobalClass.EscapeURL(temp.Mode_Ipath));
+        WWW LoadTexture = new WWW(@"file://" + GlobalClass.EscapeURL(template.Mode_Ipath));
         yield return LoadTexture;
         if (string.IsNullOrEmpty(LoadTexture.error))
         {
