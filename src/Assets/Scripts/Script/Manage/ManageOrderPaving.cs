@@ -37,13 +37,13 @@ public class ManageOrderPaving : MonoBehaviour
                 System.Collections.Specialized.OrderedDictionary paving = new System.Collections.Specialized.OrderedDictionary();
                 foreach (XmlNode node in nodeList)
                 {
-                    ArrayList temp = new ArrayList();
+                    ArrayList productNames = new ArrayList();
                     for (int i = 0; i < node.Attributes["productnames"].Value.Split('$').Length; i++)
                     {
-                        temp.Add(node.Attributes["productnames"].Value.Split('$')[i]);
+                        productNames.Add(node.Attributes["productnames"].Value.Split('$')[i]);
                     }
                     paving.Add(node.Attributes["objectname"].Value, new ModePavingInformation(node.Attributes["pavingname"].Value, node.Attributes["pavingnum"].Value,
-                        temp));
+                        productNames));
                 }
                 StartCoroutine(SetProducts(paving));
             }
@@ -174,16 +174,16 @@ public class ManageOrderPaving : MonoBehaviour
         {
             if (node.Attributes["title"].Value.ToUpper() == Btn.transform.parent.name.ToUpper())
             {
-                string pc = node.Attributes["title"].Value;
-                string ps = node.Attributes["size"].Value;
+                string title = node.Attributes["title"].Value;
+                string size = node.Attributes["size"].Value;
                 string TextStr = string.Empty;
-                if (!string.IsNullOrEmpty(pc))
+                if (!string.IsNullOrEmpty(title))
                 {
-                    TextStr = "产品编号：" + pc + "        ";
+                    TextStr = "产品编号：" + title + "        ";
                 }
-                if (!string.IsNullOrEmpty(ps))
+                if (!string.IsNullOrEmpty(size))
                 {
-                    TextStr = TextStr + "产品尺寸：" + ps;
+                    TextStr = TextStr + "产品尺寸：" + size;
                 }
                 string path = "file://" + GlobalClass.EscapeURL(GlobalClass.GetProduct_Path() + "/" + node.Attributes["puthumb"].Value);
                 if (node.Attributes["parentid"].Value == GlobalClass.UserProductPid)
