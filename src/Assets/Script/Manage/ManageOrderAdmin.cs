@@ -259,13 +259,13 @@ public class ManageOrderAdmin : MonoBehaviour
             if (pnode.Attributes["cid"].Value == Btn.transform.parent.name)
             {
                 //编号
-                string cid = pnode.Attributes["title"].Value;
+                string title = pnode.Attributes["title"].Value;
                 //副编号
                 string size = pnode.Attributes["size"].Value;
                 //文字
                 string content = string.Empty;
-                if (!string.IsNullOrEmpty(cid))
-                    content = "产品编号：" + cid + "        ";
+                if (!string.IsNullOrEmpty(title))
+                    content = "产品编号：" + title + "        ";
                 if (!string.IsNullOrEmpty(size))
                     content += "产品尺寸：" + size;
 
