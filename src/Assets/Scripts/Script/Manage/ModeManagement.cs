@@ -134,39 +134,39 @@ public class ModeManagement : MonoBehaviour
         if (IsAll)
         {
             DirectoryInfo dir = new DirectoryInfo(Path);
-            FileInfo[] file = dir.GetFiles("*.jpg");
-            ArrayList filename = new ArrayList();
+            FileInfo[] files = dir.GetFiles("*.jpg");
+            ArrayList templates = new ArrayList();
 
-            foreach (FileInfo fi in file)
+            foreach (FileInfo fi in files)
             {
                 string name = fi.Name.Replace(fi.Extension, string.Empty);
                 if (!UserDataHelper.ExistsModeByName(name))
                 {
-                    filename.Add(new PavingTemplateData(name, fi.FullName, FolderName));
+                    templates.Add(new PavingTemplateData(name, fi.FullName, FolderName));
                 }
             }
             if (type == "Combination" && IsZjbdx)
             {
                 RectangleObject.GetComponent<SquarePage>().IsAll = true;
-                RectangleObject.GetComponent<SquarePage>().SetItems(filename);
+                RectangleObject.GetComponent<SquarePage>().SetItems(templates);
             }
             else
             {
                 SquareObject.GetComponent<SquarePage>().IsAll = true;
-                SquareObject.GetComponent<SquarePage>().SetItems(filename);
+                SquareObject.GetComponent<SquarePage>().SetItems(templates);
             }
 
         }
         else
         {
             DataTable dt = UserDataHelper.SelectModeByType(FolderName);
-            ArrayList filename = new ArrayList();
+            ArrayList templates = new ArrayList();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 string name = dt.Rows[i]["mode_name"].ToString();
                 if (File.Exists(Path + "/" + name + ".jpg"))
                 {
-                    filename.Add(new PavingTemplateData(name, Path + "/" + name + ".jpg", FolderName));
+                    templates.Add(new PavingTemplateData(name, Path + "/" + name + ".jpg", FolderName));
                 }
                 else
                 {
@@ -176,12 +176,12 @@ public class ModeManagement : MonoBehaviour
             if (type == "Combination" && IsZjbdx)
             {
                 RectangleObject.GetComponent<SquarePage>().IsAll = false;
-                RectangleObject.GetComponent<SquarePage>().SetItems(filename);
+                RectangleObject.GetComponent<SquarePage>().SetItems(templates);
             }
             else
             {
                 SquareObject.GetComponent<SquarePage>().IsAll = false;
-                SquareObject.GetComponent<SquarePage>().SetItems(filename);
+                SquareObject.GetComponent<SquarePage>().SetItems(templates);
             }
         }
     }
