@@ -178,10 +178,10 @@ public class ManageOrderController : MonoBehaviour
         {
             if (node.Attributes["cid"].Value == Btn.transform.parent.name)
             {
-                string name = node.Attributes["title"].Value;
+                string title = node.Attributes["title"].Value;
                 string size = node.Attributes["size"].Value;
                 string infotext = string.Empty;//产品信息文本
-                if (!string.IsNullOrEmpty(name)) { infotext = "产品编号：" + name + "        "; }
+                if (!string.IsNullOrEmpty(title)) { infotext = "产品编号：" + title + "        "; }
                 if (!string.IsNullOrEmpty(size)) { infotext = infotext + "产品尺寸：" + size; }
 
                 string path = "file://" + GlobalClass.EscapeURL(GlobalClass.GetProduct_Path() + "/" + node.Attributes["puthumb"].Value);
@@ -448,14 +448,14 @@ public class ManageOrderController : MonoBehaviour
 
             if (string.IsNullOrEmpty(WWWResult.error))
             {
-                string[] text = WWWResult.text.Split('*');
-                switch (text[0])
+                string[] result = WWWResult.text.Split('*');
+                switch (result[0])
                 {
                     case "1":
                         UguiMessageBox.Show("提示", "客户添加成功");
                         break;
                     case "-1":
-                        UguiMessageBox.Show("提示", text[1]);
+                        UguiMessageBox.Show("提示", result[1]);
                         break;
                     default:
                         UguiMessageBox.Show("提示", "系统故障，请重试");
@@ -566,12 +566,12 @@ public class ManageOrderController : MonoBehaviour
             }
         }
 
-        byte[] sanTu = File.ReadAllBytes(PlanPath + "/SceneImage.jpg");
+        byte[] sceneImage = File.ReadAllBytes(PlanPath + "/SceneImage.jpg");
         byte[] paving = File.ReadAllBytes(PlanPath + "/paving.xml");
 
         WWWForm form = new WWWForm();
         form.AddField("a", "orderadd");
-        form.AddBinaryData("post", sanTu);
+        form.AddBinaryData("post", sceneImage);
         form.AddBinaryData("paving", paving, "paving.xml");
         form.AddField("pro", products);
         form.AddField("shipping", Way);
@@ -583,7 +583,7 @@ public class ManageOrderController : MonoBehaviour
         form.AddField("total", OrderTotal.ToString("0.00"));
         form.AddField("username", UserDataHelper.User_Name);
 
-        Debug.Log("post:" + sanTu.Length.ToString() + "\npro:" + products + "\nshipping:" + Way + "\nother:" + OtherExpenses.text + "\nremaks:" + NoteInput.text + "\nsname:" + CustomerName + "\nsaddress:" + CustomerAddress + "\nstel:" + CustomerPhone + "\ntotal:" + OrderTotal.ToString() + "\nusername:" + UserDataHelper.User_Name);
+        Debug.Log("post:" + sceneImage.Length.ToString() + "\npro:" + products + "\nshipping:" + Way + "\nother:" + OtherExpenses.text + "\nremaks:" + NoteInput.text + "\nsname:" + CustomerName + "\nsaddress:" + CustomerAddress + "\nstel:" + CustomerPhone + "\ntotal:" + OrderTotal.ToString() + "\nusername:" + UserDataHelper.User_Name);
 
         WWW http = new WWW(GlobalClass.NetworkApi, form);
         UguiWaitingBox.Show("提交订单中...", http, (WWWResult) =>
@@ -591,15 +591,15 @@ public class ManageOrderController : MonoBehaviour
             UguiWaitingBox.Close();
             if (string.IsNullOrEmpty(WWWResult.error))
             {
-                string[] text = WWWResult.text.Split('*');
-                switch (text[0])
+                string[] result = WWWResult.text.Split('*');
+                switch (result[0])
                 {
                     case "1":
-                        UguiMessageBox.Show("提示", "订单提交成功。\n订单编号是：" + text[1]);
+                        UguiMessageBox.Show("提示", "订单提交成功。\n订单编号是：" + result[1]);
                         CloseOrderWindows();
                         break;
                     case "-1":
-                        UguiMessageBox.Show("提示", text[1]);
+                        UguiMessageBox.Show("提示", result[1]);
                         break;
                     default:
                         UguiMessageBox.Show("提示", "系统故障，请重试");
