@@ -44,7 +44,7 @@ public class OrderPage : PageListBase
     //下一页动画
     public override void NextPageAnimation(Transform transform, ChangePageAmimationOnCompleteEvent Complete)
     {
-        List.GetComponent<RectTransform>().DOLocalMoveX(-900f, 0.3f).OnComplete(delegate
+        List.GetComponent<RectTransform>().DOLocalMoveX(-900f, AnimSpeed).OnComplete(delegate
         {
             Complete();
         });
@@ -53,7 +53,7 @@ public class OrderPage : PageListBase
     //上一页动画
     public override void ProPageAnimation(Transform transform, ChangePageAmimationOnCompleteEvent Complete)
     {
-        List.GetComponent<RectTransform>().DOLocalMoveX(900f, 0.3f).OnComplete(delegate
+        List.GetComponent<RectTransform>().DOLocalMoveX(900f, AnimSpeed).OnComplete(delegate
         {
             Complete();
         });
