@@ -91,12 +91,12 @@ public class LoadPhothAndCamera : MonoBehaviour
     /// </summary>
 	private void UpLoadPhoto (Texture2D BigTexture)
 	{
-        float x1 = BigTexture.width;
-        float x2 = BigTexture.height;
-        float xMax = Mathf.Min(240.0f / x1, 240.0f / x2);
-        x1 *= xMax;
-        x2 *= xMax;
-        Texture2D MinTexture = ImageTool.ZoomTextureByTexture(BigTexture, Mathf.FloorToInt(x1), Mathf.FloorToInt(x2), false, false);
+        float MinWidth = BigTexture.width;
+        float MinHeight = BigTexture.height;
+        float MinScale = Mathf.Min(240.0f / MinWidth, 240.0f / MinHeight);
+        MinWidth *= MinScale;
+        MinHeight *= MinScale;
+        Texture2D MinTexture = ImageTool.ZoomTextureByTexture(BigTexture, Mathf.FloorToInt(MinWidth), Mathf.FloorToInt(MinHeight), false, false);
 		string dirPath = GlobalClass.GetUserProduct_Path();
         string Version = string.Empty;
 		if(File.Exists(dirPath+"/products_content.xml"))
