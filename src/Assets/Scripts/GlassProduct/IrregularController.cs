@@ -91,12 +91,12 @@ public class IrregularController : MonoBehaviour {
     }
 
 	public void UpdateRenderTexture(){
-		float temp1 = Screen.height / 768f;
-        int temp2 = 2;
-        if (temp1 > 1) temp2 = 4;
+		float ScreenScale = Screen.height / 768f;
+        int AntiAliasing = 2;
+        if (ScreenScale > 1) AntiAliasing = 4;
 		
 		PublicModeClass.UserMode.IrregularCamera.GetComponent<Camera>().targetTexture=new RenderTexture(Mathf.FloorToInt(Width),Mathf.FloorToInt((float)Width/4*3),0,RenderTextureFormat.ARGB32);
-		PublicModeClass.UserMode.IrregularCamera.GetComponent<Camera>().targetTexture.antiAliasing=temp2;
+		PublicModeClass.UserMode.IrregularCamera.GetComponent<Camera>().targetTexture.antiAliasing=AntiAliasing;
 		PublicModeClass.UserMode.IrregularCamera.GetComponent<Camera>().targetTexture.anisoLevel=16;
 		PublicModeClass.UserMode.IrregularCamera.GetComponent<Camera>().targetTexture.filterMode = FilterMode.Trilinear;
         
