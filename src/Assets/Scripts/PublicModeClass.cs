@@ -16,19 +16,19 @@ public class PublicModeClass : MonoBehaviour
     {
         UserMode = this;
 
-        float value = Screen.height / 768.0f;
+        float ScreenScale = Screen.height / 768.0f;
         int AA = 2;
-        if (value > 1)
+        if (ScreenScale > 1)
         {
             AA = 4;
         }
-        ZhuanjiaoCamera.GetComponent<Camera>().targetTexture = new RenderTexture(Mathf.FloorToInt(100 * value), Mathf.FloorToInt(100 * value), 24, RenderTextureFormat.ARGB32);
+        ZhuanjiaoCamera.GetComponent<Camera>().targetTexture = new RenderTexture(Mathf.FloorToInt(100 * ScreenScale), Mathf.FloorToInt(100 * ScreenScale), 24, RenderTextureFormat.ARGB32);
         ZhuanjiaoCamera.GetComponent<Camera>().targetTexture.antiAliasing = AA;
         ZhuanjiaoCamera.GetComponent<Camera>().targetTexture.filterMode = FilterMode.Trilinear;
-        BodaxianCamera.GetComponent<Camera>().targetTexture = new RenderTexture(Mathf.FloorToInt(400 * value), Mathf.FloorToInt(300 * value), 24, RenderTextureFormat.ARGB32);
+        BodaxianCamera.GetComponent<Camera>().targetTexture = new RenderTexture(Mathf.FloorToInt(400 * ScreenScale), Mathf.FloorToInt(300 * ScreenScale), 24, RenderTextureFormat.ARGB32);
         BodaxianCamera.GetComponent<Camera>().targetTexture.antiAliasing = AA;
         BodaxianCamera.GetComponent<Camera>().targetTexture.filterMode = FilterMode.Trilinear;
-        PinhuaCamera.targetTexture = new RenderTexture(Mathf.FloorToInt(350 * value), Mathf.FloorToInt(350 * value), 24, RenderTextureFormat.ARGB32);
+        PinhuaCamera.targetTexture = new RenderTexture(Mathf.FloorToInt(350 * ScreenScale), Mathf.FloorToInt(350 * ScreenScale), 24, RenderTextureFormat.ARGB32);
         PinhuaCamera.targetTexture.antiAliasing = AA;
         PinhuaCamera.targetTexture.filterMode = FilterMode.Trilinear;
     }
