@@ -75,16 +75,16 @@ public class IrregularMode : MonoBehaviour
     /// <returns></returns>
     public List<Texture2D> GetTextures(out List<int> indexs)
     {
-        List<Texture2D> g = new List<Texture2D>();
+        List<Texture2D> textures = new List<Texture2D>();
         indexs = new List<int>();
         for (int i = 0; i < transform.FindChild("Zhuan").GetComponent<MeshRenderer>().materials.Length; i++)
         {
             if (transform.FindChild("Zhuan").GetComponent<MeshRenderer>().materials[i].shader.name == "Unlit/Texture")
             {
-                g.Add(transform.FindChild("Zhuan").GetComponent<MeshRenderer>().materials[i].mainTexture as Texture2D);
+                textures.Add(transform.FindChild("Zhuan").GetComponent<MeshRenderer>().materials[i].mainTexture as Texture2D);
                 indexs.Add(i);
             }
         }
-        return g;
+        return textures;
     }
 }
