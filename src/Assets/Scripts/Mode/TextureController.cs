@@ -534,8 +534,8 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(newWidth, 1);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float nnidth = 1000f / width;
-                            _target.GetComponent<MeshRenderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(nnidth, 1));
+                            float nwidth = 1000f / width;
+                            _target.GetComponent<MeshRenderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(nwidth, 1));
                         }
                         float h = SelectTexture.height / 100f;
                         _target.GetComponent<Transform>().localScale = new Vector3(_target.GetComponent<Transform>().localScale.x,
