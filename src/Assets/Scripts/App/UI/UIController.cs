@@ -2208,12 +2208,12 @@ public class UIController : MonoBehaviour
         {
             if (node.Attributes["cid"].Value == TextureController.UserTexture.SelectTextureName)
             {
-                string Is_Has_Title = node.Attributes["title"].Value;
+                string Product_Title = node.Attributes["title"].Value;
                 string Product_size = node.Attributes["size"].Value;
 
-                if (!string.IsNullOrEmpty(Is_Has_Title))
+                if (!string.IsNullOrEmpty(Product_Title))
                 {
-                    Product_Num = "产品编号：" + Is_Has_Title + "        ";
+                    Product_Num = "产品编号：" + Product_Title + "        ";
                 }
                 if (!string.IsNullOrEmpty(Product_size))
                 {
