@@ -2154,10 +2154,10 @@ public class UIController : MonoBehaviour
             Scene PeiZhuan = SceneManager.GetActiveScene();
             SceneManager.SetActiveScene(HideScene);
             SceneManager.UnloadScene(PeiZhuan);
-            GameObject[] o = HideScene.GetRootGameObjects();
-            for (int i = 0; i < o.Length; i++)
+            GameObject[] RootObjects = HideScene.GetRootGameObjects();
+            for (int i = 0; i < RootObjects.Length; i++)
             {
-                o[i].SetActive(true);
+                RootObjects[i].SetActive(true);
             }
             FloatingController.Show();
             Resources.UnloadUnusedAssets();
