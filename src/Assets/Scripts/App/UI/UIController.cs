@@ -363,11 +363,11 @@ public class UIController : MonoBehaviour
 
         if (List.sizeDelta.y - cH - List.anchoredPosition.y > cH)
         {
-            List.DOAnchorPosY(List.anchoredPosition.y + cH, 0.3f, true);
+            List.DOAnchorPosY(List.anchoredPosition.y + cH, AnimSpeed, true);
         }
         else
         {
-            List.DOAnchorPosY(List.sizeDelta.y - cH, 0.3f, true);
+            List.DOAnchorPosY(List.sizeDelta.y - cH, AnimSpeed, true);
         }
     }
 
