@@ -299,15 +299,15 @@ public class CutController : MonoBehaviour {
 							XmlElement xe1 = (XmlElement)root;
 							xe1.SetAttribute("version", strs[5]);
 						}
-                        XmlElement author = file.CreateElement("xml");
-                        author.SetAttribute("src", strs[4]);
-                        author.SetAttribute("puthumb", strs[3]);
-						author.SetAttribute("parentid", GlobalClass.UserProductPid);
-                        author.SetAttribute("cid", strs[1]);
-                        author.SetAttribute("title", strs[2]);
-                        author.SetAttribute("ptitle", "自定义产品");
-                        author.SetAttribute("size", BigTexture.width.ToString() + "X" + BigTexture.height.ToString() + "mm");
-                        root.AppendChild(author);
+                        XmlElement ProductElement = file.CreateElement("xml");
+                        ProductElement.SetAttribute("src", strs[4]);
+                        ProductElement.SetAttribute("puthumb", strs[3]);
+						ProductElement.SetAttribute("parentid", GlobalClass.UserProductPid);
+                        ProductElement.SetAttribute("cid", strs[1]);
+                        ProductElement.SetAttribute("title", strs[2]);
+                        ProductElement.SetAttribute("ptitle", "自定义产品");
+                        ProductElement.SetAttribute("size", BigTexture.width.ToString() + "X" + BigTexture.height.ToString() + "mm");
+                        root.AppendChild(ProductElement);
                         file.Save(dirPath + "/products_content.xml");
                     }
                     else
