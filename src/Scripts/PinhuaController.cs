@@ -98,21 +98,21 @@ public class PinhuaController : MonoBehaviour
         {
             case PinhuaType.oneBodaxian:
                 float Angle = UIPinhua.GetComponent<PinhuaChildPosition>().Angle;
-                float num = 0;
-                if (Angle == 0) num = 0.786f;
-                if (Angle == 0.786f) num = 1.57f;
-                if (Angle == 1.57f) num = 2.355f;
-                if (Angle == 2.355f) num = 0f;
-                UIPinhua.GetComponent<PinhuaChildPosition>().Angle = num;
+                float nextAngle = 0;
+                if (Angle == 0) nextAngle = 0.786f;
+                if (Angle == 0.786f) nextAngle = 1.57f;
+                if (Angle == 1.57f) nextAngle = 2.355f;
+                if (Angle == 2.355f) nextAngle = 0f;
+                UIPinhua.GetComponent<PinhuaChildPosition>().Angle = nextAngle;
                 break;
             case PinhuaType.twoBodaxian:
                 float Angle2 = UIPinhua.GetComponent<Pinhua2ChildPosition>().Angle;
-                float num2 = 0;
-                if (Angle2 == 0) num2 = 0.786f;
-                if (Angle2 == 0.786f) num2 = 1.57f;
-                if (Angle2 == 1.57f) num2 = 2.355f;
-                if (Angle2 == 2.355f) num2 = 0f;
-                UIPinhua.GetComponent<Pinhua2ChildPosition>().Angle = num2;
+                float nextAngle2 = 0;
+                if (Angle2 == 0) nextAngle2 = 0.786f;
+                if (Angle2 == 0.786f) nextAngle2 = 1.57f;
+                if (Angle2 == 1.57f) nextAngle2 = 2.355f;
+                if (Angle2 == 2.355f) nextAngle2 = 0f;
+                UIPinhua.GetComponent<Pinhua2ChildPosition>().Angle = nextAngle2;
                 break;
         }
     }
@@ -724,9 +724,9 @@ public class PinhuaController : MonoBehaviour
             {
                 for (int i = 0; i < index.Count; i++)
                 {
-                    int num = UnityEngine.Random.Range(0, TextureList.Count);
-                    RandomList.Add(TextureList[num]);
-                    TextureList.RemoveAt(num);
+                    int randomIndex = UnityEngine.Random.Range(0, TextureList.Count);
+                    RandomList.Add(TextureList[randomIndex]);
+                    TextureList.RemoveAt(randomIndex);
                 }
             }
 
