@@ -69,9 +69,7 @@ public class PlanController : MonoBehaviour
                 {
                     ZhuanFeng zf = (ZhuanFeng)ModeStaticClass.ModeClass.HaveZhuanFeng[temp.name];
                     zfindex = zf.ZhuanFengIndex;
-                    zf = (ZhuanFeng)ModeStaticClass.ModeClass.HaveZhuanFeng[temp.name];
                     zfcolorindex = zf.ColorIndex;
-                    zf = (ZhuanFeng)ModeStaticClass.ModeClass.HaveZhuanFeng[temp.name];
                     chamferzfid = zf.ZhuanFengId;
                 }
                 try
