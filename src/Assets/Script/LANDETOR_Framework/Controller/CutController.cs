@@ -299,15 +299,15 @@ public class CutController : MonoBehaviour {
 							XmlElement xe1 = (XmlElement)root;
 							xe1.SetAttribute("version", strs[5]);
 						}
-                        XmlElement ProductElement = file.CreateElement("xml");
-                        ProductElement.SetAttribute("src", strs[4]);
-                        ProductElement.SetAttribute("puthumb", strs[3]);
-						ProductElement.SetAttribute("parentid", GlobalClass.UserProductPid);
-                        ProductElement.SetAttribute("cid", strs[1]);
-                        ProductElement.SetAttribute("title", strs[2]);
-                        ProductElement.SetAttribute("ptitle", "自定义产品");
-                        ProductElement.SetAttribute("size", BigTexture.width.ToString() + "X" + BigTexture.height.ToString() + "mm");
-                        root.AppendChild(ProductElement);
+                        XmlElement xmlElem = file.CreateElement("xml");
+                        xmlElem.SetAttribute("src", strs[4]);
+                        xmlElem.SetAttribute("puthumb", strs[3]);
+						xmlElem.SetAttribute("parentid", GlobalClass.UserProductPid);
+                        xmlElem.SetAttribute("cid", strs[1]);
+                        xmlElem.SetAttribute("title", strs[2]);
+                        xmlElem.SetAttribute("ptitle", "自定义产品");
+                        xmlElem.SetAttribute("size", BigTexture.width.ToString() + "X" + BigTexture.height.ToString() + "mm");
+                        root.AppendChild(xmlElem);
                         file.Save(dirPath + "/products_content.xml");
                     }
                     else
